@@ -1,0 +1,83 @@
+using System;
+using System.Collections;
+using UnityEngine;
+#pragma warning disable 109
+
+[Serializable]
+public class Spring : MonoBehaviour, IHurt
+{
+    public bool open = true;
+    public bool federBeiAus;
+    public int federpositionAus;
+    public int federkraftAus;
+    public int federdamperAus;
+    public bool federBeiAn;
+    public int federpositionAn;
+    public int federkraftAn;
+    public int federdamperAn;
+    public bool deactiveYourself;
+    public float deactiveYourselfAfter;
+    public bool ready;
+    public bool activated;
+    private float timeToreadyToBeDestroyed = 1.5f;
+    public bool deactivateByAnyHurt;
+    public HurtType deactivateByHurtType = (HurtType)1051676;
+    public HurtType ignoreHurtType = (HurtType)1051776;
+    public void Start()
+    {
+        if (open) { activated = true; StartCoroutine(Deactivate()); }
+        else { activated = false; StartCoroutine(Activate()); }
+    }
+    public System.Collections.IEnumerator Activate()
+    {
+        bool ja = true;
+        if (ready == ja && activated == false)
+        {
+            ready = false;
+            activated = true;
+            hingeJoint.useSpring = federBeiAn;
+            if (hingeJoint.useSpring == ja)
+            {
+                int federposition = federpositionAn;
+                var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federposition; hingeJoint.spring = hingeSpring;
+                int federkraft = federkraftAn;
+                var hingeSpring01 = hingeJoint.spring; hingeSpring01.spring = federkraft; hingeJoint.spring = hingeSpring01;
+                int federdamper = federdamperAn;
+                var hingeSpring02 = hingeJoint.spring; hingeSpring02.damper = federdamper; hingeJoint.spring = hingeSpring02;
+            }
+            yield return new WaitForSeconds(timeToreadyToBeDestroyed);
+            ready = true;
+        }
+    }
+    public System.Collections.IEnumerator Deactivate()
+    {
+        bool ja = true;
+        if (ready == ja && activated == true)
+        {
+            ready = false;
+            activated = false;
+            hingeJoint.useSpring = federBeiAus;
+            if (hingeJoint.useSpring == ja)
+            {
+                int federposition = federpositionAus;
+                var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federposition; hingeJoint.spring = hingeSpring;
+                int federkraft = federkraftAus;
+                var hingeSpring01 = hingeJoint.spring; hingeSpring01.spring = federkraft; hingeJoint.spring = hingeSpring01;
+                int federdamper = federdamperAus;
+                var hingeSpring02 = hingeJoint.spring; hingeSpring02.damper = federdamper; hingeJoint.spring = hingeSpring02;
+            }
+            yield return new WaitForSeconds(timeToreadyToBeDestroyed);
+            ready = true;
+        }
+    }
+    public HurtResponse ReceiveHurt(MonoBehaviour sender, HurtType hurtType)
+    {
+        bool ja = true;
+        if (deactivateByAnyHurt == ja && (hurtType != ignoreHurtType) || (hurtType == deactivateByHurtType))
+        {
+            StartCoroutine(Deactivate());
+            return new HurtResponse(HurtResponse.Feedback.Changed | HurtResponse.Feedback.Repeated);
+        }
+        return new HurtResponse();
+    }
+}

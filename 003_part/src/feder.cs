@@ -1,0 +1,63 @@
+using UnityEngine;
+
+/// <summary>
+/// Switches a HingeJoint spring between an off set and an on set of values. Start applies the off
+/// set.
+/// </summary>
+[System.Serializable]
+public class feder:MonoBehaviour {
+
+	public bool federBeiAus;
+	public int federpositionAus;
+	public int federkraftAus;
+	public int federdamperAus;
+	public bool federBeiAn;
+	public int federpositionAn;
+	public int federkraftAn;
+	public int federdamperAn;
+	
+	public void  Start (){ Deaktivate();}
+	
+	public void  Activate (){
+		
+		GetComponent<HingeJoint>().useSpring=federBeiAn;
+		// Position, force and damper are written only when the spring is enabled. With the spring
+		// off, the joint keeps its previous values.
+		if(GetComponent<HingeJoint>().useSpring==true){
+			int position=federpositionAn;
+			JointSpring federn;
+			// Each field is copied out, set and written back, since JointSpring is a struct.
+			federn=GetComponent<HingeJoint>().spring;
+			federn.targetPosition=position;
+			GetComponent<HingeJoint>().spring=federn;
+			int kraft=federkraftAn;
+			federn=GetComponent<HingeJoint>().spring;
+			federn.spring=kraft;
+			GetComponent<HingeJoint>().spring=federn;
+			int damper=federdamperAn;
+			federn=GetComponent<HingeJoint>().spring;
+			federn.damper=damper;
+			GetComponent<HingeJoint>().spring=federn;
+		}
+	}
+	
+	public void  Deaktivate (){
+		
+		GetComponent<HingeJoint>().useSpring=federBeiAus;
+		if(GetComponent<HingeJoint>().useSpring==true){
+			int position=federpositionAus;
+			JointSpring federn;
+			federn=GetComponent<HingeJoint>().spring;
+			federn.targetPosition=position;
+			GetComponent<HingeJoint>().spring=federn;
+			int kraft=federkraftAus;
+			federn=GetComponent<HingeJoint>().spring;
+			federn.spring=kraft;
+			GetComponent<HingeJoint>().spring=federn;
+			int damper=federdamperAus;
+			federn=GetComponent<HingeJoint>().spring;
+			federn.damper=damper;
+			GetComponent<HingeJoint>().spring=federn;
+			}
+	}
+}

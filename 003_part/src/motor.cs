@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Switches a HingeJoint motor between an off set and an on set of velocity and force. Start
+/// applies the off set. Triggers reach it by message name.
+/// </summary>
+[System.Serializable]
+public class motor:MonoBehaviour {
+
+	public bool motorBeiAus;
+	public int motorgeschwindigkeitAus;
+	public int motorkraftAus;
+	public bool motorBeiAn;
+	public int motorgeschwindigkeitAn;
+	public int motorkraftAn;
+	
+	public void  Start (){ Deaktivieren();}
+	
+	public void  Aktivieren (){
+		
+		GetComponent<HingeJoint>().useMotor=motorBeiAn;
+		// Velocity and force are written only when the motor is enabled. The JointMotor struct is
+		// copied, edited and assigned back.
+		if(GetComponent<HingeJoint>().useMotor==true){
+			int geschwindigkeit=motorgeschwindigkeitAn;
+			JointMotor motoren;
+			motoren=GetComponent<HingeJoint>().motor;
+			motoren.targetVelocity=geschwindigkeit;
+			GetComponent<HingeJoint>().motor=motoren;
+			int kraft=motorkraftAn;
+			motoren=GetComponent<HingeJoint>().motor;
+			motoren.force=kraft;
+			GetComponent<HingeJoint>().motor=motoren;	
+		}
+	}
+	
+	public void  Deaktivieren (){
+		
+		GetComponent<HingeJoint>().useMotor=motorBeiAus;
+		if(GetComponent<HingeJoint>().useMotor==true){
+			int geschwindigkeit=motorgeschwindigkeitAus;
+			JointMotor motoren;
+			motoren=GetComponent<HingeJoint>().motor;
+			motoren.targetVelocity=geschwindigkeit;
+			GetComponent<HingeJoint>().motor=motoren;
+			int kraft=motorkraftAus;
+			motoren=GetComponent<HingeJoint>().motor;
+			motoren.force=kraft;
+			GetComponent<HingeJoint>().motor=motoren;	
+			}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[SelectionBase]
+public class WightRecipe : MonoBehaviour {
+	public GameObject shell;
+	public GameObject[] ingredients;
+}
