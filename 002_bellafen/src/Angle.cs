@@ -493,7 +493,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	}
 
 	public static Angle operator -(float first, Angle second) {
-		return second.Multiply(first);
+		return new Angle(first, second.Unit).Subtract(second);
 	}
 
 	public static Angle operator /(Angle first, float second) {
@@ -533,7 +533,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	}
 	
 	public static bool operator <(float first, Angle second) {
-		return second.GreaterThanOrEqual(first);
+		return second.GreaterThan(first);
 	}
 	
 	public static bool operator >(Angle first, Angle second) {
@@ -545,7 +545,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	}
 	
 	public static bool operator >(float first, Angle second) {
-		return second.LessThanOrEqual(first);
+		return second.LessThan(first);
 	}
 
 	public static bool operator <=(Angle first, Angle second) {
@@ -557,7 +557,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	}
 
 	public static bool operator <=(float first, Angle second) {
-		return second.GreaterThan(first);
+		return second.GreaterThanOrEqual(first);
 	}
 	
 	public static bool operator >=(Angle first, Angle second) {
@@ -569,7 +569,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	}
 		
 	public static bool operator >=(float first, Angle second) {
-		return second.LessThan(first);
+		return second.LessThanOrEqual(first);
 	}
 	
 	public static Angle operator ~(Angle angle) {

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+/// Each test starts from an empty scene, time zero and a data folder of its own.
+public abstract class HostFixture : IDisposable
+{
+	protected readonly string dataFolder = Path.Combine (Path.GetTempPath (), "game-tests-" + Guid.NewGuid ().ToString ("N"));
+
+	protected HostFixture ()
+	{
+		Host.Reset ();
+		Host.DataFolder = dataFolder;
+	}
+
+	public void Dispose ()
+	{
+		Host.Reset ();
+		if (Directory.Exists (dataFolder))
+			Directory.Delete (dataFolder, true);
+	}
+
+	protected static GameObject Box (string name, Vector3 position, bool body = false, bool trigger = false)
+	{
+		var go = new GameObject (name);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider> ().isTrigger = trigger;
+		if (body)
+			go.AddComponent<Rigidbody> ();
+		return go;
+	}
+}
