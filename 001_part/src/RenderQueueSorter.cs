@@ -18,6 +18,11 @@ public class RenderQueueSorter
 	
 	public static void initialize()
 	{
+		// The first RenderQueueSorted to wake sorts the scene once.
+		if (!initialized) {
+			initialized = true;
+			SortAllTransparentObjects();
+		}
 	}
 	
 	/// <summary>

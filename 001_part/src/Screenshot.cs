@@ -112,7 +112,7 @@ public class Screenshot : MonoBehaviour {
 			} else if (shotDestination == SaveLocation.Pictures) {
 				shotPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
 			} else {
-				shotPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+				shotPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 			}
 			
 			// An empty path means the working folder, so the folder is relative; others get

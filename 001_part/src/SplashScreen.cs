@@ -12,10 +12,10 @@ public class SplashScreen : MonoBehaviour
 
 	public virtual void Update()
 	{
-		// Each key press starts another Continue coroutine; nothing here stops repeats during the
-		// fade.
+		// The first key press starts Continue; the splash then stops listening, so the level loads once.
 		if (InputManager.AnyKeyDown() || Input.anyKeyDown) {
 			StartCoroutine(Continue());
+			enabled = false;
 		}
 	}
 

@@ -314,13 +314,11 @@ public class Pendulum : DistanceActivatedMonoBehaviour
 			rigidbody.drag = 0.2f;
 			rigidbody.angularDrag = 0f;
 			rigidbody.GetComponent<ConfigurableJoint>().yMotion = ConfigurableJointMotion.Free;
-			// Random.Range(0, 1) with ints always returns 0, so both side impulses always fire on
-			// every element after the first and cancel each other out.
-			if (num > 0 && UnityEngine.Random.Range(0, 1) % 2 == 0)
+			if (num > 0 && UnityEngine.Random.Range(0, 2) % 2 == 0)
 			{
 				rigidbody.AddForce(Vector3.right * splitForceUpSide, ForceMode.Impulse);
 			}
-			if (num > 0 && UnityEngine.Random.Range(0, 1) % 2 == 0)
+			if (num > 0 && UnityEngine.Random.Range(0, 2) % 2 == 0)
 			{
 				rigidbody.AddForce(Vector3.left * splitForceUpSide, ForceMode.Impulse);
 			}

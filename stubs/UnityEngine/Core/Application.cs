@@ -82,7 +82,7 @@ namespace UnityEngine
 		public static void CaptureScreenshot (string filename, int superSize = 1)
 		{
 			var png = new Texture2D (Screen.width * Math.Max (superSize, 1), Screen.height * Math.Max (superSize, 1)).EncodeToPNG ();
-			File.WriteAllBytes (Path.Combine (Host.DataFolder, filename), png);
+			File.WriteAllBytes (filename, png);
 		}
 	}
 }

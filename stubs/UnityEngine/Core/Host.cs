@@ -129,8 +129,11 @@ namespace UnityEngine
 			var method = FindMethod (c.GetType (), name);
 			if (method == null)
 				return false;
+			var parameters = method.GetParameters ();
+			if (parameters.Length == 1 && arg != null && !parameters[0].ParameterType.IsInstanceOfType (arg))
+				return false;
 			try {
-				var result = method.Invoke (c, method.GetParameters ().Length == 0 ? null : new[] { arg });
+				var result = method.Invoke (c, parameters.Length == 0 ? null : new[] { arg });
 				if (result is IEnumerator && c is MonoBehaviour)
 					((MonoBehaviour)c).StartCoroutine ((IEnumerator)result);
 			} catch (TargetInvocationException e) {
