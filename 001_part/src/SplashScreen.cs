@@ -21,7 +21,7 @@ public class SplashScreen : MonoBehaviour
 
 	public virtual IEnumerator Continue()
 	{
-		CameraFade.FadeOutMain(fadeTime);
+		Camera.main.GetComponent<CameraFader>().FadeOut(fadeTime);
 			
 		float startTime = Time.realtimeSinceStartup;
 		// Uses real time so the wait still ends while the game's time scale is zero.

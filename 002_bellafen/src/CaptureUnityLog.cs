@@ -43,6 +43,7 @@ public class CaptureUnityLog {
 			str		= "{0}\n{1}";
 			skip	= 1;
 		}
+		Log.Custom(level, UNITY_LOGGER_NAME, str, skip, message, trace);
 	}
 
 }

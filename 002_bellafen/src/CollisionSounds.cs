@@ -220,7 +220,7 @@ public class CollisionSounds : MonoBehaviour {
 			// for the same hardness replaces an earlier one.
 			var hardnesses = sound.soundName.Split(',');
 			foreach (var hardnessString in hardnesses) {
-				var hardness = StrangeObject.NameToHardness(hardnessString);
+				var hardness = StrangeObject.NameToHardness(hardnessString.Trim());
 				if (hardness != Hardness.None) {
 					playlist[hardness] = sound;
 				}

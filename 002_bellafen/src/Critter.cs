@@ -151,6 +151,27 @@ public class Critter : MonoBehaviour, IHurt {
 	protected virtual void OnGameWon() {
 	}
 
+	/// <summary>
+	/// The jobs the critters of the third part override; the engine calls the messages among
+	/// them (Start, Update, OnCollisionEnter, OnPickup, OnDrop) on the deriving class.
+	/// </summary>
+	public virtual void Start() {}
+	public virtual void Update() {}
+	public virtual void OnCollisionEnter(Collision collision) {}
+	public virtual void OnPickup() {}
+	public virtual void OnDrop() {}
+	public virtual void OnShoot(GameObject creator) {}
+	public virtual void Restart() {}
+	public virtual void Thrust() {}
+	public virtual void ResetTimer() {}
+	public virtual System.Collections.IEnumerator Fire() { yield break; }
+	public virtual System.Collections.IEnumerator Die() { yield break; }
+	public virtual System.Collections.IEnumerator Die(MonoBehaviour sender, HurtType type) { yield break; }
+	public virtual System.Collections.IEnumerator Flee() { yield break; }
+	public virtual System.Collections.IEnumerator Activate() { yield break; }
+	public virtual System.Collections.IEnumerator Strike() { yield break; }
+	public virtual System.Collections.IEnumerator KnockedOut() { yield break; }
+
     #region Hurt system
     public virtual HurtResponse ReceiveHurt(MonoBehaviour sender, HurtType type) {
 		return HurtResponse.None;

@@ -63,7 +63,7 @@ public class EventBus
     }
 
     // Subscribe or unsubscribe a typed handler to the given event publication
-    public void Consume<TEventArgs>(string name, EventHandler<TEventArgs> handler, bool register)
+    public void Consume<TEventArgs>(string name, EventHandler<TEventArgs> handler, bool register = true)
         where TEventArgs : EventArgs
     {
         if (register)

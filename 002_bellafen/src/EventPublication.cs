@@ -69,7 +69,7 @@ public class EventPublication<TEventArgs> : IEventPublication
     }
 
     // Typed fire.
-    public void Fire(object sender, TEventArgs args)
+    public void Fire(object sender, TEventArgs args = null)
     {
         // Straightforward implementation: If there are any listeners for this
         // event type, let them know:

@@ -34,6 +34,12 @@ public class Hurt : MonoBehaviour
     public const HurtType damageCategories = (HurtType)(~0xFFFFF);
     public const HurtType damageTypes = (HurtType)0xFFFFF;
 
+    public const HurtType Book = HurtType.Book;
+    public const HurtType Fall = HurtType.Fall;
+    public const HurtType Somethingisgood = HurtType.Somethingisgood;
+    public const HurtType Somethingisclose = HurtType.Somethingisclose;
+    public class HurtCategory : global::HurtCategory { }
+
     /// <summary>
     /// First match wins. Critter gets zero time, so it stays protected only until the next Update
     /// removes the entry.
@@ -111,7 +117,7 @@ public class Hurt : MonoBehaviour
         HurtType trueVersion = damageTypes;
         HurtType typeVersion = hurt & trueVersion; 
         
-        foreach(HurtType type in HurtType.Undefined.GetValues<HurtType>()) {
+        foreach(HurtType type in SystemExtensions.GetValues<HurtType>(HurtType.Undefined)) {
             if((type & trueVersion) == typeVersion){
                 return type;
             }

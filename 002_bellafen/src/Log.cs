@@ -78,6 +78,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("UNITY_EDITOR")]
 	public static void Debug ( object message, params object[] parameters ) {
+		Write(Level.Debug, null, message, 0, parameters);
 	}
 
 	/// <summary>
@@ -89,6 +90,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("UNITY_EDITOR")]
 	public static void Debug ( object target, string message, params object[] parameters ) {
+		Write(Level.Debug, target, message, 0, parameters);
 	}
 	#endregion Debug
 
@@ -102,6 +104,7 @@ public class Log {
 	[Conditional("UNITY_EDITOR")]
 	[Conditional("OPTION_LogDebug")]
 	public static void Info ( object message, params object[] parameters ) {
+		Write(Level.Info, null, message, 0, parameters);
 	}
 
 	/// <summary>
@@ -114,6 +117,7 @@ public class Log {
 	[Conditional("UNITY_EDITOR")]
 	[Conditional("OPTION_LogDebug")]
 	public static void Info ( object target, string message, params object[] parameters ) {
+		Write(Level.Info, target, message, 0, parameters);
 	}
 	#endregion Info
 
@@ -128,6 +132,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("Option_LogInfo")]
 	public static void Warn ( object message, params object[] parameters ) {
+		Write(Level.Warn, null, message, 0, parameters);
 	}
 
 	/// <summary>
@@ -141,6 +146,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("UNITY_EDITOR")]
 	public static void Warn ( object target, string message, params object[] parameters ) {
+		Write(Level.Warn, target, message, 0, parameters);
 	}
 	#endregion Warn
 
@@ -156,6 +162,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("Option_LogInfo")]
 	public static void Error ( object message, params object[] parameters ) {
+		Write(Level.Error, null, message, 0, parameters);
 	}
 
 	/// <summary>
@@ -170,6 +177,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("Option_LogInfo")]
 	public static void Error ( object target, string message, params object[] parameters ) {
+		Write(Level.Error, target, message, 0, parameters);
 	}
 	#endregion Error
 
@@ -186,6 +194,7 @@ public class Log {
 	[Conditional("Option_LogInfo")]
 	[Conditional("OPTION_LogDebug")]
 	public static void Fatal ( object message, params object[] parameters ) {
+		Write(Level.Fatal, null, message, 0, parameters);
 	}
 
 	/// <summary>
@@ -201,6 +210,7 @@ public class Log {
 	[Conditional("OPTION_LogDebug")]
 	[Conditional("Option_LogInfo")]
 	public static void Fatal ( object target, string message, params object[] parameters ) {
+		Write(Level.Fatal, target, message, 0, parameters);
 	}
 	#endregion Fatal
 
@@ -214,6 +224,7 @@ public class Log {
 	[Conditional("UNITY_EDITOR")]
 	[Conditional("OPTION_LogDebug")]
 	public static void Custom (Level level, object target, object message, int skipFrames) {
+		Write(level, target, message, skipFrames, null);
 	}
 
 	/// <summary>
@@ -226,7 +237,52 @@ public class Log {
 	[Conditional("UNITY_EDITOR")]
 	[Conditional("OPTION_LogDebug")]
 	public static void Custom (Level level, object target, string message, int skipFrames, params object[] parameters) {
+		Write(level, target, message, skipFrames, parameters);
 	}
 	#endregion Custom
+
+	/// <summary>
+	/// Formats the message with its parameters, prefixed with the target when there is one, and
+	/// hands it to every enabled consumer whose LogLevel the level reaches. skipFrames counts the
+	/// caller's frames to leave out of the stack trace, beyond Log's own two.
+	/// </summary>
+	private static void Write (Level level, object target, object message, int skipFrames, object[] parameters) {
+		LogEvent logEvent = null;
+		foreach (var consumer in consumers) {
+			if (!consumer.ConsumerEnabled || level < consumer.LogLevel) {
+				continue;
+			}
+			if (logEvent == null) {
+				var text = System.Convert.ToString(message);
+				if (parameters != null && parameters.Length > 0) {
+					text = string.Format(text, parameters);
+				}
+				logEvent = new LogEvent();
+				logEvent.level = level;
+				logEvent.time = UnityEngine.Time.time;
+				if (target != null) {
+					text = target + ": " + text;
+					logEvent.instanceType = target.GetType().Name;
+					logEvent.tostring = target.ToString();
+					logEvent.hashCode = target.GetHashCode();
+				}
+				logEvent.message = text;
+			}
+			if (consumer.CollectStackTrace && !disableStackTrace && logEvent.frames == null) {
+				logEvent.frames = Frames(skipFrames + 2);
+			}
+			consumer.ConsumeEvent(logEvent);
+		}
+	}
+
+	private static LogEventStackFrame[] Frames (int skipFrames) {
+		var frames = new StackTrace(skipFrames + 1, true).GetFrames() ?? new StackFrame[0];
+		return frames.Select(frame => new LogEventStackFrame {
+			file			= frame.GetFileName(),
+			line			= frame.GetFileLineNumber(),
+			declaringType	= frame.GetMethod() != null && frame.GetMethod().DeclaringType != null ? frame.GetMethod().DeclaringType.FullName : null,
+			method			= frame.GetMethod() != null ? frame.GetMethod().Name : null
+		}).ToArray();
+	}
 
 }

@@ -155,11 +155,12 @@ public abstract class Playlist<TItem> where TItem:IPlaylistItem
         protected override TItem Next()
         {
             TItem current = default(TItem);
-            // If every entry equals lastItem (for example duplicates of one item), this loop never
-            // ends; Advance bypasses it only for a single-item list.
+            // Gives up after MaxSelectionAttempts draws, so a list whose every entry equals
+            // lastItem (for example duplicates of one item) repeats it instead of looping forever.
+            int attempts = 0;
             do {
                 current = Items[UnityEngine.Random.Range(0, Items.Count)];
-            } while(EqualityComparer<TItem>.Default.Equals(current, lastItem));
+            } while(EqualityComparer<TItem>.Default.Equals(current, lastItem) && ++attempts < MaxSelectionAttempts);
             
             // Remembered across calls, so the no-repeat rule also holds between separate Advance
             // calls on a shared playlist.

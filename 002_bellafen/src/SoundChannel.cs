@@ -112,10 +112,10 @@ public class SoundChannel : MonoBehaviour
     /// </summary>
     public void FadeTo(float duration, float targetMultiplier)
     {
-        // A zero duration sets the value without tweening, and UpdateVolume is not called, so
-        // AbsoluteVolume stays stale until another change triggers it.
+        // A zero duration sets the value without tweening.
         if(duration == 0f) {
             fadeVolume = targetMultiplier;
+            UpdateVolume();
             return;
         }
         

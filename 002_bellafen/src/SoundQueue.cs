@@ -240,7 +240,7 @@ public class SoundQueue : MonoBehaviour
 		playing.source.FinishedPlaying += (object sender, FinishedPlayingEventArgs args) => {
 			// The handler outlives the item; comparing with the current item keeps late events
 			// from a replaced sound from advancing the queue.
-			if (playing == sender) {
+			if (playing == item) {
 				// Finished playing, queue next
 				PlaybackFinished();
 			}
@@ -281,13 +281,17 @@ public class SoundQueue : MonoBehaviour
 			// Remembered for Update, which calls Stop again once playUntil passes.
 			fadeOutDuration = fadeOut;
 		} else {
+			var stopping = playing;
 			if (fadeOut > 0) {
 				playing.source.FadeOut(fadeOut, true);
 			} else {
 				playing.source.Stop();
 			}
-			// The queue advances immediately even while the source is still fading out.
-			PlaybackFinished();
+			// The queue advances immediately even while the source is still fading out; a stop
+			// without fade has already advanced it through FinishedPlaying.
+			if (playing == stopping) {
+				PlaybackFinished();
+			}
 		}
 	}
 

@@ -201,6 +201,16 @@ public class SoundSource : SoundSourceBase
 	protected SoundDef.SoundItem nextItem;
 	protected float sourcePitch;
 
+	public override SoundDef Sound { get { return sound; } }
+	public override SoundDef.SoundItem Item { get { return schedules == null ? null : schedules[currentSchedule].item; } }
+	public override float Volume { get { return sourceVolume; } }
+	public override float Pitch { get { return sourcePitch; } }
+
+	/// <summary>
+	/// Schedules the next item of the current sound after the one playing.
+	/// </summary>
+	public override bool PlayNext() { return UpdateSchedule(); }
+
 	/// <summary>
 	/// Holds internal data about how a sound is scheduled on an
 	/// <see cref="AudioSource"/> and returns its state back to
@@ -395,8 +405,9 @@ public class SoundSource : SoundSourceBase
 	    // as null is also the default value for SoundChannel
     	Channel = SoundChannel.FindChannel(channel);
 
-    	// Fades fadeVolume towards 1; the caller must start it below 1 for an audible fade in.
+    	// Fades fadeVolume from 0 towards 1.
     	if (sound != null && sound.fadeInDuration > 0) {
+			fadeVolume = 0;
 			FadeIn(sound.fadeInDuration);
 		}
 

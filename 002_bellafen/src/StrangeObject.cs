@@ -391,8 +391,7 @@ public class StrangeObject : Identity {
             return;
 
         // The scan stops at the first threshold above the speed, which is one past the band that
-        // applies; clamping keeps the index in range. Example: speeds 2, 5, 9 and velocity 6 give
-        // index 2.
+        // applies. Example: speeds 2, 5, 9 and velocity 6 give index 1.
         int   i = 1;
 
         for (; i < hurtMapping.Length; i++) {
@@ -400,8 +399,7 @@ public class StrangeObject : Identity {
                 break;
         }
 
-        if (i >= hurtMapping.Length)
-            i = hurtMapping.Length - 1;
+        i--;
 
         HurtType  hurtType = hurtMapping[i].hurtType;
 

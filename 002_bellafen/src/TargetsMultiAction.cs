@@ -62,7 +62,7 @@ public class TargetsMultiAction {
 				Rigidbody rb = target.rigidbody;
 				if(rb != null) {
 					if(activatePhysics) {
-						rb.isKinematic = true;
+						rb.isKinematic = false;
 					}
 					if(forceUp != 0) {
 						rb.AddForce(Vector3.up * forceUp, ForceMode.Impulse);

@@ -263,10 +263,10 @@ public class UnitySerializer
         if (UnitySerializationInstructions.instructions.ContainsKey(type))
         {
             UnitySerializationInstructions.SerializationInstruction instruction = UnitySerializationInstructions.instructions[type];
-            // Instructions choose the member set: AllMembers means public instance fields only,
+            // Instructions choose the member set: AllPublicFields means public instance fields only,
             // AllPublicProperties means public instance properties, and anything else means an
             // explicit name list.
-            if (instruction.serialization == UnitySerializationInstructions.SerializationStrategy.AllMembers)
+            if (instruction.serialization == UnitySerializationInstructions.SerializationStrategy.AllPublicFields)
             {
                 members = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
             }
@@ -425,6 +425,7 @@ public class UnitySerializer
             type == typeof(Vector2) ||
             type == typeof(Vector3) ||
             type == typeof(Vector4) ||
+            type == typeof(Quaternion) ||
             type == typeof(Color) ||
             type.IsEnum ||
             type.IsArray ||

@@ -234,7 +234,7 @@ public class Banshee : Critter {
 		Destroy(this.gameObject);
 	}
 	
-	public override void OnGameWon ()
+	protected override void OnGameWon ()
 	{
 		StartCoroutine (Flee ());
 	}

@@ -208,7 +208,7 @@ public class Fenfire : Critter
 		Destroy(gameObject);
 	}
 	
-	public override void OnGameOver ()
+	protected override void OnGameOver ()
 	{
 		StartCoroutine(Die());
 	}

@@ -150,7 +150,7 @@ public class FenfireWitchKing : Critter
 		Destroy(gameObject);
 	}
 	
-	public override void OnGameOver ()
+	protected override void OnGameOver ()
 	{
 		StartCoroutine(Die());
 	}

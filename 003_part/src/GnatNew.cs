@@ -213,7 +213,7 @@ public class GnatNew : Critter
 	}
 	
 	
-	public override void Die () // This function determines, how the critter will die as soon as there are no hitpoints left.
+	public new void Die () // This function determines, how the critter will die as soon as there are no hitpoints left.
 	{
 		Instantiate(explosion2, transform.position, transform.rotation);
 		Destroy(gameObject);
@@ -238,7 +238,7 @@ public class GnatNew : Critter
 		gnatState = GnatState.enterUncontrolled;
 	}
 	
-	public override void OnGameover()
+	protected override void OnGameOver()
 	{
 		gnatState = GnatState.restart;
 	}

@@ -25,7 +25,7 @@ public class Punkie : DistanceActivatedMonoBehaviour, IHurt {
 		spring = 1f;
 	}
 	
-	public override void Start ()
+	protected override void Start ()
 	{		
 		// Must be set before base.Start so the wake distance is in place when the base class
 		// starts.
@@ -35,12 +35,12 @@ public class Punkie : DistanceActivatedMonoBehaviour, IHurt {
 		targetPos = this.gameObject.transform.position;
 	}
 	
-	public override void OnWakeUp ()
+	protected override void OnWakeUp ()
 	{
 		Sound.Play(this, "Buzz");
 	}
 	
-	public override void OnSleep ()
+	protected override void OnSleep ()
 	{
 		Sound.Stop(this, "Buzz");
 	}
@@ -48,7 +48,7 @@ public class Punkie : DistanceActivatedMonoBehaviour, IHurt {
 	
 	
 	// Update is called once per frame
-	public override void Update ()
+	protected override void Update ()
 	{
 		base.Update();
 		if(!IsAwake) return;
@@ -86,24 +86,24 @@ public class Punkie : DistanceActivatedMonoBehaviour, IHurt {
 		
 	}
 
-	public override void SetTarget (GameObject _targetObject)
+	public virtual void SetTarget (GameObject _targetObject)
 	{
 		targetObject = _targetObject;
 	}
 
-	public override void UnsetTarget ()
+	public virtual void UnsetTarget ()
 	{
 		// Holds position where it was when released instead of drifting back to an old target.
 		targetPos = this.transform.position;
 		targetObject = null;
 	}
 
-	public override void FixedUpdate ()
+	public virtual void FixedUpdate ()
 	{
 
 	}
 	
-	public override HurtResponse ReceiveHurt (MonoBehaviour sender, HurtType type)
+	public virtual HurtResponse ReceiveHurt (MonoBehaviour sender, HurtType type)
 	{
 		// Only hurt categories ranked above Ok burst it; weaker ones are ignored.
 		if ((int)Hurt.Category(type) > (int)(HurtType.Ok))
@@ -112,20 +112,20 @@ public class Punkie : DistanceActivatedMonoBehaviour, IHurt {
 	}
 	
 
-	public override void DestroyAfterTime (float time)
+	public virtual void DestroyAfterTime (float time)
 	{
 		if (destroyed)
 			Containers.InstantiateAt<GameObject>(destroyed, this.transform);
 		Destroy(this.gameObject);
 	}
 	
-	public override void OnTriggerEnter (Collider other)
+	public virtual void OnTriggerEnter (Collider other)
 	{
 		// Any trigger contact kicks it upward with a random sideways part.
 		rigidbody.AddForce((Random.value - 0.5f) * 800, 500, 0);
 	}
 	
-	public override IEnumerator RandomMove ()
+	public virtual IEnumerator RandomMove ()
 	{
 		
 		rigidbody.AddForce((Random.value - 0.5f) * 600, (Random.value - 0.5f) * 800, 0);
@@ -140,7 +140,7 @@ public class Punkie : DistanceActivatedMonoBehaviour, IHurt {
 
 
 	
-	public override void OnEat (GameObject eater)
+	public virtual void OnEat (GameObject eater)
 	{
 		if (destroyed)
 			Containers.InstantiateAt<GameObject>(destroyed, this.transform);

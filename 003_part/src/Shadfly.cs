@@ -293,7 +293,7 @@ public class Shadfly : Critter
         UnityEngine.Object.Destroy(gameObject);
     }
 
-    public override void OnGameWon()
+    protected override void OnGameWon()
     {
         this.StartCoroutine_Auto(Flee());
     }

@@ -76,7 +76,7 @@ public class Spring : MonoBehaviour, IHurt
         if (deactivateByAnyHurt == ja && (hurtType != ignoreHurtType) || (hurtType == deactivateByHurtType))
         {
             StartCoroutine(Deactivate());
-            return new HurtResponse(HurtResponse.Feedback.Changed | HurtResponse.Feedback.Repeated);
+            return HurtResponse.React;
         }
         return new HurtResponse();
     }

@@ -29,13 +29,8 @@ public class AchievementManager : MonoBehaviour
 
     public void Achieved(string identifier)
     {
-        // With no services the identifier is dropped without being queued.
-        if (services.Count == 0) {
-            return;
-        }
-
-        // If one the players is not ready for achieving yet, queue it.
-        if (services.Any(s => !s.IsReady)) {
+        // If no player has registered or one is not ready for achieving yet, queue it.
+        if (services.Count == 0 || services.Any(s => !s.IsReady)) {
             if (pending == null) {
                 pending = new List<string>();
             }
@@ -67,7 +62,7 @@ public class AchievementManager : MonoBehaviour
     {
         if (pending != null && pending.Count > 0) {
             // The queue is flushed only when every service is ready, in order, to all services.
-            if (services.All(s => s.IsReady)) {
+            if (services.Count > 0 && services.All(s => s.IsReady)) {
                 foreach (string achieve in pending) {
                     foreach (IAchieve service in services) {
                         service.Achieved(achieve);

@@ -22,7 +22,7 @@ public class AchievementReceiveHurt : Achievement, IHurt
 
     public HurtResponse ReceiveHurt(UnityEngine.MonoBehaviour sender, HurtType hurtType)
     {
-        if (hurtType != achieveOnHurt) {
+        if (hurtType != achieveOnHurt || !CanBeAchieved) {
             return HurtResponse.None;
         }
 

@@ -8,7 +8,7 @@ public class BoneHelper : WightHelper, IWightBoneProvider
 {
 	/// <summary>
 	/// Keys are looked up by exact name among the root's descendants; a WightBone with no entry
-	/// here throws in GetBone, except Root.
+	/// here (None) has no bone, except Root.
 	/// </summary>
 	public static Dictionary<WightBone, string> boneNames = new Dictionary<WightBone, string>
 	{
@@ -56,7 +56,7 @@ public class BoneHelper : WightHelper, IWightBoneProvider
 		// Namelookup for missing bones
 		if (!bones.ContainsKey(type))
 		{
-			Transform result = Core.transform.FindInChildren(boneNames[type], false);
+			Transform result = boneNames.ContainsKey(type) ? Core.transform.FindInChildren(boneNames[type], false) : null;
 			// A miss is cached as null, so a bone added to the hierarchy later is never found by
 			// this helper.
 			bones[type] = result;

@@ -265,7 +265,7 @@ public class CombinedPunchAction : WightAction, PunchHelper.IPunchAction
 						hitsfx = sounds.PlaySuffixed("Hit" + fallback, this, "Punch");
 						
 						if (hitsfx == null) {
-							if ((result & (PunchResult.CriticalHit | PunchResult.HitHurt)) > 0) {
+							if ((result & (PunchResult.HitHurtCritical | PunchResult.HitHurt)) > 0) {
 								sounds.PlaySuffixed("Hit", this, "Punch");
 							} else {
 								sounds.PlaySuffixed("HitGround", this, "Punch");

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-using bellafen.Input.Switch;
+using static bellafen.Input.Switch;
 using bellafen.Workbench;
 
 /// <summary>

@@ -75,7 +75,7 @@ public class CritterFlyAction: WightAction {
     {
         base.UpdateConsumers (register);
 
-        events.Consume<CollisionEventArgs> (EventString.COLLISION_ENTER, CollisionEnter, register);
+        events.Consume<CollisionEventArgs> (WightEvents.COLLISION_ENTER, CollisionEnter, register);
     }
 
     protected void CollisionEnter (object sender, CollisionEventArgs args) {

@@ -79,7 +79,7 @@ public class CritterFlyBehavior : WightBehavior {
     protected override void UpdateConsumers(bool register) {
         base.UpdateConsumers(register);
 
-        events.Consume<CollisionEventArgs>(Collidable.COLLISION_ENTER, CollisionEnter, register);
+        events.Consume<CollisionEventArgs>(WightEvents.COLLISION_ENTER, CollisionEnter, register);
     }
 
     protected void CollisionEnter(object sender, CollisionEventArgs args) {

@@ -29,7 +29,7 @@ public class DragBehavior : WightBehavior {
     protected override void UpdateConsumers(bool register) {
         base.UpdateConsumers(register);
 
-        events.Consume<GroundingSensorEventArgs>(GroundingHelper.GROUNDING_ENTER, OnGroundEnter, register);
+        events.Consume<GroundingSensorEventArgs>(WightEvents.GROUNDING_ENTER, OnGroundEnter, register);
     }
 
     protected void OnGroundEnter(object sender, System.EventArgs args) {

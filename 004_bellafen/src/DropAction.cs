@@ -18,7 +18,7 @@ public class DropAction: WightAction {
     /// Says which slot to drop; DropSlotNone.None means unset, and CanExecute then fills in the
     /// slot from the action.
     /// </summary>
-    public class DropWightActionContext : WightActionContext {
+    public class DropWightActionContext : TargetWightActionContext {
         public DropWightActionContext() {
             DropSlotNone = PickupHelper.PickupSlotNone.None;
         }

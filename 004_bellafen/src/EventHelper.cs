@@ -40,7 +40,7 @@ public class EventHelper : WightHelper
 	/// <summary>
 	/// Consume an event with type-hinted arguments for the specified delegate.
 	/// </summary>
-	public void Consume<TEventArgs> (string name, EventHandler<TEventArgs> handler, bool register) where TEventArgs: EventArgs
+	public void Consume<TEventArgs> (string name, EventHandler<TEventArgs> handler, bool register = true) where TEventArgs: EventArgs
 	{
 		_bus.Consume(name, handler, register);
 	}

@@ -50,12 +50,12 @@ public class FlyBehavior : WightBehavior {
     protected override void UpdateConsumers(bool register) {
         base.UpdateConsumers(register);
 
-        events.Consume<GroundingSensorEventArgs>(GroundingHelper.GROUNDING_ENTER, OnGroundEnter, register);
-        events.Consume<EventArgs>(GroundingHelper.GROUNDING_LEAVE, OnGroundLeave, register);
-        events.Consume<PickupEventArgs>(PickupHelper.PICKED_UP, OnPickup, register);
-        events.Consume<PickupEventArgs>(PickupHelper.DROPPED, OnDrop, register);
-        events.Consume<EventArgs>(PickupHelper.WIGHT_DROPPED, OnWightDrop, register);
-        events.Consume<EventArgs>(JumpBehavior.JUMP_START, OnJumpStart, register);
+        events.Consume<GroundingSensorEventArgs>(WightEvents.GROUNDING_ENTER, OnGroundEnter, register);
+        events.Consume<EventArgs>(WightEvents.GROUNDING_LEAVE, OnGroundLeave, register);
+        events.Consume<PickupEventArgs>(WightEvents.PICKED_UP, OnPickup, register);
+        events.Consume<PickupEventArgs>(WightEvents.DROPPED, OnDrop, register);
+        events.Consume<EventArgs>(WightEvents.WIGHT_DROPPED, OnWightDrop, register);
+        events.Consume<EventArgs>(WightEvents.JUMP_START, OnJumpStart, register);
     }
 
     protected void OnPickup(object sender, PickupEventArgs args) {

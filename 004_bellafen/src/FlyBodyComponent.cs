@@ -266,7 +266,7 @@ public class FlyBodyComponent : WightComponent
 		if (!turn)
 		{
 			// if not turning, prevent taking the long way 
-			var delta = new Angle(baseRotation.y, Angle.AngleUnit.Degrees);
+			var delta = new Angle(baseRotation.y, Angle.AngleUnit.Degree);
 			// Picks the facing nearer the current rotation so the turn takes less than half a
 			// circle.
 			targetDirection = delta.Distance(lastRotation.eulerAngles.y) < 90 ? -1f : 1f;

@@ -67,7 +67,7 @@ public class FollowBehavior : WightBehavior {
     protected override void UpdateConsumers(bool register) {
         base.UpdateConsumers(register);
 
-        events.Consume<TargetChangedEventArgs>(TargetHelper.TARGET_CHANGED, OnTargetChanged, register);
+        events.Consume<TargetChangedEventArgs>(WightEvents.TARGET_CHANGED, OnTargetChanged, register);
     }
 
     protected void OnTargetChanged(object sender, TargetChangedEventArgs args) {

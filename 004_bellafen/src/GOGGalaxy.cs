@@ -204,7 +204,9 @@ public class GOGGalaxy : MonoBehaviour, IAchieve
 	protected void OnStatsRetrieved(GalaxyID userId)
 	{
 		IsReady = true;
-        AchievementManager.Instance.RegisterService(this);
+		if(AchievementManager.Instance != null) {
+			AchievementManager.Instance.RegisterService(this);
+		}
 	}
 	
 	protected void Update()

@@ -27,9 +27,7 @@ public class GameplayStatsLogWriter : MonoBehaviour, IGameplayStatsConsumer
         var path = outputPath;
         var now = DateTime.Now;
         path = path.Replace("{date}", now.ToString("yyyy-MM-dd"));
-        // hh is the 12-hour clock, so starts at 01:05 and 13:05 on the same day give the same
-        // name, and File.CreateText overwrites the earlier file.
-        path = path.Replace("{time}", now.ToString("hhmm"));
+        path = path.Replace("{time}", now.ToString("HHmm"));
         // The first command-line argument is the executable path. Only its file name without
         // extension is kept.
         path = path.Replace("{app}", Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]));

@@ -246,9 +246,9 @@ public class HeadComponent : WightComponent
 
     protected Quaternion lookAtBaseRotation;
 
-	protected Angle lookAtHorizMax = new Angle(120, Angle.AngleUnit.Degrees);
-	protected Angle lookAtUpMax = new Angle(75, Angle.AngleUnit.Degrees);
-	protected Angle lookAtDownMax = new Angle(45, Angle.AngleUnit.Degrees);
+	protected Angle lookAtHorizMax = new Angle(120, Angle.AngleUnit.Degree);
+	protected Angle lookAtUpMax = new Angle(75, Angle.AngleUnit.Degree);
+	protected Angle lookAtDownMax = new Angle(45, Angle.AngleUnit.Degree);
     /// <summary>
     /// Degrees per second at a speed factor of 1.
     /// </summary>
@@ -465,7 +465,7 @@ public class HeadComponent : WightComponent
         var euler = Vector3.zero;
         
         // Limit up/down angle
-        var angle = new Angle(lookAt.eulerAngles.x, Angle.AngleUnit.Degrees);
+        var angle = new Angle(lookAt.eulerAngles.x, Angle.AngleUnit.Degree);
         // Pitch inside its down or up limit is kept as is, otherwise clamped, with separate limits
         // of 45 down and 75 up.
         if ((angle > 0 && angle.Distance(0) < lookAtDownMax.Degrees) ||
@@ -476,7 +476,7 @@ public class HeadComponent : WightComponent
         }
         
         // Limit left/right angle
-        var angleB = new Angle(lookAt.eulerAngles.y, Angle.AngleUnit.Degrees);
+        var angleB = new Angle(lookAt.eulerAngles.y, Angle.AngleUnit.Degree);
         if (angleB.Distance(0) < lookAtHorizMax.Degrees) {
             euler.y = lookAt.eulerAngles.y;
 
@@ -485,10 +485,10 @@ public class HeadComponent : WightComponent
         }
 
 		// Don't swing the head across the back when the goal is on the other side
-		var currentRotation = new Angle(localRotation.eulerAngles.y, Angle.AngleUnit.Degrees).Difference(0);
-		var goal = new Angle(euler.y, Angle.AngleUnit.Degrees).Difference(0);
+		var currentRotation = new Angle(localRotation.eulerAngles.y, Angle.AngleUnit.Degree).Difference(0);
+		var goal = new Angle(euler.y, Angle.AngleUnit.Degree).Difference(0);
 
-		var goalAngle = new Angle(euler.y, Angle.AngleUnit.Degrees); //target
+		var goalAngle = new Angle(euler.y, Angle.AngleUnit.Degree); //target
 
 		var newAngle = goalAngle.Difference(localRotation.eulerAngles.y);  //how much distance between head rotation and target
 		// If the head and the goal lie on opposite sides and more than 90 degrees apart, aim
@@ -500,7 +500,7 @@ public class HeadComponent : WightComponent
 		
 		euler.z = lookAt.eulerAngles.z;
 
-        euler -= turnAroundCorrection * new Angle(euler.y, Angle.AngleUnit.Degrees).Difference(0);
+        euler -= turnAroundCorrection * new Angle(euler.y, Angle.AngleUnit.Degree).Difference(0);
 
         lookAt = Quaternion.Euler(euler);
 		

@@ -34,8 +34,8 @@ public class HeadlessSpatialDecision : WightHeadlessAction {
 
 		SpatialHelper.Location loc = SpatialHelper.Location.None;
 
-		// The option is matched against Location names in lowercase, so "target:in_front" selects
-		// In_Front. An unmatched name, or None itself, rejects the action.
+		// The option is matched against Location names in lowercase, so "target:front" selects
+		// Front. An unmatched name, or None itself, rejects the action.
 		foreach(object val in Enum.GetValues(typeof(SpatialHelper.Location))) {
 			if(val.ToString().ToLower() == opt) {
 				loc = (SpatialHelper.Location)val;
@@ -80,7 +80,7 @@ public class HeadlessSpatialDecision : WightHeadlessAction {
 		float xdir = Mathf.Sign(tgt.x);
 		bool isFacingTgt = SpatialHelper.direction[spatial.CurrentDirection()].x == xdir;
 
-		if(spatialContext.Location == SpatialHelper.Location.In_Front) {
+		if(spatialContext.Location == SpatialHelper.Location.Front) {
 			return isFacingTgt;
 		}
 

@@ -10,7 +10,7 @@ public class HitpointsTriggerBehavior : WightBehavior {
     protected override void UpdateConsumers(bool register) {
         base.UpdateConsumers(register);
 
-        events.Consume<HitpointsEventArgs>(HealthHelper.HITPOINTS_DECREASED, OnHitpointsDecreased, register);
+        events.Consume<HitpointsEventArgs>(WightEvents.HITPOINTS_DECREASED, OnHitpointsDecreased, register);
     }
 
     protected void OnHitpointsDecreased(object sender, HitpointsEventArgs args) {

@@ -54,7 +54,7 @@ public class HoldonAction : WightAction
 		foreach (var h in holdonRays) {
 			Vector3 position = Core.transform.position + spatial.HorizontalPosition (h.position);
 			Vector3 direction = spatial.HorizontalDirection(h.direction);
-			if(DebugViz.Raycast (position, direction, ref hit, spatial.ApplyScale(h.length), layers.DefaultCollisionMask, debugRays)
+			if(DebugViz.Raycast (position, direction, out hit, spatial.ApplyScale(h.length), layers.DefaultCollisionMask, debugRays)
 				&& Vector3.Angle(hit.normal, Vector3.up) > holdonMinSlope)
 			{
 				cxt.ray = h;

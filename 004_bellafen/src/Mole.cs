@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Bellafen.Tweener;
 
 [RequireComponent(typeof(ParticlePool))]
 public class Mole : MonoBehaviour, IHurt {

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using PunchHelper;
+using static PunchHelper;
 
 
 /// <summary>
@@ -141,10 +141,10 @@ public class OldCombatBehavior : WightBehavior {
 					if (act is IPunchAction)
 						punchActions.Add(act as IPunchAction);
 					else
-						Logging.Debug ("Punch action " + act.Type + " must be a PunchAction!");
+						Log.Debug ("Punch action " + act.Type + " must be a PunchAction!");
 				}
 				else
-					Logging.Debug ("Punch action " + punchType + " not found!");
+					Log.Debug ("Punch action " + punchType + " not found!");
 			}
 			// An adapter whose action is not found is dropped without a log.
 			foreach (ActionAdapter adapter in otherActions) {
@@ -296,9 +296,9 @@ public class OldCombatBehavior : WightBehavior {
 				Vector2 targetFuture = targetRelative + ownFuture * interval;
 				
 				if (debug) {
-					Logging.Debug ("Target at " + targetRelative + " with velocity " + targetVelocity + " @ " + targetVelocity2);
-					Logging.Debug ("Own velocity: " + ownVelocity + " @ " + ownVelocity2);
-					Logging.Debug ("Target pos in " + interval + ": " + targetFuture);
+					Log.Debug ("Target at " + targetRelative + " with velocity " + targetVelocity + " @ " + targetVelocity2);
+					Log.Debug ("Own velocity: " + ownVelocity + " @ " + ownVelocity2);
+					Log.Debug ("Target pos in " + interval + ": " + targetFuture);
 				}
 				
 				foreach (BasicPunchSphere punchSphere in action.Spheres) {

@@ -10,11 +10,11 @@ public class OutputErrorsAsException : OutputToUnityLog
 		
 		// Debug and lower log normally, up to Warning as warnings, anything higher as a
 		// thrown-and-caught exception.
-		if (logEvent.level <= LogLevel.Debug)
+		if (logEvent.level <= Log.Level.Debug)
 		{
 			Debug.Log(message);
 		}
-		else if (logEvent.level <= LogLevel.Warning)
+		else if (logEvent.level <= Log.Level.Warn)
 		{
 			Debug.LogWarning(message);
 		}

@@ -107,7 +107,7 @@ public class PunchHelper : WightHelper
 			var scaledRadius = spatial.ApplyScale(sphere.radius);
 			var hits = Physics.OverlapSphere(spherePos, scaledRadius, layers.DefaultActionMask);
 			if (debugPunchSpheres)
-				DebugDraw.Sphere(spherePos, scaledRadius, Color.magenta, 1f);
+				DebugViz.Sphere(spherePos, scaledRadius, Color.magenta, 1f);
 
 			if (hits.Length == 0)
 				continue;
@@ -135,7 +135,7 @@ public class PunchHelper : WightHelper
 		// The count covers every non-kinematic rigidbody in the hit set, including ones hit in
 		// earlier calls, and the force is split across them; e.g. strength 10 over 4 bodies gives
 		// 2.5 each.
-		punchedCount = (alreadyHit ?? newHits).Where(hit => hit != null &&
+		punchedCount = ((IEnumerable<GameObject>)alreadyHit ?? newHits).Where(hit => hit != null &&
 			hit.rigidbody != null && !hit.rigidbody.isKinematic).Count();
 
 		// Add up velocity to each colliding sphere which has its own force/strength

@@ -21,6 +21,7 @@ public class ShakeCamera : MonoBehaviour {
 	public Renderer fadeInOnEnable;
 	
 	void OnEnable() {
+		GlobalEvents.Bus.Fire("EARTHQUAKE_START", this, System.EventArgs.Empty);
 		StartCoroutine(Shake());
         if (jointsToDestroy != null && jointsToDestroy.Length > 0)
         {

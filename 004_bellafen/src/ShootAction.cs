@@ -16,7 +16,7 @@ public class ShootAction : WightAction
 	protected TargetHelper targets;
 	[Helper]
 	protected SoundHelper sounds;
-	public ContextTargetType target = ContextTargetType.Never;
+	public ContextTargetType target = ContextTargetType.None;
 	public float targetMaxDistance = 0f;
 	public Vector2 direction = new Vector2(1, 0);
 	public float randomAngle;
@@ -90,7 +90,7 @@ public class ShootAction : WightAction
 		}
 		
 		// When a target is needed, execution requires the context to have a direction.
-		return target == ContextTargetType.Never || c.HasDirection;
+		return target == ContextTargetType.None || c.HasDirection;
 	}
 	
 	public override void Execute (WightActionContext context)

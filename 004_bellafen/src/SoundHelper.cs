@@ -170,8 +170,8 @@ public class SoundHelper : WightHelper
 
 		// Allow plays alongside existing sources; Stop halts them first; any other setting rejects
 		// the new play while one is active.
-		if (sound.concurrency != SoundConcurrency.Allow && this.IsPlaying(sound)) {
-			if (sound.concurrency == SoundConcurrency.Stop)
+		if (sound.concurrency != SoundConcurrency.Parallel && this.IsPlaying(sound)) {
+			if (sound.concurrency == SoundConcurrency.StopFormer)
 				this.Stop(sound);
 			else
 				return null;

@@ -14,7 +14,6 @@ using UnityEngine;
 public class Steam : MonoBehaviour, IAchieve, IStore, ISpeak
 {
 	private const string storageFilename = "data.dat";
-	private const int storageMaxFileSize = 10000;
 	
 	public int appId;
 	public bool enableAchievements = true;
@@ -200,9 +199,7 @@ public class Steam : MonoBehaviour, IAchieve, IStore, ISpeak
 	
 	private void LoadStorage()
 	{
-		// Files larger than this buffer are cut short, which makes deserialization fail and leaves
-		// storage empty.
-		byte[] data = new byte[storageMaxFileSize];
+		byte[] data = new byte[SteamRemoteStorage.GetFileSize(storageFilename)];
 		int size = SteamRemoteStorage.FileRead(storageFilename, data, data.Length);
 		if (size > 0)
 		{

@@ -33,7 +33,7 @@ public class Stick : MonoBehaviour
         if (rigidbody.velocity.y > 0) return;
 
         // Ignore items we can't stuck to
-        if (other.isTrigger || other.attachedRigidbody != null) return;
+        if (other.isTrigger) return;
         // Ground only, and never objects marked IgnoreStick.
         if (!Relations.Is(other.gameObject, "Ground") || Relations.Is(other.gameObject, "IgnoreStick"))
             return;

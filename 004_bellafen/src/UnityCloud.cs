@@ -48,7 +48,7 @@ public class UnityCloud : MonoBehaviour, IGameplayStatsConsumer
         SharedLogCallback.Restore();
         
         // Pass SharedLogCallback to crash reporting.
-        Application.LogCallback callback = DirtyFingers.CreateDelegate<Application.LogCallback>(typeof(CrashReporting), "Log");
+        Application.LogCallback callback = ReflectionHelper.CreateDelegate<Application.LogCallback>(typeof(CrashReporting).Assembly, typeof(CrashReporting).FullName, "Log");
         if (callback != null)
         {
             // Forwards shared log output to CrashReporting.Log if that method can be bound.

@@ -17,7 +17,7 @@ public class Urchin : MonoBehaviour, IHurt
 			return;
 		
 		// Every touch hurts the other object as piercing from the front.
-		Hurt.Apply(this, collision.gameObject, HurtType.Spawned | HurtType.Piercing | Direction.Front);
+		Hurt.Apply(this, collision.gameObject, HurtType.Spawned | HurtType.Piercing | HurtType.Directional);
 	}
 	
 	public HurtResponse ReceiveHurt (MonoBehaviour sender, HurtType type)

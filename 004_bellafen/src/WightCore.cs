@@ -104,10 +104,10 @@ public class WightCore : MonoBehaviour, IWightActionProvider, IWight, IWightModu
 		}
 		
 		// Child modules start inactive; states activate them later. GetComponentsInChildren
-		// includes the core itself, hence the skip.
+		// includes the core's own object, hence the skip.
 		WightModule[] modules = GetComponentsInChildren<WightModule>();
 		foreach (WightModule module in modules) {
-			if (module != this) {
+			if (module.gameObject != gameObject) {
 				module.gameObject.SetActive(false);
 			}	
 		}
@@ -442,7 +442,6 @@ public class WightCore : MonoBehaviour, IWightActionProvider, IWight, IWightModu
 		}
 		
 		WightHelper helper = (WightHelper)Activator.CreateInstance(type);
-		helper.Bootstrap(this);		
 		helper.Bootstrap(this);
 		Inject(helper);
 		helper.Initialize();

@@ -110,7 +110,7 @@ public static class WightEvents
 		{WightEventTypes.HitpointsDecreased, typeof(HitpointsEventArgs)},
 		{WightEventTypes.HitpointsIncreased, typeof(HitpointsEventArgs)},
 		{WightEventTypes.HitpointsDepleted, typeof(HitpointsEventArgs)},
-		{WightEventTypes.HitpointsReceived, typeof(HitpointsEventArgs)},
+		{WightEventTypes.HitpointsReceived, typeof(HurtEventArgs)},
 		{WightEventTypes.HitpointsCritical, typeof(HitpointsEventArgs)},
 		{WightEventTypes.WightPickedUp, typeof(EventArgs)},
 		{WightEventTypes.WightDropped, typeof(EventArgs)},

@@ -320,8 +320,8 @@ public class ActionHelper : WightHelper {
             var context = ExecuteAction(action, (WightActionContext)metaContext, metaContext.Parameters);
             metaContext.LoadNextContext(context);
             
-            // A part that fails to start yields a null context; the chain still moves on to the
-            // next part.
+            // A part that fails to start (a decision that did not pass) yields a null context,
+            // which LoadNextContext takes as an abort of the chain.
             if (context != null) {
                 while (!context.HasFinished) {
                     yield return new WaitForFixedUpdate();

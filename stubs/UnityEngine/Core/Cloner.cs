@@ -38,6 +38,30 @@ namespace UnityEngine
 			return map[original];
 		}
 
+		// As Unity's serializer does for a script it creates: no serialized array, list, string or
+		// serializable class field is left null.
+		internal static void InitSerialized (object target, int depth = 0)
+		{
+			for (var t = target.GetType (); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (var f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsInitOnly || f.IsDefined (typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined (typeof(SerializeField), true)) || f.GetValue (target) != null)
+						continue;
+					var type = f.FieldType;
+					if (type == typeof(string))
+						f.SetValue (target, "");
+					else if (type.IsArray && type.GetArrayRank () == 1)
+						f.SetValue (target, Array.CreateInstance (type.GetElementType (), 0));
+					else if (type.IsGenericType && type.GetGenericTypeDefinition () == typeof(List<>))
+						f.SetValue (target, Activator.CreateInstance (type));
+					else if (depth < 7 && type.IsClass && !typeof(Object).IsAssignableFrom (type) && type.IsDefined (typeof(SerializableAttribute), false)
+						&& !typeof(Delegate).IsAssignableFrom (type) && type.GetConstructor (Type.EmptyTypes) != null) {
+						var value = Activator.CreateInstance (type);
+						InitSerialized (value, depth + 1);
+						f.SetValue (target, value);
+					}
+				}
+		}
+
 		static GameObject CopyHierarchy (GameObject go, Dictionary<Object, Object> map)
 		{
 			var copy = new GameObject (go.name, go.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);

@@ -106,6 +106,8 @@ namespace UnityEngine
 			return coroutine;
 		}
 
+		public Coroutine StartCoroutine_Auto (IEnumerator routine) { return StartCoroutine (routine); }
+
 		public Coroutine StartCoroutine (string methodName, object value = null)
 		{
 			var method = Host.FindMethod (GetType (), methodName);

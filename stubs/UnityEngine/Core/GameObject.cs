@@ -67,6 +67,8 @@ namespace UnityEngine
 				if (GetComponent (required.type) == null)
 					AddComponent (required.type);
 			var component = (Component)Activator.CreateInstance (type);
+			if (component is MonoBehaviour)
+				Cloner.InitSerialized (component);
 			Attach (component);
 			Host.Added (component);
 			return component;

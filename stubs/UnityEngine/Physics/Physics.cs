@@ -47,6 +47,21 @@ namespace UnityEngine
 				ignored.Remove (Key (collider1, collider2));
 		}
 
+		// The project's layer collision matrix: every layer collides with every other unless set.
+		static readonly HashSet<int> ignoredLayers = new HashSet<int> ();
+
+		static int LayerKey (int a, int b) { return Math.Min (a, b) * 32 + Math.Max (a, b); }
+
+		public static void IgnoreLayerCollision (int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore)
+				ignoredLayers.Add (LayerKey (layer1, layer2));
+			else
+				ignoredLayers.Remove (LayerKey (layer1, layer2));
+		}
+
+		public static bool GetIgnoreLayerCollision (int layer1, int layer2) { return ignoredLayers.Contains (LayerKey (layer1, layer2)); }
+
 		public static bool Raycast (Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Hits (new Ray (origin, direction), distance, layerMask).Count > 0;
@@ -197,7 +212,7 @@ namespace UnityEngine
 					if (!trigger && Static (a.body) && Static (b.body))
 						continue;
 					var key = Key (a.collider, b.collider);
-					if (ignored.Contains (key) || !trigger && a.body != null && b.body != null && joined.Contains (Key (a.body, b.body)))
+					if (ignored.Contains (key) || GetIgnoreLayerCollision (a.collider.gameObject.layer, b.collider.gameObject.layer) || !trigger && a.body != null && b.body != null && joined.Contains (Key (a.body, b.body)))
 						continue;
 					Vector3 amin = a.bounds.min, amax = a.bounds.max, bmin = b.bounds.min, bmax = b.bounds.max;
 					var lo = new Vector3 (Math.Max (amin.x, bmin.x), Math.Max (amin.y, bmin.y), Math.Max (amin.z, bmin.z));

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the renderers (Renderer, MeshRenderer, SkinnedMeshRenderer,
 // SpriteRenderer, LineRenderer, TrailRenderer, ParticleRenderer, ClothRenderer); nothing is drawn,
 // they keep their materials, switches and points, and compute bounds and visibility from the cameras.
+// TextMesh and NetworkView are only named by the serializer's type table.
 using System;
 
 namespace UnityEngine
@@ -147,4 +148,8 @@ namespace UnityEngine
 			return Enclose (emitter.WorldPositions ());
 		}
 	}
+
+	public sealed class TextMesh : Component { }
+
+	public sealed class NetworkView : Behaviour { }
 }

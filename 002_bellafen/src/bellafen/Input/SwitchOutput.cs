@@ -213,7 +213,7 @@ public abstract class SwitchOutput : IOutput {
     /// </summary>
     /// <param name="index">Index.</param>
     /// <param name="defaultInput">Set to true to retrieve input from <see cref="DefaultInputs"/>.</param>
-    public SwitchInput GetInput(int index, bool defaultInput) {
+    public SwitchInput GetInput(int index, bool defaultInput = false) {
         if (index < 0 || index >= InputCount) {
             throw new Exception("Input index out of range: " + index);
         }
@@ -360,6 +360,7 @@ public abstract class SwitchOutput : IOutput {
         var inputs = input.Split(SEPARATOR);
         if (inputs.Length < InputCount) {
             Debug.LogWarning("Cannot load remapped input " + Name + ": Not enough inputs.");
+            return;
         }
         _userInputs = new SwitchInput[InputCount];
         for (int i = 0; i < InputCount; i++) {
