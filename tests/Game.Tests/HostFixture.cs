@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,17 @@ public abstract class HostFixture : IDisposable
 	{
 		Host.Reset ();
 		Host.DataFolder = dataFolder;
+		// The input actions are set up once a run, on the board that lives across the levels.
+		typeof(InputManager).GetField ("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue (null, false);
+	}
+
+	/// The board "Main" with the game's actions, as the start's first scene makes it.
+	protected static bellafen.Input.Switch InputBoard ()
+	{
+		var input = new GameObject ("Input");
+		var board = input.AddComponent<bellafen.Input.Switch> ();
+		input.AddComponent<InputManager> ();
+		return board;
 	}
 
 	public void Dispose ()

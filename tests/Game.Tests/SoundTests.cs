@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using Bellafen.Tweener;
+using UnityEngine;
+using Xunit;
+
+public class SoundTests : HostFixture
+{
+	static SoundDef Def (string name, float seconds)
+	{
+		var def = new SoundDef ();
+		def.items.Add (new SoundDef.SoundItem { clip = AudioClip.Create (name, (int)(44100 * seconds), 1, 44100, false) });
+		return def;
+	}
+
+	static Sound Holder (string names, SoundDef def)
+	{
+		var sound = new GameObject ("crate").AddComponent<Sound> ();
+		sound.soundName = names;
+		sound.sound = def;
+		return sound;
+	}
+
+	[Fact]
+	public void ASoundPlaysByNameAtItsChannelsVolumeEndsAndGoesBackToThePool ()
+	{
+		var channel = new GameObject ("Effect").AddComponent<SoundChannel> ();
+		channel.volume = 0.5f;
+		var sound = Holder ("Hit, Bump", Def ("bump", 0.5f));
+		Host.Step ();
+		var first = (SoundSourceBasic)Sound.Play (sound, "bump");
+		Host.Step ();
+		var audio = first.GetComponent<AudioSource> ();
+		Assert.True (audio.isPlaying);
+		Assert.InRange (audio.volume, 0.49f, 0.51f);
+		Assert.True (Sound.IsPlaying (sound, "hit"));
+		Host.Run (45);
+		Assert.False (audio.isPlaying);
+		Assert.False (first.gameObject.activeSelf);
+		Assert.Same (first, Sound.Play (sound, "Hit"));
+	}
+
+	[Fact]
+	public void AQueuePlaysItsNextSoundWhenTheFormerEnds ()
+	{
+		var sound = Holder ("A", Def ("a", 0.5f));
+		var b = Def ("b", 0.5f);
+		var queue = SoundQueue.GlobalQueue ("Q");
+		Host.Step ();
+		queue.QueueSound (sound, sound.sound, 1f);
+		Host.Step ();
+		queue.QueueSound (sound, b);
+		Host.Step ();
+		Assert.True (Sound.IsPlaying (sound, sound.sound));
+		Assert.False (Sound.IsPlaying (sound, b));
+		Host.Run (40);
+		Assert.False (Sound.IsPlaying (sound, sound.sound));
+		Assert.True (Sound.IsPlaying (sound, b));
+		Host.Run (40);
+		queue.QueueSound (sound, b);
+		Host.Step ();
+		Assert.True (Sound.IsPlaying (sound, b));
+	}
+
+	public class Glow : MonoBehaviour
+	{
+		public float brightness;
+	}
+
+	[Fact]
+	public void ATweenMovesAFieldToItsValueOverTheFrames ()
+	{
+		var glow = new GameObject ("glow").AddComponent<Glow> ();
+		Animate.To (glow, 1f, "brightness", 5f);
+		Host.Run (30);
+		Assert.InRange (glow.brightness, 1f, 4f);
+		Host.Run (35);
+		Assert.Equal (5f, glow.brightness);
+	}
+}
