@@ -101,7 +101,8 @@ public enum HurtType
 	SpearTrap = SpikeTrap,
 	Yes = DeadlyDamage | 2020,
 	LarvaBite = HurtCategory1 | 2030,
-	BreakingThorns = HurtCategory2 | 2040,
+	// Boulder and Urchin OR these onto their damage type (Knock, Piercing): they are categories.
+	BreakingThorns = HurtCategory2,
 
 	// 3000: harmless contact and movement
 	Thrown = HurtCategory0 | 3100,
@@ -110,7 +111,7 @@ public enum HurtType
 	Projectile = HurtCategory0 | 3400,
 	GROUND = HurtCategory0 | 3500,
 	ChargabelGround = GROUND,
-	Overlap = HurtCategory0 | 3600,
+	Overlap = HurtCategory0,
 	Shove = HurtCategory0 | 3700,
 	Playful = HurtCategory0 | 3800,
 	Relative = HurtCategory0,
@@ -119,15 +120,15 @@ public enum HurtType
 	OutsideState = HurtCategory0,
 	Time = Fake | 3020,
 	FakeFallDeath = Fake | 3030,
-	Spawned = Collected | 3040,
+	Spawned = HurtCategory0,
 	Force = HurtCategory0 | 3050,
 	Dissolve = Force,
 
 	// 4000: crushing and mechanics
 	Crush = DeadlyDamage | 4100,
 	Mechanical = HurtCategory2 | 4200,
-	BreakingBrake = HurtCategory2 | 4300,
-	BreakingFeistGate = HurtCategory2 | 4400,
+	BreakingBrake = HurtCategory2,
+	BreakingFeistGate = HurtCategory2,
 
 	// 5000: energy, fire and poison
 	Radiation = HurtCategory2 | 5100,

@@ -23,8 +23,8 @@ public class AdvancedTrigger : MonoBehaviour, IHurt {
     // Triggered by hurt
     public bool reactOnAnyHurt;
     /// <summary>
-    /// Compared with == in ReceiveHurt, so with several flags set only a hurt carrying exactly this
-    /// whole combination matches.
+    /// The hurt types ReceiveHurt reacts to: a hurt matches when all its bits lie in this mask
+    /// (Hurt.Is).
     /// </summary>
     public HurtType reactOnHurtType = HurtType.Thrown | HurtType.Blow | HurtType.Hit | HurtType.Fall | HurtType.ForceField | HurtType.Projectile;
     public HurtType dontReactOnHurtType = HurtType.Thrown | HurtType.Blow | HurtType.Hit | HurtType.Fall | HurtType.ForceField | HurtType.Projectile;
@@ -112,7 +112,7 @@ public class AdvancedTrigger : MonoBehaviour, IHurt {
         // until inactiveFor seconds have passed.
         ready = Time.time - lastTriggerTime > inactiveFor;
         if (ready == true)
-        if (( reactOnAnyHurt && (hurtType != dontReactOnHurtType)) || hurtType == reactOnHurtType) {
+        if (( reactOnAnyHurt && !Hurt.Is(dontReactOnHurtType, hurtType)) || Hurt.Is(reactOnHurtType, hurtType)) {
             if (gameObjectIsTarget) {StartCoroutine(TriggerTargets(this.gameObject));}
             else {StartCoroutine(TriggerTargets(null));}
             return HurtResponse.None;

@@ -244,9 +244,7 @@ public class Banshee : Critter {
 		while (true) 
 		{
 			Vector3 dir = Vector3.zero;
-			// The integer Range overload excludes the upper bound, so x is only -1 or 0 and it
-			// never flees to the right.
-			dir.x = Random.Range (-1, 1);
+			dir.x = Random.Range (-1f, 1f);
 			dir.y = Random.Range (0.2f, 1);
 			rigidbody.AddForce (dir.normalized * impulsepower, ForceMode.Impulse);
 			yield return new WaitForSeconds (impulsetime);

@@ -6,9 +6,9 @@ public class CageBreaking : MonoBehaviour, IHurt {
     public GameObject[] targets;
     bool ready = true;
     public virtual HurtResponse ReceiveHurt(MonoBehaviour sender, HurtType hurtType) {
-        // The exact == match means only a hurt with the full flag combination breaks the cage;
-        // ready is never cleared, so repeated hurts run DestroyCage again.
-        if (ready == true && hurtType == reactOnHurtType) DestroyCage();
+        // A hurt whose bits all lie in reactOnHurtType breaks the cage; ready is never cleared, so
+        // repeated hurts run DestroyCage again.
+        if (ready == true && Hurt.Is(reactOnHurtType, hurtType)) DestroyCage();
         return HurtResponse.None;
     }
     public virtual void DestroyCage() {

@@ -133,16 +133,16 @@ using System.Collections;
 				
 				for (int i=0; i < instantiates.Length; i++)
 				{
+					GameObject copy;
 					if(instantiatesPosition != null)
-						Instantiate(instantiates[i], instantiatesPosition.transform.position, instantiatesPosition.transform.rotation);
+						copy = (GameObject)Instantiate(instantiates[i], instantiatesPosition.transform.position, instantiatesPosition.transform.rotation);
 					else
-						Instantiate(instantiates[i], transform.position, transform.rotation);
+						copy = (GameObject)Instantiate(instantiates[i], transform.position, transform.rotation);
 
-						// This tests the prefab's rigidbody, not the spawned instance.
-						if(instantiates[i].rigidbody)
+						if(copy.rigidbody)
 						{
 							print("500");
-							instantiates[i].rigidbody.AddForce(500,500,500, ForceMode.VelocityChange);
+							copy.rigidbody.AddForce(500,500,500, ForceMode.VelocityChange);
 						}
 
 				}

@@ -8,15 +8,11 @@ public class DynamicTreeCollider : MonoBehaviour, IHurt
     public GameObject ignoreCollsionWith;
     public GameObject resetCollisionWith;
 
-    /// <summary>
-    /// Flags are combined, yet ReceiveHurt compares with equality, so a single hurt type alone does
-    /// not match this default.
-    /// </summary>
     public DynamicTreeCollider() => reactOnHurtType = HurtType.Melee | HurtType.Spike | HurtType.Nail | HurtType.NailUltra;
 
     public virtual HurtResponse ReceiveHurt(MonoBehaviour sender, HurtType type)
     {
-        if (type == reactOnHurtType)
+        if (Hurt.Is(reactOnHurtType, type))
         {
             StartCoroutine(DeactivateTriger());
         }

@@ -189,7 +189,7 @@ public class Fenfire : Critter
 
 	public override IEnumerator Die ()
 	{
-		if(blitzlicht) Instantiate(deathlight, transform.position, transform.rotation);
+		if(deathlight) Instantiate(deathlight, transform.position, transform.rotation);
 		
 		// Emitters stop at once so their particles can fade out during the 0.4 s before Destroy.
 		Component[] emitters = GetComponentsInChildren(typeof(ParticleEmitter));
@@ -199,11 +199,11 @@ public class Fenfire : Critter
 		yield return new WaitForSeconds(0.25f);
 		// Stops Update and triggers from acting during the last part of the fade.
 		isAlive = false;
-		if(blitzlicht) Instantiate(deathlight, transform.position, transform.rotation);
+		if(deathlight) Instantiate(deathlight, transform.position, transform.rotation);
 		moveSpeed = 0;
 		yield return new WaitForSeconds(0.15f);
 		isAlive = false;
-		if(blitzlicht) Instantiate(deathlight, transform.position + new Vector3(0, 0, 1), transform.rotation);
+		if(deathlight) Instantiate(deathlight, transform.position + new Vector3(0, 0, 1), transform.rotation);
 		
 		Destroy(gameObject);
 	}

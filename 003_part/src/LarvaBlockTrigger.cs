@@ -15,9 +15,9 @@ public class LarvaBlockTrigger : MonoBehaviour {
 		if (other.gameObject.Is("larva"))
 		{
 			print("LarvaIsHereNow");
-			// Sends the direction enum value minus one, so the receiver gets a shifted number
-			// rather than the enum itself.
-			other.transform.parent.SendMessage("Block", blockDirection - 1, SendMessageOptions.DontRequireReceiver);
+			// Sends the direction as -1, 0 or 1 (Left, None, Right), the float that Block compares
+			// with the crawl direction.
+			other.transform.parent.SendMessage("Block", (float)(blockDirection - 1), SendMessageOptions.DontRequireReceiver);
 			print (other.transform.parent);
 		}
 	}

@@ -14,8 +14,7 @@ public class LosingTheCrown : MonoBehaviour {
 	IEnumerator OnEnemyDefeated () {
 		yield return new WaitForSeconds (3.4f);
 		transform.localScale = new Vector3(0,0,0);
-		Instantiate(realCrown, transform.position + new Vector3(0, 0, 0), transform.rotation);
-		// The velocity is set on the realCrown reference, not on the newly spawned copy.
-		realCrown.rigidbody.velocity = new Vector3(1777, 350, 1777);
+		GameObject crown = (GameObject)Instantiate(realCrown, transform.position + new Vector3(0, 0, 0), transform.rotation);
+		crown.rigidbody.velocity = new Vector3(1777, 350, 1777);
 	}
 }

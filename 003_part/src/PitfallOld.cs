@@ -52,7 +52,7 @@ public class PitfallOld : MonoBehaviour
 	        }
 	    
 	            
-	    if(root.Is("PlayerDead"))
+	    if(root && root.Is("PlayerDead"))
 	    {
 
 	        audioSource.transform.position=other.gameObject.transform.position;
@@ -105,7 +105,7 @@ public class PitfallOld : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
 	        
 	        HingeJoint crateJoint;
-	        crateJoint = root.AddComponent<HingeJoint>();
+	        crateJoint = otherGameObject.AddComponent<HingeJoint>();
 			// Limits of -5 to 5 degrees with spring 200 and damper 5 let the crate wobble slightly
 			// on the spikes.
 			crateJoint.axis = Vector3.forward;

@@ -46,9 +46,9 @@ public class SpearShooter : MonoBehaviour
 			// Fires along local +y at shootForce; spread stays 0 unless assigned, giving straight
 			// shots.
 			Vector3 velocity=newSpear.transform.TransformDirection(new Vector3((Random.value - 0.5f)*shootSpread,shootForce + (Random.value - 0.5f) * shootSpread,0));
-			// A spear without a rigidbody is sent a "Shoot" message carrying the velocity.
+			// A spear without a rigidbody is a RaySpear, shot alone: its own hit set, no volley border.
 			if (newSpear.rigidbody) newSpear.rigidbody.velocity = velocity;
-				else newSpear.SendMessage("Shoot", velocity);
+				else newSpear.GetComponent<RaySpear>().Shoot(velocity, new System.Collections.Generic.HashSet<GameObject>(), 0);
 		}
 		
 		// A one-shot launcher removes its visible spear and itself, so the reload wait that

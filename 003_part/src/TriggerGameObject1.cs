@@ -52,8 +52,6 @@ public class TriggerGameObject1 : MonoBehaviour {
 				activate1.rigidbody.isKinematic = false;
 				activate1.rigidbody.WakeUp();
 			}
-			// Toggles the hinge spring; the same object flips again in stage two, so it ends in
-			// its starting state.
 			if (switchSpringOnOff1 != null) if (((HingeJoint)switchSpringOnOff1.GetComponent(typeof(HingeJoint))).useSpring == true) ((HingeJoint)switchSpringOnOff1.GetComponent(typeof(HingeJoint))).useSpring = false; else ((HingeJoint)switchSpringOnOff1.GetComponent(typeof(HingeJoint))).useSpring = true;
 			yield return new WaitForSeconds(delay);
 			if (instantiate2 != null) Instantiate(instantiate2, target2Transform.position, target2Transform.rotation);
@@ -62,8 +60,8 @@ public class TriggerGameObject1 : MonoBehaviour {
 				activate2.rigidbody.isKinematic = false;
 				activate2.rigidbody.WakeUp();
 			}
-			// This is switchSpringOnOff1 again; switchSpringOnOff2 and 3 are never used.
-			if (switchSpringOnOff1 != null) if (((HingeJoint)switchSpringOnOff1.GetComponent(typeof(HingeJoint))).useSpring == true) ((HingeJoint)switchSpringOnOff1.GetComponent(typeof(HingeJoint))).useSpring = false; else ((HingeJoint)switchSpringOnOff1.GetComponent(typeof(HingeJoint))).useSpring = true;
+			// switchSpringOnOff3 is never used.
+			if (switchSpringOnOff2 != null) if (((HingeJoint)switchSpringOnOff2.GetComponent(typeof(HingeJoint))).useSpring == true) ((HingeJoint)switchSpringOnOff2.GetComponent(typeof(HingeJoint))).useSpring = false; else ((HingeJoint)switchSpringOnOff2.GetComponent(typeof(HingeJoint))).useSpring = true;
 			yield return new WaitForSeconds(delay2);
 			if (instantiate3 != null) Instantiate(instantiate3, target3Transform.position, target3Transform.rotation);
 			if (destroy3 != null) Destroy(destroy3);

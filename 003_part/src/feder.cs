@@ -16,7 +16,7 @@ public class feder:MonoBehaviour {
 	public int federkraftAn;
 	public int federdamperAn;
 	
-	public void  Start (){ Deaktivate();}
+	public void  Start (){ Deaktivieren();}
 	
 	public void  Activate (){
 		
@@ -41,7 +41,9 @@ public class feder:MonoBehaviour {
 		}
 	}
 	
-	public void  Deaktivate (){
+	public void  Deactivate (){ Deaktivieren();}
+	
+	public void  Deaktivieren (){
 		
 		GetComponent<HingeJoint>().useSpring=federBeiAus;
 		if(GetComponent<HingeJoint>().useSpring==true){

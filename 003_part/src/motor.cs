@@ -16,6 +16,8 @@ public class motor:MonoBehaviour {
 	
 	public void  Start (){ Deaktivieren();}
 	
+	public void  Activate (){ Aktivieren();}
+	
 	public void  Aktivieren (){
 		
 		GetComponent<HingeJoint>().useMotor=motorBeiAn;

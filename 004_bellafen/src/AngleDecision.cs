@@ -54,6 +54,7 @@ public class AngleDecision : WightDecision
 		{
 			Core.ExecuteAction(aboveAction, context, context.Parameters);
 		}
+		Complete(context);
 	}
 
 	/// <summary>

@@ -153,8 +153,7 @@ public class BansheeMario : Critter
 		while(true)
 		{
 			Vector3 rf = Vector3.zero;
-			// The integer overload excludes its upper bound, so x is only ever -1 or 0.
-			rf.x = Random.Range(-1,1);
+			rf.x = Random.Range(-1f,1f);
 			rf.y = Random.Range(0.2f, 1);
 			randomForce = rf;
 			yield return new WaitForSeconds(randomForceInterval);

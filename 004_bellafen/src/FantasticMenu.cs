@@ -704,10 +704,11 @@ public class FantasticMenu : FantasticGUI
 		// that was selected when the frame began.
 		var entry = entries[selected];
 		
-		// Prepare the input map
+		// Prepare the input map: the held state is read (for the repeats below) and used until
+		// released, so a press the menu took doesn't act again in the game or the next level
 		const bellafen.Input.OutputOptions options =
-			bellafen.Input.OutputOptions.NormalBinary |
-			bellafen.Input.OutputOptions.AI;
+			bellafen.Input.OutputOptions.IgnoreUsage |
+			bellafen.Input.OutputOptions.UseUntilRelease;
 		
 		var up = bellafen.Input.Switch.Board.GetBinary("MenuUp", options);
 		var down = bellafen.Input.Switch.Board.GetBinary("MenuDown", options);

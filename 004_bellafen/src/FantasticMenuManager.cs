@@ -241,11 +241,13 @@ public class FantasticMenuManager : MonoBehaviour {
 
 	public void OnMenuClosed(FantasticMenu menu)
 	{
+		// Counted down even when the next menu has already opened (its fade-in being shorter
+		// than this fade-out), or the keys would stay ignored.
+		transitioningMenus--;
+
 		if(openMenu != menu) {
 			return;
 		}
-
-		transitioningMenus--;
 
 		openMenu = null;
 	}

@@ -10,7 +10,7 @@ using UnityEngine;
 public class HeadlessHurtAction : WightHeadlessAction {
 	public HeadlessHurtAction(WightCore core, WightModule module = null)
 		: base(core, module) {
-		this.Type = "Reverse";
+		this.Type = "hurt";
 		this.contextType = typeof(HeadlessHurtActionContext);
 	}
 

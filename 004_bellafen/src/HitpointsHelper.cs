@@ -95,9 +95,10 @@ public class HitpointsHelper : WightHelper
 				{
 					int dhit = Divisions[i].hitpoints;
 					// A threshold counts as crossed only when going from above it to at or below
-					// it. Example: 50 to 30 crosses 40; 40 to 30 does not.
+					// it. Example: 50 to 30 crosses 40; 40 to 30 does not. Crossing one is critical.
 					if (after <= dhit && before > dhit)
 					{
+						HitpointsCritical.Fire(this, args);
 						Core.ExecuteAction(Divisions[i].action, this);
 						break;
 					}

@@ -37,7 +37,7 @@ public class IntermissionAction : WightAction
     {
         if (null == type)
         {
-            type = "knockout";
+            type = "intermission";
         }
     }
 

@@ -15,6 +15,7 @@ public class JumpAction : WightAction
     protected SpeedHelper speed;
 
     protected EventPublication<EventArgs> WightJumpStart;
+    protected EventPublication<EventArgs> WightJumpDown;
 
     public Vector3 jumpDirection = new Vector3(1f, 1.2f, 0);
     public JumpType jumpType = JumpType.VelocityChange;
@@ -39,6 +40,7 @@ public class JumpAction : WightAction
     {
         base.Initialize();
         WightJumpStart = events.Publish<EventArgs>("JUMP_START", WightJumpStart);
+        WightJumpDown = events.Publish<EventArgs>("JUMP_DOWN", WightJumpDown);
     }
 
     public override bool CanExecute(WightActionContext context)
@@ -101,6 +103,12 @@ public class JumpAction : WightAction
         else
         {
             Core.rigidbody.AddForce(jumpDir * str, ForceMode.Impulse);
+        }
+
+        // "jump:down" hops off a one-sided platform: its landing on it is let through.
+        if (ActionArgument(context.Type) == "down")
+        {
+            WightJumpDown.Fire(this, null);
         }
 
         sounds.Play(this, "Jump");

@@ -137,7 +137,7 @@ public class KnockoutAction : WightAction
             turnRotation = SpatialHelper.dirToRot[spatial.CurrentDirection()];
         }
 
-        Core.ExecuteActionAndWait("turn", turnRotation, AnimationConfig.SetupType.IntermissionFullBody);
+        yield return StartCoroutine(Core.ExecuteActionAndWait("turn", turnRotation, AnimationConfig.SetupType.IntermissionFullBody));
 
         context.soundData = sounds.Play(this, "Knockout");
 

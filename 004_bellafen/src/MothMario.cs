@@ -141,7 +141,7 @@ public class MothMario : Critter {
 	IEnumerator UpdateRandomForce() {
 		while (true) {
 			Vector3 rf = Vector3.zero;
-			rf.x = UnityEngine.Random.Range(-1, 1);
+			rf.x = UnityEngine.Random.Range(-1f, 1f);
 			rf.y = UnityEngine.Random.Range(0.2f, 1);
 			randomForce = rf;
 			

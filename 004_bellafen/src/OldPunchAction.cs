@@ -87,7 +87,7 @@ public class OldPunchAction : WightAction
         // first punch lands on the side it faces before turning, using the mirrored x.
         if (doublePunchTurn && spatial.CurrentDirection() != spatial.GetHorizontalDirection(direction))
         {
-            punchResult |= punch.SpherePunch(baseStrength, new Vector3(-direction.x, 1, 1), hurtType, spheres, alreadyHit, debugPunchSpheres);
+            punchResult |= punch.SpherePunch(baseStrength, new Vector3(-direction.x, 1, 1), hurtType, spheres, alreadyHit, debugPunchSpheres: debugPunchSpheres);
         }
 
         // Waits for the turn to finish before the punch timing starts, so the wind-up delay counts
@@ -102,7 +102,7 @@ public class OldPunchAction : WightAction
 			if (!context.IsExecuting) { yield break; }
         }
 
-		punchResult |= punch.SpherePunch(baseStrength, new Vector3(direction.x, 1, 1), hurtType, spheres, alreadyHit, debugPunchSpheres);
+		punchResult |= punch.SpherePunch(baseStrength, new Vector3(direction.x, 1, 1), hurtType, spheres, alreadyHit, debugPunchSpheres: debugPunchSpheres);
 
         // Waits out the rest of the clip. If timeToAction is longer than the clip the value is
         // negative, and WaitForSeconds then returns on the next frame.

@@ -68,7 +68,7 @@ public class OneSidedPlatformBehavior : WightBehavior
         rayCastPos.y += activationMargin;
 
         platforms.Clear();
-        platforms.AddRange(OneSidedPlatform.FindPlatforms(selfBounds.min.x - distanceMargin, selfBounds.max.x + distanceMargin));
+        platforms.UnionWith(OneSidedPlatform.FindPlatforms(selfBounds.min.x - distanceMargin, selfBounds.max.x + distanceMargin));
 
         // Buffers are swapped so last frame's above-set stays readable as swap without new
         // allocation.

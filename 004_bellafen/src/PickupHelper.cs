@@ -410,13 +410,14 @@ public class PickupHelper : WightHelper {
     /// Runs while this exact Slot object is stored under the key; a later refill replaces it and
     /// ends the old coroutine. It keeps a hidden original at its instance's position each frame,
     /// and detaches the slot once either object is gone or the instance is reparented away from the
-    /// bone.
+    /// bone (except while it is being dropped).
     /// </summary>
     protected IEnumerator PickupUpdateCoroutine(PickupSlot slotType, Slot pickupSlot) {
         Transform slotParent = bones.GetBone(slotToBone[slotType]);
 
         while (slots.ContainsKey(slotType) && slots[slotType] == pickupSlot) {
-            if (SlotIsValid(pickupSlot, slotParent)) {
+            // A slot being emptied has been reparented to the character by PrepareDrop.
+            if (SlotIsValid(pickupSlot, pickupSlot.state == PickupSlotState.Emptying ? null : slotParent)) {
                 if (pickupSlot.pickup != pickupSlot.instance) {
                     pickupSlot.pickup.transform.position = pickupSlot.instance.transform.position;
                 }

@@ -52,6 +52,8 @@ public class PrintAction : WightHeadlessAction {
 		// Comparison ignores case, so "break" and "BREAK" both pause.
 		if (printContext.Message.EqualsIgnoreCase("Break")) {
 			Debug.Break();
+		} else {
+			Debug.Log(printContext.Message);
 		}
 		
 		Complete(context);

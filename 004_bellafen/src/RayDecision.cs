@@ -60,5 +60,6 @@ public class RayDecision : WightDecision
 		{
 			Core.ExecuteAction(missAction, context, context.Parameters);
 		}
+		Complete(context);
 	}
 }

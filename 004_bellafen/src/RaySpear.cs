@@ -120,6 +120,7 @@ public class RaySpear : MonoBehaviour {
                         }
 
                         this.transform.parent = hit.collider.transform;
+                        break;
                     }
                 }
             }

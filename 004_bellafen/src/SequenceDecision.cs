@@ -93,5 +93,6 @@ public class SequenceDecision : WightDecision
 			}
 			while (startTime + inst.repeatFor >= Time.time);
 		}
+		Complete(context);
 	}
 }

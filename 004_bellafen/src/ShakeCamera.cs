@@ -69,9 +69,7 @@ public class ShakeCamera : MonoBehaviour {
 			targetAlpha= fadeInOnEnable.material.GetColor("_TintColor").a;
 		}
 
-        // The limit is shakeTime*1000 while the curve and fades use t against shakeTime, so the
-        // loop keeps going past the curve's end.
-        while (t < shakeTime*1000)
+        while (t < shakeTime)
         {
 			if(fadeInOnEnable != null){
 				float lerp = t/shakeTime;

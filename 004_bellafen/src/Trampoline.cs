@@ -235,6 +235,7 @@ public class Trampoline : MonoBehaviour, IHurt {
 				rb.AddForce(-radialVelocity * 50 * (radialFriction / (radialFriction+1)), ForceMode.Acceleration);
 
 				// The struct is a copy and must be written back.
+				info.lastDistance = distance;
 				squishers[rb] = info;
 				
 			}

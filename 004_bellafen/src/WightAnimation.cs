@@ -565,9 +565,9 @@ public class AnimationHelper : WightHelper {
 		if (fadeTime > 0f) {
 			tweenGroup.Add(Bellafen.Tweener.Tween.To<float>(state, fadeTime, "weight", 0f)
 				.OnComplete((sender, eventArgs) => {
-                    // Disables the state only when the fade was cancelled, not when it ran to its
-                    // end.
-                    if (state != null && eventArgs.CompletedBy == Bellafen.Tweener.TweenCompletedBy.Cancel) {
+                    // Disables the state only when the fade ran to its end, not when a new play
+                    // cancelled it.
+                    if (state != null && eventArgs.CompletedBy == Bellafen.Tweener.TweenCompletedBy.Complete) {
 						state.enabled = false;
 					}
 				}));

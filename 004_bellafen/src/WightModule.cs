@@ -472,7 +472,8 @@ public class ActionHelper : WightHelper {
                 continue;
             }
 
-            Dequeue(queued);
+            // Taken off the queue without Dequeue, which would end the context it is about to run.
+            queue.Remove(queued);
             
             ExecuteAction(queued.action, queued.context);
 

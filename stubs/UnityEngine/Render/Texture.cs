@@ -72,6 +72,11 @@ namespace UnityEngine
 		// rows run from the bottom of the texture up, as in Unity
 		public Color[] GetPixels () { return (Color[])pixels.Clone (); }
 
+		public void SetPixels (Color[] colors) { pixels = (Color[])colors.Clone (); }
+
+		// uploads to the graphics card in Unity; nothing to do here
+		public void Apply () { }
+
 		// the rendering is not rebuilt, so what is read from the screen or RenderTexture.active is
 		// the empty black image
 		public void ReadPixels (Rect source, int destX, int destY)
