@@ -77,7 +77,7 @@ public class Translations : MonoBehaviour {
 	public const string UNDEFINED_LANGUAGE = "und";
 
 	[Header("Main Language")]
-	public string mainLanguage			= "eng";
+	public string mainLanguage			= "en";
 	public string mainLanguageName		= "English";
 	public Font mainFont;
 	public float mainFontSizeFactor = 1.0f;

@@ -15,7 +15,12 @@ public abstract class HostFixture : IDisposable
 	{
 		Host.Reset ();
 		Host.DataFolder = dataFolder;
-		// The input actions are set up once a run, on the board that lives across the levels.
+		ResetInput ();
+	}
+
+	/// The input actions are set up once a run, on the board that lives across the levels.
+	protected static void ResetInput ()
+	{
 		typeof(InputManager).GetField ("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue (null, false);
 	}
 

@@ -47,7 +47,7 @@ public class InputTests : HostFixture
 		Assert.Contains ("space", PlayerPrefs.GetString ("Main:2:Output:KeyboardJump"));
 
 		Host.Reset ();
-		typeof(InputManager).GetField ("initialized", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue (null, false);
+		ResetInput ();
 		board = InputBoard ();
 		Host.Step ();
 		Input.Press (KeyCode.Space);

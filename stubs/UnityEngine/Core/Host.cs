@@ -80,7 +80,7 @@ namespace UnityEngine
 					var pending = deferredAwake.ToArray ();
 					deferredAwake.Clear ();
 					foreach (var c in pending)
-						if (!c.destroyed && c.gameObject.activeInHierarchy)
+						if (!c.destroyed && !c.gameObject.isAsset && c.gameObject.activeInHierarchy)
 							Wake (c);
 				}
 			}
