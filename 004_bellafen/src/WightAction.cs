@@ -75,6 +75,14 @@ public class WightAction : WightComponent, IWightAction {
 	}
 
 	public virtual WightActionContext CreateContext(string type, IWightComponent callingComponent, params object[] parameters) {
+		return CreateContext(this, contextType, type, callingComponent, parameters);
+	}
+
+	/// <summary>
+	/// Makes the context of an action's call: the contextType fitted to the call's parameters, and
+	/// the call's type, caller and the action's module, channels and priority.
+	/// </summary>
+	public static WightActionContext CreateContext(IWightAction action, System.Type contextType, string type, IWightComponent callingComponent, object[] parameters) {
 		WightActionContext context = CreateContextOfType(contextType, parameters);
 		if (context == null) {
 			return null;
@@ -83,10 +91,10 @@ public class WightAction : WightComponent, IWightAction {
 		context.Type = type;
 		context.Parameters = parameters;
 		context.CallingComponent = callingComponent;
-		context.Action = this;
-		context.Module = Module;
-		context.Channels = Channels;
-		context.Priority = Priority;
+		context.Action = action;
+		context.Module = action.Module;
+		context.Channels = action.Channels;
+		context.Priority = action.Priority;
 		return context;
 	}
 

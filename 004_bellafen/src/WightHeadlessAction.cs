@@ -41,19 +41,7 @@ public class WightHeadlessAction : IWightAction {
 	}
 
 	public virtual WightActionContext CreateContext(string type, IWightComponent callingComponent, params object[] parameters) {
-		WightActionContext context = WightAction.CreateContextOfType(contextType, parameters);
-		if (context == null) {
-			return null;
-		}
-
-		context.Type = type;
-		context.Parameters = parameters;
-		context.CallingComponent = callingComponent;
-		context.Action = this;
-		context.Module = Module;
-		context.Channels = Channels;
-		context.Priority = Priority;
-		return context;
+		return WightAction.CreateContext(this, contextType, type, callingComponent, parameters);
 	}
 
 	public virtual bool CanExecute(WightActionContext context) {
