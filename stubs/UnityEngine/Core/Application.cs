@@ -29,11 +29,8 @@ namespace UnityEngine
 		public static int levelCount { get { return Host.Levels.Count; } }
 		public static bool isLoadingLevel { get { return Host.IsLoadingLevel; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; }
 
 		public static string dataPath { get { return Path.Combine (Host.DataFolder, "Game_Data"); } }
 

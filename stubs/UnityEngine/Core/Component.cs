@@ -64,12 +64,9 @@ namespace UnityEngine
 		public AudioSource audio { get { return owner.audio; } }
 		public Animation animation { get { return owner.animation; } }
 		public Camera camera { get { return owner.camera; } }
-		public Light light { get { return owner.light; } }
 		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
 		public ParticleEmitter particleEmitter { get { return owner.particleEmitter; } }
 		public HingeJoint hingeJoint { get { return owner.hingeJoint; } }
-		public GUITexture guiTexture { get { return owner.guiTexture; } }
-		public GUIText guiText { get { return owner.guiText; } }
 	}
 
 	public class Behaviour : Component
@@ -94,8 +91,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> coroutines = new List<Coroutine> ();
 		internal readonly List<Host.Invocation> invocations = new List<Host.Invocation> ();
 
-		public bool useGUILayout { get; set; }
-
 		public static void print (object message) { Debug.Log (message); }
 
 		public Coroutine StartCoroutine (IEnumerator routine)
@@ -107,22 +102,6 @@ namespace UnityEngine
 		}
 
 		public Coroutine StartCoroutine_Auto (IEnumerator routine) { return StartCoroutine (routine); }
-
-		public Coroutine StartCoroutine (string methodName, object value = null)
-		{
-			var method = Host.FindMethod (GetType (), methodName);
-			var routine = (IEnumerator)method.Invoke (this, method.GetParameters ().Length == 0 ? null : new[] { value });
-			var coroutine = StartCoroutine (routine);
-			coroutine.methodName = methodName;
-			return coroutine;
-		}
-
-		public void StopCoroutine (string methodName)
-		{
-			foreach (var c in coroutines.ToArray ())
-				if (c.methodName == methodName)
-					c.Stop ();
-		}
 
 		public void StopCoroutine (IEnumerator routine)
 		{

@@ -28,10 +28,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-
-		public float progress { get { return isDone ? 1f : 0f; } }
-
-		public bool allowSceneActivation { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -40,7 +36,6 @@ namespace UnityEngine
 
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
-		internal string methodName;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator> ();
 		object waitingFor;
 		float resumeTime;

@@ -14,25 +14,16 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		public static void Log (object message) { Application.Write (Convert.ToString (message), "", LogType.Log); }
-		public static void Log (object message, Object context) { Log (message); }
 		public static void LogWarning (object message) { Application.Write (Convert.ToString (message), "", LogType.Warning); }
-		public static void LogWarning (object message, Object context) { LogWarning (message); }
 		public static void LogError (object message) { Application.Write (Convert.ToString (message), "", LogType.Error); }
-		public static void LogError (object message, Object context) { LogError (message); }
 
 		public static void LogException (Exception exception)
 		{
 			Application.Write (exception.GetType ().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
 		}
 
-		public static void LogException (Exception exception, Object context) { LogException (exception); }
-
 		public static void DrawLine (Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
-
-		public static void DrawRay (Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
 
 		public static void Break () { }
 	}

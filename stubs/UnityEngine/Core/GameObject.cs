@@ -44,12 +44,6 @@ namespace UnityEngine
 			get { return activeFlag && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 
-		[Obsolete ("Use activeInHierarchy and SetActive")]
-		public bool active {
-			get { return activeInHierarchy; }
-			set { SetActive (value); }
-		}
-
 		public void SetActive (bool value)
 		{
 			if (value == activeFlag)
@@ -149,8 +143,6 @@ namespace UnityEngine
 		}
 
 		public static GameObject FindWithTag (string tag) { return FindGameObjectsWithTag (tag).FirstOrDefault (); }
-
-		public static GameObject FindGameObjectWithTag (string tag) { return FindWithTag (tag); }
 
 		public static GameObject[] FindGameObjectsWithTag (string tag)
 		{

@@ -67,8 +67,6 @@ namespace UnityEngine
 				Host.DestroyNow (obj);
 		}
 
-		public static void DestroyImmediate (Object obj, bool allowDestroyingAssets) { DestroyImmediate (obj); }
-
 		public static void DontDestroyOnLoad (Object target)
 		{
 			var go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);

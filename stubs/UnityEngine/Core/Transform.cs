@@ -69,8 +69,6 @@ namespace UnityEngine
 			set { SetParent (value, true); }
 		}
 
-		public void SetParent (Transform value) { SetParent (value, true); }
-
 		public void SetParent (Transform value, bool worldPositionStays)
 		{
 			if (value == parentTransform)
@@ -112,27 +110,11 @@ namespace UnityEngine
 
 		public Transform FindChild (string name) { return Find (name); }
 
-		public bool IsChildOf (Transform parent)
-		{
-			for (var t = this; t != null; t = t.parentTransform)
-				if (t == parent)
-					return true;
-			return false;
-		}
-
-		public void DetachChildren ()
-		{
-			foreach (var child in children.ToArray ())
-				child.parent = null;
-		}
-
 		public Vector3 TransformPoint (Vector3 p)
 		{
 			var local = localPos + localRot * Mul (localScl, p);
 			return parentTransform == null ? local : parentTransform.TransformPoint (local);
 		}
-
-		public Vector3 TransformPoint (float x, float y, float z) { return TransformPoint (new Vector3 (x, y, z)); }
 
 		public Vector3 InverseTransformPoint (Vector3 p)
 		{
@@ -143,24 +125,11 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection (Vector3 d) { return rotation * d; }
 
-		public Vector3 TransformDirection (float x, float y, float z) { return TransformDirection (new Vector3 (x, y, z)); }
-
 		public Vector3 InverseTransformDirection (Vector3 d) { return Quaternion.Inverse (rotation) * d; }
-
-		public Vector3 TransformVector (Vector3 v) { return TransformPoint (v) - TransformPoint (Vector3.zero); }
-
-		public Vector3 InverseTransformVector (Vector3 v) { return InverseTransformPoint (v) - InverseTransformPoint (Vector3.zero); }
 
 		public void Translate (Vector3 translation, Space relativeTo = Space.Self)
 		{
 			position += relativeTo == Space.World ? translation : TransformDirection (translation);
-		}
-
-		public void Translate (float x, float y, float z, Space relativeTo = Space.Self) { Translate (new Vector3 (x, y, z), relativeTo); }
-
-		public void Translate (Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo == null ? translation : relativeTo.TransformDirection (translation);
 		}
 
 		public void Rotate (Vector3 eulerAngles, Space relativeTo = Space.Self)
@@ -174,24 +143,7 @@ namespace UnityEngine
 
 		public void Rotate (float x, float y, float z, Space relativeTo = Space.Self) { Rotate (new Vector3 (x, y, z), relativeTo); }
 
-		public void Rotate (Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self)
-				localRot = localRot * Quaternion.AngleAxis (angle, axis);
-			else
-				rotation = Quaternion.AngleAxis (angle, axis) * rotation;
-		}
-
-		public void RotateAround (Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis (angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		public void LookAt (Transform target) { LookAt (target.position, Vector3.up); }
-
-		public void LookAt (Transform target, Vector3 worldUp) { LookAt (target.position, worldUp); }
 
 		public void LookAt (Vector3 worldPosition) { LookAt (worldPosition, Vector3.up); }
 
