@@ -114,4 +114,174 @@ public class EffectsTests : HostFixture
 		Assert.True (parent.renderer.enabled);
 		Assert.False (parent.transform.GetChild (0).renderer.enabled);
 	}
+
+	[Fact]
+	public void TheSplashFadesOutAndLoadsTheTitleOnceForAllItsKeys ()
+	{
+		Levels.Register ();
+		var title = Host.Levels[1];
+		var loads = 0;
+		Host.Levels[1] = new System.Collections.Generic.KeyValuePair<string, System.Action> (title.Key, () => { loads++; title.Value (); });
+		Host.LoadFirst (0);
+		Host.Run (80);
+		Input.Press (KeyCode.Return);
+		Host.Step ();
+		Input.Release (KeyCode.Return);
+		Host.Run (45);
+		Input.Press (KeyCode.Space);
+		Host.Step ();
+		Input.Release (KeyCode.Space);
+		for (var i = 0; Application.loadedLevelName == "SplashScreen" && i < 300; i++)
+			Host.Step ();
+		// the splash's last frame, drawn before the title came: black, the second key did not restart the fade
+		Assert.Equal (1f, GUI.backgroundColor.a, 2);
+		Host.Run (120);
+		Assert.Equal ("Title", Application.loadedLevelName);
+		Assert.Equal (1, loads);
+	}
+
+	[Fact]
+	public void ACutPendulumSegmentDropsTheRopeBelowIt ()
+	{
+		var rope = new Rigidbody[8];
+		Host.Build (() => {
+			var above = new GameObject ("anchor").AddComponent<Rigidbody> ();
+			above.isKinematic = true;
+			var pendulum = new GameObject ("pendulum");
+			for (var i = rope.Length - 1; i >= 0; i--) {
+				// element 0, first by name, is the lowest; each hangs by its joint from the one above,
+				// turned so that the y the pendulum frees on its joints runs sideways
+				var segment = new GameObject ("Rope" + i);
+				segment.transform.parent = pendulum.transform;
+				segment.transform.position = new Vector3 (0, i - rope.Length, 0);
+				segment.transform.rotation = Quaternion.Euler (0, 0, 90);
+				segment.AddComponent<Identity> ().Id = "Rope";
+				rope[i] = segment.AddComponent<Rigidbody> ();
+				var joint = segment.AddComponent<ConfigurableJoint> ();
+				joint.axis = Vector3.forward;
+				joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;
+				joint.connectedBody = above;
+				segment.AddComponent<PendulumSegment> ();
+				above = rope[i];
+			}
+			pendulum.AddComponent<Pendulum> ();
+		});
+		Host.Step ();
+		// the freed rope gets random side kicks that do not cancel out
+		Assert.Contains (rope, r => Mathf.Abs (r.velocity.x) > 0.1f);
+		Host.Run (30);
+
+		var blade = new GameObject ("blade").AddComponent<Identity> ();
+		Assert.Equal (HurtResponse.Destroyed, Hurt.Apply (blade, rope[2].gameObject, HurtType.Cut));
+		// the same hit reaching another segment cuts nothing more
+		Hurt.Apply (blade, rope[5].gameObject, HurtType.Cut);
+		Host.Run (30);
+		Assert.True (rope[2] == null);
+		Assert.Null (rope[1].GetComponent<ConfigurableJoint> ());
+		Assert.True (rope[1].position.y < -7.5f && rope[1].velocity.y < -1f);
+		Assert.True (rope[5] != null);
+		Assert.Equal (-3f, rope[5].position.y, 2);
+		Assert.Equal (-5f, rope[3].position.y, 2);
+		Host.Run (600);
+		Assert.True (rope[0] == null && rope[1] == null);
+		Assert.True (rope[3] != null);
+	}
+
+	[Fact]
+	public void PooledPrefabsAreHandedOutAgainInsteadOfNewOnes ()
+	{
+		var dust = Host.Prefab (new GameObject ("dust"));
+		dust.AddComponent<ParticleSystem> ().enableEmission = false;
+		var particles = new GameObject ("mole").AddComponent<ParticlePool> ();
+		var first = particles.Oneshot (dust);
+		first.GetComponent<ParticleSystem> ().Emit (5);
+		Host.Run (60);
+		Assert.True (first.activeSelf);
+		// back in the pool once its particles are gone, then out again
+		Host.Run (300);
+		Assert.False (first.activeSelf);
+		Assert.Same (first, particles.Oneshot (dust));
+		Assert.True (first.activeSelf && first.transform.parent == null);
+
+		var crate = Host.Prefab (new GameObject ("crate"));
+		PrefabPoolTrigger spawner = null;
+		Host.Build (() => {
+			spawner = new GameObject ("spawner").AddComponent<PrefabPoolTrigger> ();
+			spawner.prefab = crate;
+			spawner.preheatCount = 1;
+		});
+		var preheated = PrefabPool.SharedInstance.transform.GetChild (0).gameObject;
+		Assert.False (preheated.activeSelf);
+		var player = new GameObject ("player");
+		player.AddComponent<Identity> ().Id = "Player";
+		spawner.Trigger (player);
+		Assert.True (preheated.activeSelf && preheated.transform.parent == null);
+		Assert.Equal (0, PrefabPool.SharedInstance.transform.childCount);
+	}
+
+	[Fact]
+	public void SnowFollowsTheCameraWrapsItsFlakesAndFadesOutByPlace ()
+	{
+		GameObject camera = null;
+		ParticleEmitter snow = null;
+		Host.Build (() => {
+			camera = Camera ();
+			var go = new GameObject ("snow");
+			snow = go.AddComponent<ParticleEmitter> ();
+			snow.emit = false;
+			var follow = go.AddComponent<FollowSnow> ();
+			follow.enableFadeOut = true;
+			follow.startFadeOutAt = 100;
+			follow.fadeOutLength = 20;
+		});
+		snow.particles = new[] { new Particle { position = new Vector3 (-30, 0, 10), energy = 60, startEnergy = 60 } };
+		Host.Step ();
+		camera.transform.position = new Vector3 (5, 0, -10);
+		Host.Step ();
+		// the snow moved with the camera, and a flake left behind on the left came round on the right
+		Assert.Equal (5f, snow.transform.position.x, 3);
+		Assert.Equal (40f, snow.particles[0].position.x, 3);
+		// checked twice a second: in the fade range the emission thins out, behind it it stops
+		camera.transform.position = new Vector3 (105, 0, -10);
+		Host.Step ();
+		Assert.Equal (50f, snow.maxEmission, 3);
+		Host.Run (30);
+		Assert.Equal (37.5f, snow.maxEmission, 3);
+		camera.transform.position = new Vector3 (130, 0, -10);
+		Host.Run (31);
+		Assert.Equal (0f, snow.maxEmission);
+	}
+
+	[Fact]
+	public void MothsAndTotemsAreTweenedBackAndForth ()
+	{
+		var moth = new GameObject ("moth").AddComponent<Moth> ();
+		var totem = new GameObject ("totem").AddComponent<TotemMover> ();
+		moth.moveDistance = totem.moveDistance = 4;
+		moth.moveSpeed = totem.moveSpeed = 1;
+		// out in moveSpeed seconds, back in as many
+		Host.Run (31);
+		Assert.InRange (moth.transform.position.x, 1.5f, 2.5f);
+		Host.Run (31);
+		Assert.Equal (4f, moth.transform.position.x, 1);
+		Assert.Equal (-4f, totem.transform.position.y, 1);
+		Host.Run (61);
+		Assert.Equal (0f, moth.transform.position.x, 2);
+		Assert.Equal (0f, totem.transform.position.y, 2);
+	}
+
+	[Fact]
+	public void AStraightRopeLinesUpWithItsMovingTarget ()
+	{
+		var rope = new GameObject ("rope");
+		rope.transform.position = new Vector3 (1, 2, 0);
+		var end = new GameObject ("end");
+		rope.AddComponent<StraightRope> ().target = end;
+		Host.Step ();
+		end.transform.position = new Vector3 (5, -2, 0);
+		Host.Step ();
+		var bounds = rope.GetComponent<LineRenderer> ().bounds;
+		Assert.Equal (new Vector3 (1, -2, 0), bounds.min);
+		Assert.Equal (new Vector3 (5, 2, 0), bounds.max);
+	}
 }

@@ -54,8 +54,10 @@ namespace UnityEngine
 		/// Clears the scene, the time and the input for a new run.
 		public static void Reset ()
 		{
-			foreach (var go in objects.ToArray ())
-				DestroyNow (go);
+			// again for what the teardown made (e.g. an OnDisable that starts a tween makes the runner)
+			for (var pass = 0; objects.Count > 0 && pass < 10; pass++)
+				foreach (var go in objects.ToArray ())
+					DestroyNow (go);
 			objects.Clear ();
 			destroys.Clear ();
 			deferredAwake.Clear ();
