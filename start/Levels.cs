@@ -55,7 +55,6 @@ public static class Levels
 		var camera = new GameObject ("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.parent = rig.transform;
-		camera.transform.localPosition = new Vector3 (0, 0, -20);
 		camera.AddComponent<AudioListener> ();
 		camera.AddComponent<CameraFader> ();
 		camera.AddComponent<CameraTransparencySortMode> ();

@@ -55,6 +55,9 @@ public class PlatformTests : HostFixture
 			Assert.Contains ("ACH_TWO", SteamUserStats.StoredAchievements);
 			Assert.Contains ("ACH_TWO", GalaxyInstance.Stats ().StoredAchievements);
 		} finally {
+			// the Steam store would stay the one Storage reads for the tests after this one
+			Storage.RemoveService (Steam.Instance);
+			Storage.RegisterService (new UnityPlayerPrefsStorage ());
 			SteamApps.Subscribed = false;
 			SteamUserStats.ResetAllStats (true);
 			GalaxyInstance.Stats ().ResetStatsAndAchievements ();

@@ -29,12 +29,19 @@ public class TranslationsAndStorageTests : HostFixture
 	[Fact]
 	public void TheLanguageComesFromThePlayersChoiceElseTheBestSpeaker ()
 	{
-		Translations.RegisterService (new Speaker ());
-		Assert.Equal ("de", Translations.CurrentLanguage);
-		Translations.CurrentLanguage = "fr";
-		Assert.Equal ("fr", Translations.CurrentLanguage);
-		Translations.CurrentLanguage = null;
-		Assert.Equal ("de", Translations.CurrentLanguage);
+		var speaker = new Speaker ();
+		Translations.RegisterService (speaker);
+		try {
+			Assert.Equal ("de", Translations.CurrentLanguage);
+			Translations.CurrentLanguage = "fr";
+			Assert.Equal ("fr", Translations.CurrentLanguage);
+			Translations.CurrentLanguage = null;
+			Assert.Equal ("de", Translations.CurrentLanguage);
+		} finally {
+			// the speaker would stay the best one for the tests after this one
+			Translations.RemoveService (speaker);
+			Translations.RegisterService (new UnityDefaultLanguage ());
+		}
 	}
 
 	[Fact]

@@ -319,6 +319,8 @@ namespace UnityEngine
 				ResumeCoroutines (Coroutine.Phase.Fixed);
 			}
 			Time.deltaTime = frameDelta;
+			// what the fixed steps added starts before this frame's Update, as in Unity
+			StartPending ();
 			CallAll ("Update");
 			ResumeCoroutines (Coroutine.Phase.Update);
 			RunInvocations ();
