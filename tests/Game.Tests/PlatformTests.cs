@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using Galaxy.Api;
 using Steamworks;
 using UnityEngine;
@@ -89,5 +92,129 @@ public class PlatformTests : HostFixture
 		});
 		Host.Step ();
 		Assert.True (Host.QuitRequested);
+	}
+
+	[Fact]
+	public void SteamsCloudStorageKeepsABigValueAcrossARestart ()
+	{
+		SteamApps.Subscribed = true;
+		try {
+			Steam first = null;
+			Host.Build (() => (first = new GameObject ("Steam").AddComponent<Steam> ()).appId = 480);
+			Host.Run (2);
+			var big = new string ('x', 20000);
+			Storage.SetValue ("save", big);
+			UnityEngine.Object.Destroy (first.gameObject);
+			Host.Step ();
+			Storage.RemoveService (first);
+			// the local copy is gone, as on another machine: only the cloud holds the value
+			Storage.RegisterService (new UnityPlayerPrefsStorage ());
+			PlayerPrefs.DeleteAll ();
+			Host.Build (() => new GameObject ("Steam").AddComponent<Steam> ().appId = 480);
+			Host.Run (2);
+			Assert.Equal (big, Storage.GetValue ("save"));
+		} finally {
+			Storage.RemoveService (Steam.Instance);
+			Storage.RegisterService (new UnityPlayerPrefsStorage ());
+			SteamApps.Subscribed = false;
+		}
+	}
+
+	[Fact]
+	public void TheStatsLogIsNamedOnTheDaysClockAndHoldsTheLevelsAndADeath ()
+	{
+		// a time zone where it is afternoon now, when a 12-hour clock names the file wrongly
+		var offset = (15 - DateTime.UtcNow.Hour + 24) % 24;
+		offset = offset > 14 ? offset - 24 : offset;
+		var zone = Environment.GetEnvironmentVariable ("TZ");
+		Environment.SetEnvironmentVariable ("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs (offset));
+		TimeZoneInfo.ClearCachedData ();
+		try {
+			Levels.Register ();
+			Host.LoadFirst (1);
+			Host.Run (5);
+			var hour = DateTime.Now.ToString ("yyyy-MM-dd-HH");
+			var writer = GameObject.Find ("_Services").AddComponent<GameplayStatsLogWriter> ();
+			LevelManager.SharedInstance.LoadLevel ("Level1");
+			Host.Run (400);
+			var player = Reference.Player.GetComponent<WightCore> ();
+			player.GetHelper<HitpointsHelper> ().ChangeHitpoints (-9, player, HurtType.Punch);
+			Host.Run (5);
+			LevelManager.SharedInstance.LoadLevel ("Title");
+			Host.Run (400);
+			writer.enabled = false;
+			var file = Assert.Single (Directory.GetFiles (Application.persistentDataPath, "*.log"));
+			Assert.StartsWith (Path.GetFileNameWithoutExtension (Environment.GetCommandLineArgs ()[0]) + "-" + hour, Path.GetFileName (file));
+			var lines = File.ReadAllLines (file);
+			var start = Array.FindIndex (lines, l => l.EndsWith (": Level Level1"));
+			var death = Array.FindIndex (lines, l => l.EndsWith (": Player died from PUNCH (-9) by Player at (0.0, 1.0, 0.0)"));
+			var end = Array.FindIndex (lines, l => l.EndsWith (": Level1 ended with LoadNamed and took 3 seconds with 1 deaths."));
+			Assert.True (0 <= start && start < death && death < end, string.Join ("\n", lines));
+		} finally {
+			Environment.SetEnvironmentVariable ("TZ", zone);
+			TimeZoneInfo.ClearCachedData ();
+		}
+	}
+
+	// The achievement manager with the GOG stand-in signed in, as a scene's services hold them.
+	static void Services ()
+	{
+		var services = new GameObject ("_Services");
+		services.AddComponent<AchievementManager> ();
+		var gog = services.AddComponent<GOGGalaxy> ();
+		gog.clientId = "id";
+		gog.secret = "secret";
+	}
+
+	[Fact]
+	public void HardLuckIsEarnedByAPlayersDeathOnlyAfterAnEarthquake ()
+	{
+		try {
+			WightCore player = null;
+			Host.Build (() => {
+				Services ();
+				Levels.CameraRig ();
+				player = Levels.Player (Vector3.up).GetComponent<WightCore> ();
+				new GameObject ("luck").AddComponent<AchievementHardLuck> ().identifier = "ACH_LUCK";
+			});
+			Host.Run (6);
+			var hitpoints = player.GetHelper<HitpointsHelper> ();
+			hitpoints.ChangeHitpoints (-9);
+			Host.Run (2);
+			Assert.DoesNotContain ("ACH_LUCK", GalaxyInstance.Stats ().StoredAchievements);
+			Host.Build (() => new GameObject ("Quake").AddComponent<ShakeCamera> ().motionBlur = false);
+			Host.Run (2);
+			hitpoints.ChangeHitpoints (-1);
+			Host.Run (2);
+			Assert.Contains ("ACH_LUCK", GalaxyInstance.Stats ().StoredAchievements);
+		} finally {
+			GalaxyInstance.Stats ().ResetStatsAndAchievements ();
+		}
+	}
+
+	[Fact]
+	public void AHurtAchievementLimitedToALevelIsEarnedOnlyThere ()
+	{
+		try {
+			GameObject target = null;
+			Host.Levels.Add (new KeyValuePair<string, Action> ("Cave", () => {
+				Services ();
+				target = new GameObject ("target");
+				foreach (var level in new[] { "cave", "Forest" }) {
+					var hurt = target.AddComponent<AchievementReceiveHurt> ();
+					hurt.identifier = "ACH_" + level.ToUpper ();
+					hurt.achieveOnHurt = HurtType.Punch;
+					hurt.limitToLevel = level;
+				}
+			}));
+			Host.LoadFirst (0);
+			Host.Run (6);
+			Hurt.Apply (target.GetComponent<AchievementReceiveHurt> (), target, HurtType.Punch);
+			Host.Run (2);
+			Assert.Contains ("ACH_CAVE", GalaxyInstance.Stats ().StoredAchievements);
+			Assert.DoesNotContain ("ACH_FOREST", GalaxyInstance.Stats ().StoredAchievements);
+		} finally {
+			GalaxyInstance.Stats ().ResetStatsAndAchievements ();
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Bellafen.Tweener;
 using UnityEngine;
 using Xunit;
@@ -75,5 +76,64 @@ public class SoundTests : HostFixture
 		Assert.InRange (glow.brightness, 1f, 4f);
 		Host.Run (35);
 		Assert.Equal (5f, glow.brightness);
+	}
+
+	[Fact]
+	public void ASoundLogReadsBackThePlayAndTheStopItRecorded ()
+	{
+		var path = Path.Combine (dataFolder, "take.soundLog");
+		Directory.CreateDirectory (dataFolder);
+		var sound = Holder ("Hit", Def ("hit", 2f));
+		new GameObject ("Listener").AddComponent<AudioListener> ();
+		var log = new GameObject ("Log").AddComponent<SoundLog> ();
+		Host.Step ();
+		log.StartRecording (path, 30);
+		var source = Sound.Play (sound, "Hit", 0.7f, 1.1f);
+		Host.Run (5);
+		source.Stop (true);
+		Host.Step ();
+		log.StopRecording ();
+
+		var plays = new List<SoundLog.PlayEvent> ();
+		var stops = new List<SoundLog.StopEvent> ();
+		using (var reader = new BinaryReader (File.OpenRead (path))) {
+			reader.VerifyCookie ("SDLG");
+			reader.ReadSingle ();
+			var frames = reader.ReadInt32 ();
+			reader.ReadInt64 ();
+			for (var i = 0; i < frames; i++) {
+				var frame = SoundLog.Frame.Read (reader);
+				plays.AddRange (frame.play ?? new List<SoundLog.PlayEvent> ());
+				stops.AddRange (frame.stop ?? new List<SoundLog.StopEvent> ());
+			}
+			reader.VerifyCookie ("RF");
+		}
+		var play = Assert.Single (plays);
+		Assert.Equal (0.7f, play.volume);
+		Assert.Equal (1.1f, play.pitch);
+		Assert.Equal ("Effect", play.sound.channelName);
+		var stop = Assert.Single (stops);
+		Assert.Equal (play.sourceId, stop.sourceId);
+		Assert.True (stop.skipFade);
+	}
+
+	[Fact]
+	public void AGaplessSourceFadesItsSoundInFromSilence ()
+	{
+		var def = Def ("wind", 5f);
+		def.fadeInDuration = 2f;
+		Host.Build (() => {
+			var template = new GameObject ("Gapless");
+			def.template = template.AddComponent<SoundSource> ();
+			new GameObject ("Audio").AddComponent<AudioSource> ().transform.parent = template.transform;
+			Host.Prefab (template);
+		});
+		var sound = Holder ("Wind", def);
+		Host.Step ();
+		var audio = ((SoundSource)Sound.Play (sound, "Wind")).GetComponentInChildren<AudioSource> ();
+		Host.Run (30);
+		Assert.InRange (audio.volume, 0f, 0.1f);
+		Host.Run (100);
+		Assert.InRange (audio.volume, 0.99f, 1.01f);
 	}
 }
