@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -6,7 +8,7 @@ public class CreatureTests : HostFixture
 {
 	GameObject player, creature;
 
-	void Scene (Vector3 playerAt, Vector3 creatureAt, int creatureHitpoints = 9)
+	void Scene (Vector3 playerAt, Vector3 creatureAt, int creatureHitpoints = 9, System.Action setup = null)
 	{
 		Host.Build (() => {
 			InputBoard ();
@@ -17,8 +19,17 @@ public class CreatureTests : HostFixture
 			ground.AddComponent<Identity> ().Id = "Ground";
 			player = Levels.Player (playerAt);
 			creature = Levels.Creature (creatureAt, creatureHitpoints);
+			if (setup != null)
+				setup ();
 		});
 		Host.Run (5);
+	}
+
+	static List<string> Logged ()
+	{
+		var logged = new List<string> ();
+		Application.logMessageReceived += (message, trace, type) => logged.Add (message);
+		return logged;
 	}
 
 	static void Hold (KeyCode key, int frames)
@@ -123,5 +134,133 @@ public class CreatureTests : HostFixture
 		Host.Run (60);
 		Assert.Equal (8, creature.GetComponent<WightCore> ().Hitpoints);
 		Assert.Equal (WightActionState.Completed, chain.State);
+	}
+
+	[Fact]
+	public void AHigherPriorityTakesTheChannelAndALowerOneIsDropped ()
+	{
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			player.GetComponent<PunchAction> ().turnToTarget = false;
+			var turn = player.GetComponent<TurnAction> ();
+			turn.channels = WightChannelType.Action;
+			turn.priority = 1;
+		});
+		var core = player.GetComponent<WightCore> ();
+		var punch = core.ExecuteAction ("punch");
+		Assert.Equal (WightActionState.Loading, punch.State);
+		Host.Run (2);
+		Assert.True (punch.IsExecuting);
+
+		var turn = core.ExecuteAction ("turn", Vector3.left);
+		Host.Run (2);
+		Assert.Equal (WightActionState.Aborted, punch.State);
+		Assert.True (turn.IsExecuting);
+
+		var lower = core.ExecuteAction ("punch");
+		Host.Run (2);
+		Assert.Equal (WightActionState.Aborted, lower.State);
+		Assert.True (turn.IsExecuting);
+		Host.Run (20);
+		Assert.Equal (WightActionState.Completed, turn.State);
+		Assert.Equal (270f, player.transform.eulerAngles.y, 0);
+	}
+
+	[Fact]
+	public void TheBaseAndTheInitialStateLoadTheirModules ()
+	{
+		// The states wake before the core, which loads them when it is enabled.
+		GameObject wight = null, senses = null, fight = null;
+		Host.Build (() => {
+			wight = Box ("Wight", Vector3.up, body: true);
+			wight.rigidbody.useGravity = false;
+			senses = Module ("Senses", wight);
+			senses.AddComponent<TurnAction> ().type = "look";
+			fight = Module ("Fight", wight);
+			fight.AddComponent<TurnAction> ().type = "face";
+			var beast = new GameObject ("Beast");
+			beast.transform.parent = wight.transform;
+			State (beast, "base", senses);
+			State (beast, "active", fight);
+			wight.AddComponent<WightCore> ();
+		});
+		Host.Run (5);
+		Assert.True (senses.activeInHierarchy);
+		Assert.True (fight.activeInHierarchy);
+		var face = wight.GetComponent<WightCore> ().ExecuteAction ("face", Vector3.left);
+		Host.Run (20);
+		Assert.Equal (WightActionState.Completed, face.State);
+		Assert.Equal (270f, wight.transform.eulerAngles.y, 0);
+	}
+
+	static GameObject Module (string name, GameObject core)
+	{
+		var go = new GameObject (name);
+		go.transform.parent = core.transform;
+		go.AddComponent<WightModule> ();
+		return go;
+	}
+
+	static void State (GameObject core, string name, GameObject module)
+	{
+		var state = core.AddComponent<WightState> ();
+		state.stateName = name;
+		state.modules = new List<WightState.StateModuleConfig> {
+			new WightState.StateModuleConfig { module = module.GetComponent<WightModule> () }
+		};
+	}
+
+	[Fact]
+	public void ARayDecisionRunsTheBranchOfWhatItsRayMeets ()
+	{
+		RayDecision ledge = null;
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			ledge = player.AddComponent<RayDecision> ();
+			ledge.type = "ledge";
+			ledge.rayDirection = Vector3.down;
+			ledge.rayDistance = 2;
+			ledge.hitAction = "print:ground";
+			ledge.missAction = "print:air";
+		});
+		var logged = Logged ();
+		var core = player.GetComponent<WightCore> ();
+		var decision = core.ExecuteAction ("ledge");
+		Assert.Equal (WightActionState.Completed, decision.State);
+		ledge.rayDirection = Vector3.up;
+		core.ExecuteAction ("ledge");
+		Assert.Equal (new[] { "ground", "air" }, logged);
+	}
+
+	[Fact]
+	public void TheSlotsAndAnimationsNameBonesTheBoneHelperFinds ()
+	{
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			foreach (var name in BoneHelper.boneNames.Values.Where (n => n != "CenterPickupSlot"))
+				new GameObject (name).transform.parent = player.transform;
+		});
+		var bones = player.GetComponent<WightCore> ().GetHelper<BoneHelper> ();
+		var named = PickupHelper.slotToBone.Values.Concat (new AnimationConfig ().setups.Values
+			.Where (s => s.mixing != null).SelectMany (s => s.mixing));
+		foreach (var bone in named)
+			Assert.True (bones.GetBone (bone) != null, bone.ToString ());
+		Assert.Null (bones.GetBone (WightBone.None));
+	}
+
+	[Fact]
+	public void CrossingADivisionIsCriticalAndRunsThePunchsCriticalAction ()
+	{
+		Scene (new Vector3 (5.6f, 1, 0), new Vector3 (6.6f, 1, 0), 2, () => {
+			var punch = player.GetComponent<PunchAction> ();
+			punch.hitAction = "print:hit";
+			punch.hitCriticalAction = "print:critical";
+		});
+		var logged = Logged ();
+		var core = player.GetComponent<WightCore> ();
+		core.ExecuteAction ("punch");
+		Host.Run (40);
+		Assert.Equal (new[] { "hit" }, logged);
+		core.ExecuteAction ("punch");
+		Host.Run (40);
+		Assert.Equal (new[] { "hit", "critical" }, logged);
+		Assert.True (creature == null);
 	}
 }
