@@ -134,6 +134,12 @@ public static class Levels
 		menus.keys = new FantasticMenuManager.MenuKeyConfig[] {
 			new FantasticMenuManager.MenuKeyConfig { key = "default", menu = "Main" },
 		};
+		// the menu's sounds by MenuEvent, each a blank placeholder clip of a fifth of a second
+		foreach (var name in System.Enum.GetNames (typeof(MenuEvent))) {
+			var sound = menus.gameObject.AddComponent<Sound> ();
+			sound.soundName = name;
+			sound.sound.items.Add (new SoundDef.SoundItem { clip = AudioClip.Create ("menu " + name, 8820, 1, 44100, false) });
+		}
 	}
 
 	static void Intro ()

@@ -1,8 +1,8 @@
 // The start: it does the host's part of the game. It sets the data folder, registers the levels,
 // builds the first scene's objects with the game's own components in code (as a scene file would),
 // runs the frames given on the command line, pressing each KEY@FRAME (or holding KEY@FROM-TO),
-// and prints the bodies in the scene and what the last frame drew. The game's log is printed as it
-// runs.
+// and prints the bodies in the scene, the sounds playing and what the last frame drew. The game's
+// log is printed as it runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +45,10 @@ static class Program
 		foreach (var body in UnityEngine.Object.FindObjectsOfType<Rigidbody> ())
 			if (body.transform.parent == null)
 				Console.WriteLine (body.name + " at " + body.transform.position);
+		Console.WriteLine ("--- the sounds playing:");
+		foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource> ())
+			if (source.isPlaying && source.clip != null)
+				Console.WriteLine (source.clip.name + " on " + source.name);
 		Console.WriteLine ("--- the last frame drew:");
 		foreach (var text in GUI.LastFrameText)
 			Console.WriteLine (text);
