@@ -137,6 +137,24 @@ public class CreatureTests : HostFixture
 	}
 
 	[Fact]
+	public void AChainHandsWhatAPartFoundToTheNextPart ()
+	{
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			var find = player.AddComponent<FindAction> ();
+			find.type = "find";
+			find.searchRelations = new[] { "Stone" };
+			var stone = Box ("Stone", new Vector3 (-2, 0.5f, 0), body: true);
+			stone.AddComponent<Identity> ().Id = "Stone";
+			stone.AddComponent<StrangeObject> ();
+		});
+		// the stone behind the player is found, and the turn turns to it
+		var chain = player.GetComponent<WightCore> ().ExecuteAction ("find turn");
+		Host.Run (30);
+		Assert.Equal (WightActionState.Completed, chain.State);
+		Assert.Equal (270f, player.transform.eulerAngles.y, 0);
+	}
+
+	[Fact]
 	public void AHigherPriorityTakesTheChannelAndALowerOneIsDropped ()
 	{
 		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {

@@ -217,4 +217,124 @@ public class PlatformTests : HostFixture
 			GalaxyInstance.Stats ().ResetStatsAndAchievements ();
 		}
 	}
+
+	static T Achievement<T> (string identifier) where T : Achievement
+	{
+		var achievement = new GameObject (identifier).AddComponent<T> ();
+		achievement.identifier = identifier;
+		return achievement;
+	}
+
+	static GameObject Punkie (Vector3 position)
+	{
+		var punkie = new GameObject ("Punkie");
+		punkie.transform.position = position;
+		punkie.AddComponent<Rigidbody> ().useGravity = false;
+		punkie.AddComponent<Identity> ().Id = "Punkie";
+		punkie.AddComponent<Punkie> ();
+		return punkie;
+	}
+
+	[Fact]
+	public void EatingAndKillingEarnThePickupTheCatchTheActionTheTargetTheDeathAndTheBeastAchievements ()
+	{
+		try {
+			GameObject player = null, creature = null, punkie = null;
+			Host.Build (() => {
+				Services ();
+				InputBoard ();
+				new GameObject ("_WightGlobal").AddComponent<WightGlobal> ();
+				var ground = new GameObject ("Ground");
+				ground.transform.position = new Vector3 (0, -0.5f, 0);
+				ground.AddComponent<BoxCollider> ().size = new Vector3 (200, 1, 10);
+				player = Levels.Player (new Vector3 (5.6f, 1, 0));
+				var eat = player.AddComponent<EatAction> ();
+				eat.eatOnlyIfNotFull = false;
+				// on a channel, as the start gives its actions: one without runs at once and tells no EXECUTE_ACTION
+				eat.channels = WightChannelType.Action;
+				creature = Levels.Creature (new Vector3 (6.6f, 1, 0), 1);
+				var beast = new GameObject ("Beast");
+				beast.transform.parent = creature.transform;
+				beast.AddComponent<WightState> ().stateName = "beast";
+				punkie = Punkie (new Vector3 (4.6f, 1, 0));
+
+				Achievement<AchievementPickupAll> ("ACH_PICKUP").targets = new List<GameObject> { punkie };
+				var fly = Achievement<AchievementCatchFly> ("ACH_FLY");
+				fly.action = "eat";
+				fly.flyFlyingState = "active";
+				var sleeper = Achievement<AchievementCatchFly> ("ACH_SLEEPER");
+				sleeper.action = "eat";
+				sleeper.flyFlyingState = "sleeping";
+				var punch = Achievement<AchievementWightAction> ("ACH_PUNCH");
+				punch.action = "punch";
+				punch.wightRelation = "Player";
+				Achievement<AchievementTargetDestroyed> ("ACH_TARGET").target = creature;
+				var death = Achievement<AchievementDeathCause> ("ACH_DEATH");
+				death.avoidDeath = false;
+				death.deathHurt = HurtType.Punch;
+				death.hurtSenderRelation = "Player";
+				Achievement<AchievementDefeatAllBeasts> ("ACH_BEASTS").allBeasts = new[] { beast };
+			});
+			Host.Run (6);
+			var stored = GalaxyInstance.Stats ().StoredAchievements;
+			var core = player.GetComponent<WightCore> ();
+			// a punkie eaten: the last of the pickups, and not a wight, so no fly
+			core.ExecuteAction ("eat", punkie);
+			Host.Run (30);
+			Assert.True (punkie == null);
+			Assert.Contains ("ACH_PICKUP", stored);
+			Assert.DoesNotContain ("ACH_FLY", stored);
+			// the creature eaten: a wight in its flying state, and not in the sleeping one
+			core.ExecuteAction ("eat", creature);
+			Host.Run (30);
+			Assert.Contains ("ACH_FLY", stored);
+			Assert.DoesNotContain ("ACH_SLEEPER", stored);
+			Assert.DoesNotContain ("ACH_PUNCH", stored);
+			// the creature punched to death
+			core.ExecuteAction ("punch");
+			Host.Run (60);
+			Assert.True (creature == null);
+			Assert.Subset (stored, new HashSet<string> { "ACH_PUNCH", "ACH_TARGET", "ACH_DEATH", "ACH_BEASTS" });
+		} finally {
+			GalaxyInstance.Stats ().ResetStatsAndAchievements ();
+		}
+	}
+
+	[Fact]
+	public void LeavingALevelWithPunkiesUneatenAndNoDeathEarnsThoseAchievements ()
+	{
+		try {
+			Levels.Register ();
+			Host.LoadFirst (1);
+			Host.Run (5);
+			var gog = GameObject.Find ("_Services").AddComponent<GOGGalaxy> ();
+			gog.clientId = "id";
+			gog.secret = "secret";
+			LevelManager.SharedInstance.LoadLevel ("Level1");
+			Host.Run (400);
+			Host.Build (() => {
+				Punkie (new Vector3 (3, 3, 0));
+				Achievement<AchievementPunkies> ("ACH_PUNKIES").punkiePrefab = Host.Prefab (Punkie (Vector3.zero));
+				foreach (var wight in new[] { "Player", "NPC" }) {
+					var death = Achievement<AchievementDeathCause> ("ACH_ALIVE_" + wight);
+					death.deathHurt = HurtType.Punch;
+					death.wightRelation = wight;
+				}
+			});
+			Host.Run (2);
+			var creature = GameObject.Find ("Creature").GetComponent<WightCore> ();
+			creature.GetHelper<HitpointsHelper> ().ChangeHitpoints (-9, Reference.Player.GetComponent<WightCore> (), HurtType.Punch);
+			Host.Run (2);
+			var stored = GalaxyInstance.Stats ().StoredAchievements;
+			Assert.DoesNotContain ("ACH_PUNKIES", stored);
+			Assert.DoesNotContain ("ACH_ALIVE_Player", stored);
+			LevelManager.SharedInstance.LoadNextLevel ();
+			Host.Run (5);
+			Assert.Contains ("ACH_PUNKIES", stored);
+			Assert.Contains ("ACH_ALIVE_Player", stored);
+			Assert.DoesNotContain ("ACH_ALIVE_NPC", stored);
+		} finally {
+			GalaxyInstance.Stats ().ResetStatsAndAchievements ();
+		}
+	}
 }

@@ -166,6 +166,22 @@ public class ShellTests : HostFixture, IDisposable
 	}
 
 	[Fact]
+	public void SecondaryTargetsPullTheCameraByTheirClampedPlaceInItsRange ()
+	{
+		Camera camera = null;
+		Host.Build (() => {
+			camera = Levels.CameraRig ();
+			new GameObject ("Reference").AddComponent<Reference> ();
+			new GameObject ("Player");
+			// within the default 10 to 40 a third of the way, and beyond it, where it weighs nothing
+			foreach (var x in new[] { -20f, 60f })
+				Box ("Secondary", new Vector3 (x, 0, 0)).AddComponent<StrangeObject> ().secondaryCameraTarget = true;
+		});
+		Host.Run (300);
+		Assert.Equal (-20f * 0.5f * (2f / 3f), camera.transform.parent.position.x, 1);
+	}
+
+	[Fact]
 	public void AShakeBlursTheCameraAndEndsAtTheCurvesEnd ()
 	{
 		Camera camera = null;
