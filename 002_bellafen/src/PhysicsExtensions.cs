@@ -25,20 +25,4 @@ public static class PhysicsExtensions {
 			sum += contact.point;
 		return collision.contacts.Length > 0 ? sum / collision.contacts.Length : sum;
 	}
-
-	/// <summary>
-	/// Sets each rotation axis that the body's constraints freeze to the base angle, as
-	/// SpatialHelper.SetFrozenRotation does for a wight.
-	/// </summary>
-	public static void SetFrozenRotation(this Rigidbody body, Vector3 baseEulerAngles) {
-		var constraints = body.constraints;
-		Vector3 euler = body.transform.eulerAngles;
-		if (constraints.IsSet(RigidbodyConstraints.FreezeRotationX))
-			euler.x = baseEulerAngles.x;
-		if (constraints.IsSet(RigidbodyConstraints.FreezeRotationY))
-			euler.y = baseEulerAngles.y;
-		if (constraints.IsSet(RigidbodyConstraints.FreezeRotationZ))
-			euler.z = baseEulerAngles.z;
-		body.transform.eulerAngles = euler;
-	}
 }

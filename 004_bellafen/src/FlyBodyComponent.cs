@@ -69,6 +69,9 @@ public class FlyBodyComponent : WightComponent
 	[Helper]
 	protected BoneHelper bones;
 
+	[Helper]
+	protected SpatialHelper spatial;
+
 	#endregion
 
 	protected CritterFlyBehavior behavior;
@@ -255,7 +258,7 @@ public class FlyBodyComponent : WightComponent
 		yield return null;
 
 		// Waits one frame so the drop has finished before the rotation is frozen again.
-		rigidbody.SetFrozenRotation(baseRotation);
+		spatial.SetFrozenRotation(gameObject, baseRotation);
 	}
 
 	protected Quaternion FlyRotation(bool turn = true, bool smoothTilt = true)
