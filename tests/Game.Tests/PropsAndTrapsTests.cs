@@ -163,6 +163,34 @@ public class PropsAndTrapsTests : HostFixture
 	}
 
 	[Fact]
+	public void AMothInADistractorsTriggerFleesAndComesBackToNormalAfterItsFleeTime ()
+	{
+		MothMario moth = null;
+		GameObject lamp = null;
+		Host.Build (() => {
+			var go = Box ("Moth", new Vector3 (0, 3, 0), body: true);
+			go.rigidbody.useGravity = false;
+			moth = go.AddComponent<MothMario> ();
+			moth.wings = new GameObject ("Wings");
+			moth.Target = new GameObject ("Target").transform;
+			go.AddComponent<MothMarioNormal> ();
+			go.AddComponent<MothMarioFleeing> ().fleeTime = 1;
+			lamp = Box ("Lamp", new Vector3 (1, 3, 0), trigger: true);
+			lamp.transform.localScale = Vector3.one * 4;
+			lamp.AddComponent<Distractor> ();
+		});
+		Host.Run (5);
+		System.Func<MothMarioState> state = () => moth.GetComponents<MothMarioState> ().Single (s => s.enabled);
+		Assert.IsType<MothMarioFleeing> (state ());
+		Assert.Same (lamp.transform, moth.GetState<MothMarioFleeing> ().fleeFrom);
+		lamp.collider.enabled = false;
+		Host.Run (50);
+		Assert.IsType<MothMarioFleeing> (state ());
+		Host.Run (20);
+		Assert.IsType<MothMarioNormal> (state ());
+	}
+
+	[Fact]
 	public void AFallingStickSticksToAMovingGroundAndGoesWithIt ()
 	{
 		GameObject stick = null, log = null;
