@@ -2,7 +2,7 @@
 // builds the first scene's objects with the game's own components in code (as a scene file would),
 // runs the frames given on the command line, pressing each KEY@FRAME (or holding KEY@FROM-TO),
 // and prints the bodies in the scene, the sounds playing and what the last frame drew. The game's
-// log is printed as it runs.
+// log is printed as it runs. The run ends with the engine's quit (Host.Quit).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +52,7 @@ static class Program
 		Console.WriteLine ("--- the last frame drew:");
 		foreach (var text in GUI.LastFrameText)
 			Console.WriteLine (text);
+		Host.Quit ();
 		return 0;
 	}
 }

@@ -69,12 +69,7 @@ namespace UnityEngine
 
 		public static AsyncOperation LoadLevelAsync (string name) { return Host.RequestLevel (Host.LevelIndex (name)); }
 
-		public static void Quit ()
-		{
-			Host.QuitRequested = true;
-			foreach (var go in Host.SceneObjects ())
-				Host.Send (go, "OnApplicationQuit", null);
-		}
+		public static void Quit () { Host.QuitRequested = true; }
 
 		public static void CaptureScreenshot (string filename, int superSize = 1)
 		{

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop: the host's part. It keeps the scene's objects,
 // calls the components' messages by name (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
 // OnGUI, OnDisable, OnDestroy, OnLevelWasLoaded, ...), runs coroutines and Invoke, destroys at the
-// end of the frame and loads the levels that the start registers. The start and the tests call Step.
+// end of the frame, loads the levels that the start registers and quits at the end of a run.
+// The start and the tests call Step.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -346,6 +347,16 @@ namespace UnityEngine
 		{
 			for (var i = 0; i < count && !QuitRequested; i++)
 				Step ();
+		}
+
+		/// The engine's quit at the end of a run (the last frame, or after Application.Quit):
+		/// OnApplicationQuit to the scene's objects, then each disabled and destroyed.
+		public static void Quit ()
+		{
+			foreach (var go in SceneObjects ())
+				Send (go, "OnApplicationQuit", null);
+			foreach (var go in SceneObjects ())
+				DestroyNow (go);
 		}
 
 		internal static AsyncOperation RequestLevel (int index)

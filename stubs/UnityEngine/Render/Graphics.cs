@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Graphics, GL and Gizmos (their draws do nothing), QualitySettings
-// (the level is kept), SystemInfo's graphics capabilities, and the scene's other rendering
-// components (Light, Projector, LensFlare, Skybox, OcclusionArea, Terrain, Tree) with their settings.
+// (the game's three tiers; the chosen one kept in PlayerPrefs, as the engine keeps it),
+// SystemInfo's graphics capabilities, and the scene's other rendering components (Light,
+// Projector, LensFlare, Skybox, OcclusionArea, Terrain, Tree) with their settings.
 namespace UnityEngine
 {
 	public static class Graphics
@@ -38,13 +39,12 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int level = 5;
+		// the game's project settings: its three tiers, the highest at first
+		public static string[] names { get { return new[] { "Simple", "Beautiful", "Fantastic" }; } }
 
-		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
+		public static int GetQualityLevel () { return PlayerPrefs.GetInt ("UnityGraphicsQuality", 2); }
 
-		public static int GetQualityLevel () { return level; }
-
-		public static void SetQualityLevel (int index, bool applyExpensiveChanges) { level = index; }
+		public static void SetQualityLevel (int index, bool applyExpensiveChanges) { PlayerPrefs.SetInt ("UnityGraphicsQuality", index); }
 	}
 
 	public static class SystemInfo

@@ -1,0 +1,74 @@
+using bellafen.Input;
+using UnityEngine;
+using Xunit;
+
+/// The engine's quit at the end of a run, and what the game keeps from one run to the next.
+public class QuitTests : HostFixture
+{
+	// a run of the start's levels, from the splash to the title, on the data folder kept between runs
+	void RunToTitle ()
+	{
+		Host.Reset ();
+		ResetInput ();
+		Host.DataFolder = dataFolder;
+		Levels.Register ();
+		Host.LoadFirst (0);
+		Host.Run (30);
+		Key (KeyCode.Return, 200);
+		Assert.Equal ("Title", Application.loadedLevelName);
+	}
+
+	static void Key (KeyCode key, int frames = 60)
+	{
+		Input.Press (key);
+		Host.Step ();
+		Input.Release (key);
+		Host.Run (frames);
+	}
+
+	[Fact]
+	public void AReboundKeyIsSavedByTheQuitAndKeptByTheNextRunPastTheTitle ()
+	{
+		RunToTitle ();
+		Switch.Board.RemapOutput (Switch.Board.GetOutput ("KeyboardJump"));
+		Host.Step ();
+		Input.Press (KeyCode.Space);
+		Host.Step ();
+		Input.Release (KeyCode.Space);
+		Host.Step ();
+		Host.Quit ();
+		Assert.Contains ("space", PlayerPrefs.GetString ("Main:2:Output:KeyboardJump"));
+
+		RunToTitle ();
+		Input.Press (KeyCode.Space);
+		Host.Step ();
+		Assert.True (Switch.Board.GetKey (InputManager.Jump));
+		Assert.Contains ("space", PlayerPrefs.GetString ("Main:2:Output:KeyboardJump"));
+	}
+
+	// the title's Options, its Quality entry selected
+	static void OpenQuality ()
+	{
+		Key (KeyCode.DownArrow);
+		Key (KeyCode.Return);
+		Key (KeyCode.DownArrow);
+	}
+
+	[Fact]
+	public void TheQualityMenuOffersTheGamesThreeTiersAndTheNextRunKeepsTheChosenOne ()
+	{
+		RunToTitle ();
+		OpenQuality ();
+		Assert.Contains ("fantastic", GUI.LastFrameText);
+		Key (KeyCode.LeftArrow);
+		Key (KeyCode.LeftArrow);
+		Assert.Contains ("simple", GUI.LastFrameText);
+		// leaving the entry applies the choice
+		Key (KeyCode.DownArrow);
+		Host.Quit ();
+
+		RunToTitle ();
+		OpenQuality ();
+		Assert.Contains ("simple", GUI.LastFrameText);
+	}
+}
