@@ -106,6 +106,6 @@ public static class SerializationExtensions {
 		if (String.IsNullOrEmpty(value)) {
 			return null;
 		}
-		return UnityEngine.Object.FindObjectsOfType(typeof(T)).OfType<T>().FirstOrDefault(o => o.name == value);
+		return Resources.FindObjectsOfTypeAll(typeof(T)).OfType<T>().FirstOrDefault(o => o.name == value);
 	}
 }

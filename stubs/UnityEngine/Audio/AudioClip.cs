@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine: AudioClip (a length, a format and silent sample data),
-// AudioListener, AudioSettings (dspTime moves on with the frames) and the audio filter and reverb
-// components, which keep nothing as no sound is made.
+// AudioListener (its scripts' OnAudioFilterRead each frame, with silence), AudioSettings (dspTime
+// moves on with the frames) and the audio filter and reverb components, which keep nothing as no
+// sound is made.
+using System.Reflection;
+
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -29,6 +32,26 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public static bool pause { get; set; }
+
+		// the audio thread's part, called by the Host each frame: the scripts beside an enabled listener
+		// get dt's mixed samples, two channels of silence, through OnAudioFilterRead (float[], int)
+		internal static void Filter (float dt)
+		{
+			foreach (var listener in FindObjectsOfType<AudioListener> ()) {
+				if (!listener.enabled)
+					continue;
+				var data = new float[(int)(AudioSettings.outputSampleRate * dt) * 2];
+				foreach (var mb in listener.GetComponents<MonoBehaviour> ()) {
+					var method = mb.GetType ().GetMethod ("OnAudioFilterRead", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					if (mb.enabled && method != null)
+						try {
+							method.Invoke (mb, new object[] { data, 2 });
+						} catch (TargetInvocationException e) {
+							Debug.LogException (e.InnerException);
+						}
+				}
+			}
+		}
 	}
 
 	public static class AudioSettings

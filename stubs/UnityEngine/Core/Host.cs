@@ -51,7 +51,7 @@ namespace UnityEngine
 		}
 		static string dataFolder = System.IO.Path.Combine (System.IO.Path.GetTempPath (), "unity-host");
 
-		/// Clears the scene, the time and the input for a new run.
+		/// Clears the scene, the assets alive, the time and the input for a new run.
 		public static void Reset ()
 		{
 			// again for what the teardown made (e.g. an OnDisable that starts a tween makes the runner)
@@ -65,6 +65,7 @@ namespace UnityEngine
 			pendingLevel = -1;
 			pendingLoad = null;
 			QuitRequested = false;
+			Object.alive.Clear ();
 			Time.Reset ();
 			Input.Reset ();
 			Application.Reset ();
@@ -326,6 +327,7 @@ namespace UnityEngine
 			RunInvocations ();
 			CallAll ("LateUpdate");
 			AudioSource.Advance (Time.unscaledDeltaTime);
+			AudioListener.Filter (Time.unscaledDeltaTime);
 			Animation.Advance (Time.deltaTime);
 			ParticleEmitter.Advance (Time.deltaTime);
 			ParticleSystem.Advance (Time.deltaTime);

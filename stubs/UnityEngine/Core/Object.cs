@@ -9,10 +9,14 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextId;
+		// every object made, weakly, for Resources.FindObjectsOfTypeAll
+		internal static readonly List<WeakReference<Object>> alive = new List<WeakReference<Object>> ();
 		int instanceId = ++nextId;
 		string objectName = "";
 		internal bool destroyed;
 		internal bool pendingDestroy;
+
+		public Object () { alive.Add (new WeakReference<Object> (this)); }
 
 		public HideFlags hideFlags { get; set; }
 
