@@ -1,5 +1,6 @@
 // Stand-in for the outside video-capture plug-in bellafen.UnityCapture.UnityCapture: the members
-// its callers use. Nothing is captured here; the events are raised only by the real plug-in.
+// its callers use, and the start and stop of a capture that its own controls do, which raise
+// OnCaptureStart and OnCaptureStop (the handlers read OutputPath and Framerate). Nothing is captured.
 using System;
 using UnityEngine;
 
@@ -15,5 +16,9 @@ namespace bellafen.UnityCapture
 		public string OutputPath { get; set; }
 
 		public int Framerate { get; set; } = 30;
+
+		public void StartCapture () { OnCaptureStart?.Invoke (); }
+
+		public void StopCapture () { OnCaptureStop?.Invoke (); }
 	}
 }
