@@ -329,6 +329,7 @@ namespace UnityEngine
 			Animation.Advance (Time.deltaTime);
 			ParticleEmitter.Advance (Time.deltaTime);
 			ParticleSystem.Advance (Time.deltaTime);
+			Camera.RenderFrame ();
 			GUI.BeginFrame ();
 			CallAll ("OnGUI");
 			ResumeCoroutines (Coroutine.Phase.EndOfFrame);

@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		Material[] shared = new Material[0];
 		bool instanced;
+		internal bool seen;
 
 		public bool enabled { get; set; } = true;
 
