@@ -84,7 +84,16 @@ namespace UnityEngine
 
 		public T GetComponent<T> () { return Live ().OfType<T> ().FirstOrDefault (); }
 
-		public Component GetComponent (string type) { return Live ().FirstOrDefault (c => c.GetType ().Name == type); }
+		// the class so named or one deriving from it, as the engine resolves the name to a type
+		public Component GetComponent (string type)
+		{
+			return Live ().FirstOrDefault (c => {
+				for (var t = c.GetType (); t != null; t = t.BaseType)
+					if (t.Name == type)
+						return true;
+				return false;
+			});
+		}
 
 		public Component[] GetComponents (Type type) { return Live ().Where (type.IsInstanceOfType).ToArray (); }
 
