@@ -39,7 +39,8 @@ namespace UnityEngine
 		}
 
 		// As Unity's serializer does for a script it creates: no serialized array, list, string or
-		// serializable class field is left null.
+		// serializable class field is left null; object, abstract and interface fields, which it does not
+		// serialize, stay null.
 		internal static void InitSerialized (object target, int depth = 0)
 		{
 			for (var t = target.GetType (); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
@@ -53,7 +54,7 @@ namespace UnityEngine
 						f.SetValue (target, Array.CreateInstance (type.GetElementType (), 0));
 					else if (type.IsGenericType && type.GetGenericTypeDefinition () == typeof(List<>))
 						f.SetValue (target, Activator.CreateInstance (type));
-					else if (depth < 7 && type.IsClass && !typeof(Object).IsAssignableFrom (type) && type.IsDefined (typeof(SerializableAttribute), false)
+					else if (depth < 7 && type.IsClass && type != typeof(object) && !type.IsAbstract && !typeof(Object).IsAssignableFrom (type) && type.IsDefined (typeof(SerializableAttribute), false)
 						&& !typeof(Delegate).IsAssignableFrom (type) && type.GetConstructor (Type.EmptyTypes) != null) {
 						var value = Activator.CreateInstance (type);
 						InitSerialized (value, depth + 1);
