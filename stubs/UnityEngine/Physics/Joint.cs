@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the joints and their settings, and ConstantForce. A joint keeps the
 // point where its anchor was when it was set up (on its connected body, or in the world) and pulls
-// its body's anchor back there each fixed step; springs, motors and limits are kept as settings.
+// its body's anchor and that point together each fixed step, moving both bodies by their masses;
+// springs, motors and limits are kept as settings.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -57,18 +58,24 @@ namespace UnityEngine
 
 		internal virtual void Solve (Rigidbody body, float dt) { Hold (body, Error (), Vector3.right, Vector3.up, Vector3.forward); }
 
-		// moves the body back along the given axes and gives it the connected body's velocity on them
+		// moves the body and the connected body back together along the given axes and takes away their
+		// speed apart on them, each by its share of the inverse masses (a kinematic or missing body takes none)
 		internal void Hold (Rigidbody body, Vector3 error, params Vector3[] axes)
 		{
 			var move = Vector3.zero;
-			var velocity = body.velocity;
-			var carried = ConnectedVelocity;
+			var slip = Vector3.zero;
+			var apart = body.velocity - ConnectedVelocity;
 			foreach (var a in axes) {
 				move += a * Vector3.Dot (error, a);
-				velocity -= a * Vector3.Dot (velocity - carried, a);
+				slip += a * Vector3.Dot (apart, a);
 			}
-			body.transform.position += body.Freeze (move, RigidbodyConstraints.FreezePositionX);
-			body.velocity = body.Freeze (velocity, RigidbodyConstraints.FreezePositionX);
+			float mine = Physics.InverseMass (body), theirs = Physics.InverseMass (connected), share = mine / (mine + theirs);
+			body.transform.position += body.Freeze (move * share, RigidbodyConstraints.FreezePositionX);
+			body.velocity = body.Freeze (body.velocity - slip * share, RigidbodyConstraints.FreezePositionX);
+			if (theirs > 0f) {
+				connected.transform.position -= connected.Freeze (move * (1f - share), RigidbodyConstraints.FreezePositionX);
+				connected.velocity = connected.Freeze (connected.velocity + slip * (1f - share), RigidbodyConstraints.FreezePositionX);
+			}
 		}
 
 		internal void HoldRotation (Rigidbody body)

@@ -188,15 +188,18 @@ namespace UnityEngine
 					body.Integrate (dt);
 
 			var joined = new HashSet<long> ();
-			foreach (var joint in joints) {
-				var body = joint.GetComponent<Rigidbody> ();
-				if (body == null)
-					continue;
-				if (!body.isKinematic && !body.sleeping)
-					joint.Solve (body, dt);
-				if (joint.connectedBody != null && !joint.enableCollision)
-					joined.Add (Key (body, joint.connectedBody));
-			}
+			// joints that move two bodies need each other: they are solved as many times as the bodies' solverIterationCount asks
+			var passes = bodies.Count == 0 ? 1 : bodies.Max (b => b.solverIterationCount);
+			for (var pass = 0; pass < passes; pass++)
+				foreach (var joint in joints) {
+					var body = joint.GetComponent<Rigidbody> ();
+					if (body == null)
+						continue;
+					if (!body.isKinematic && !body.sleeping)
+						joint.Solve (body, dt / passes);
+					if (joint.connectedBody != null && !joint.enableCollision)
+						joined.Add (Key (body, joint.connectedBody));
+				}
 
 			foreach (var e in entries) {
 				e.body = e.collider.attachedRigidbody;
@@ -242,7 +245,7 @@ namespace UnityEngine
 
 		static bool Static (Rigidbody body) { return body == null || body.isKinematic; }
 
-		static float InverseMass (Rigidbody body) { return body == null || body.isKinematic || body.sleeping ? 0f : 1f / body.mass; }
+		internal static float InverseMass (Rigidbody body) { return body == null || body.isKinematic || body.sleeping ? 0f : 1f / body.mass; }
 
 		// works out the contact of two overlapping colliders and pushes their bodies apart along the
 		// axis of least penetration, taking away the speed with which they close in on each other
