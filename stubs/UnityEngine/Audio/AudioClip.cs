@@ -2,8 +2,6 @@
 // AudioListener (its scripts' OnAudioFilterRead each frame, with silence), AudioSettings (dspTime
 // moves on with the frames) and the audio filter and reverb components, which keep nothing as no
 // sound is made.
-using System.Reflection;
-
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -41,15 +39,9 @@ namespace UnityEngine
 				if (!listener.enabled)
 					continue;
 				var data = new float[(int)(AudioSettings.outputSampleRate * dt) * 2];
-				foreach (var mb in listener.GetComponents<MonoBehaviour> ()) {
-					var method = mb.GetType ().GetMethod ("OnAudioFilterRead", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-					if (mb.enabled && method != null)
-						try {
-							method.Invoke (mb, new object[] { data, 2 });
-						} catch (TargetInvocationException e) {
-							Debug.LogException (e.InnerException);
-						}
-				}
+				foreach (var mb in listener.GetComponents<MonoBehaviour> ())
+					if (mb.enabled)
+						Host.Call (mb, "OnAudioFilterRead", data, 2);
 			}
 		}
 	}

@@ -114,15 +114,16 @@ namespace UnityEngine
 			throw new ArgumentException ("No component class named " + className);
 		}
 
-		internal static MethodInfo FindMethod (Type type, string name)
+		// a message takes one argument or none, or, with arguments 2, two (OnRenderImage, OnAudioFilterRead)
+		internal static MethodInfo FindMethod (Type type, string name, int arguments = 1)
 		{
-			var key = type.FullName + ":" + name;
+			var key = type.FullName + ":" + name + ":" + arguments;
 			MethodInfo method;
 			if (methods.TryGetValue (key, out method))
 				return method;
 			for (var t = type; t != null && method == null; t = t.BaseType)
 				method = t.GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault (m => m.Name == name && m.GetParameters ().Length <= 1 && !m.IsGenericMethod);
+					.FirstOrDefault (m => m.Name == name && (arguments == 2 ? m.GetParameters ().Length == 2 : m.GetParameters ().Length <= 1) && !m.IsGenericMethod);
 			methods[key] = method;
 			return method;
 		}
@@ -136,14 +137,28 @@ namespace UnityEngine
 			var parameters = method.GetParameters ();
 			if (parameters.Length == 1 && arg != null && !parameters[0].ParameterType.IsInstanceOfType (arg))
 				return false;
+			Invoke (c, method, parameters.Length == 0 ? null : new[] { arg });
+			return true;
+		}
+
+		/// Calls a message of two arguments on a component if its class has it; true if it had.
+		internal static bool Call (Component c, string name, object arg, object arg2)
+		{
+			var method = FindMethod (c.GetType (), name, 2);
+			if (method != null)
+				Invoke (c, method, new[] { arg, arg2 });
+			return method != null;
+		}
+
+		static void Invoke (Component c, MethodInfo method, object[] args)
+		{
 			try {
-				var result = method.Invoke (c, parameters.Length == 0 ? null : new[] { arg });
+				var result = method.Invoke (c, args);
 				if (result is IEnumerator && c is MonoBehaviour)
 					((MonoBehaviour)c).StartCoroutine ((IEnumerator)result);
 			} catch (TargetInvocationException e) {
 				Debug.LogException (e.InnerException);
 			}
-			return true;
 		}
 
 		internal static bool Send (GameObject go, string name, object value)
