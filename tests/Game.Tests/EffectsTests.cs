@@ -180,8 +180,8 @@ public class EffectsTests : HostFixture
 		Assert.Null (rope[1].GetComponent<ConfigurableJoint> ());
 		Assert.True (rope[1].position.y < -7.5f && rope[1].velocity.y < -1f);
 		Assert.True (rope[5] != null);
-		Assert.Equal (-3f, rope[5].position.y, 2);
-		Assert.Equal (-5f, rope[3].position.y, 2);
+		// the part above swings on from the anchor, not falling with the part below
+		Assert.True (rope[5].position.y > -4f && rope[3].position.y > -6f);
 		Host.Run (600);
 		Assert.True (rope[0] == null && rope[1] == null);
 		Assert.True (rope[3] != null);

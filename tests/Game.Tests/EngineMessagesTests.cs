@@ -38,7 +38,7 @@ public class EngineMessagesTests : HostFixture
 	}
 
 	[Fact]
-	public void APendulumsWeightHangsOnItsSegmentsInsteadOfFallingAway ()
+	public void APendulumsWeightSwingsOnItsSegmentsInsteadOfFallingAway ()
 	{
 		GameObject weight = null;
 		Host.Build (() => {
@@ -63,10 +63,15 @@ public class EngineMessagesTests : HostFixture
 			swinging.weightObject = weight;
 			swinging.wakeUpForceMin = 5f;
 		});
-		Host.Run (120);
-		// the wake-up push and gravity are taken up by the segments above, up to the kinematic anchor
-		Assert.Equal (-4f, weight.transform.position.y, 2);
-		Assert.Equal (0f, weight.transform.position.x, 2);
+		// the wake-up push swings the weight to both sides, on its segments from the kinematic anchor
+		float left = 0, right = 0;
+		for (var i = 0; i < 240; i++) {
+			Host.Step ();
+			left = Mathf.Min (left, weight.transform.position.x);
+			right = Mathf.Max (right, weight.transform.position.x);
+			Assert.True (weight.transform.position.magnitude < 4.01f);
+		}
+		Assert.True (left < -1f && right > 1f);
 	}
 
 	[Fact]

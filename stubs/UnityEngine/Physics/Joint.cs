@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the joints and their settings, and ConstantForce. A joint keeps the
 // point where its anchor was when it was set up (on its connected body, or in the world) and pulls
-// its body's anchor and that point together each fixed step, moving both bodies by their masses;
-// springs, motors and limits are kept as settings.
+// its body's anchor and that point together each fixed step, moving and turning both bodies by their
+// masses and inertias; springs, motors and limits are kept as settings.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -56,26 +56,39 @@ namespace UnityEngine
 
 		internal Vector3 ConnectedVelocity { get { return connected != null ? connected.velocity : Vector3.zero; } }
 
-		internal virtual void Solve (Rigidbody body, float dt) { Hold (body, Error (), Vector3.right, Vector3.up, Vector3.forward); }
+		internal virtual void Solve (Rigidbody body, float dt) { Hold (body, Vector3.right, Vector3.up, Vector3.forward); }
 
-		// moves the body and the connected body back together along the given axes and takes away their
-		// speed apart on them, each by its share of the inverse masses (a kinematic or missing body takes none)
-		internal void Hold (Rigidbody body, Vector3 error, params Vector3[] axes)
+		// pulls the anchor and its pinned point together along the given axes and takes away their speed
+		// apart on them, as a pull at those points: each body moves and turns by its share of the inverse
+		// masses and inertias (a kinematic or missing body takes none)
+		internal void Hold (Rigidbody body, params Vector3[] axes)
 		{
-			var move = Vector3.zero;
-			var slip = Vector3.zero;
-			var apart = body.velocity - ConnectedVelocity;
 			foreach (var a in axes) {
-				move += a * Vector3.Dot (error, a);
-				slip += a * Vector3.Dot (apart, a);
+				var rb = transform.TransformPoint (anchorPoint) - body.worldCenterOfMass;
+				var rc = connected != null ? connected.transform.TransformPoint (pin) - connected.worldCenterOfMass : Vector3.zero;
+				Vector3 tb = Vector3.Cross (rb, a), tc = Vector3.Cross (rc, a), ib = body.InverseInertia (tb), ic = connected != null ? connected.InverseInertia (tc) : Vector3.zero;
+				var k = Physics.InverseMass (body) + Physics.InverseMass (connected) + Vector3.Dot (tb, ib) + Vector3.Dot (tc, ic);
+				if (k <= 0f)
+					return;
+				var apart = body.GetPointVelocity (body.worldCenterOfMass + rb) - (connected != null ? connected.GetPointVelocity (connected.worldCenterOfMass + rc) : Vector3.zero);
+				float move = Vector3.Dot (Error (), a) / k, speed = -Vector3.Dot (apart, a) / k;
+				Push (body, a, ib, move, speed);
+				if (connected != null)
+					Push (connected, -a, -ic, move, speed);
 			}
-			float mine = Physics.InverseMass (body), theirs = Physics.InverseMass (connected), share = mine / (mine + theirs);
-			body.transform.position += body.Freeze (move * share, RigidbodyConstraints.FreezePositionX);
-			body.velocity = body.Freeze (body.velocity - slip * share, RigidbodyConstraints.FreezePositionX);
-			if (theirs > 0f) {
-				connected.transform.position -= connected.Freeze (move * (1f - share), RigidbodyConstraints.FreezePositionX);
-				connected.velocity = connected.Freeze (connected.velocity + slip * (1f - share), RigidbodyConstraints.FreezePositionX);
-			}
+		}
+
+		static void Push (Rigidbody body, Vector3 a, Vector3 turn, float move, float speed)
+		{
+			var w = Physics.InverseMass (body);
+			if (w <= 0f)
+				return;
+			body.transform.position += body.Freeze (a * (w * move), RigidbodyConstraints.FreezePositionX);
+			var angle = turn * move;
+			if (angle.sqrMagnitude > 0f)
+				body.transform.rotation = Quaternion.AngleAxis (angle.magnitude * Mathf.Rad2Deg, angle.normalized) * body.transform.rotation;
+			body.velocity = body.Freeze (body.velocity + a * (w * speed), RigidbodyConstraints.FreezePositionX);
+			body.angularVelocity += turn * speed;
 		}
 
 		internal void HoldRotation (Rigidbody body)
@@ -155,7 +168,7 @@ namespace UnityEngine
 				held.Add (y);
 			if (zMotion != ConfigurableJointMotion.Free)
 				held.Add (z);
-			Hold (body, Error (), held.ToArray ());
+			Hold (body, held.ToArray ());
 			if (angularXMotion == ConfigurableJointMotion.Locked && angularYMotion == ConfigurableJointMotion.Locked && angularZMotion == ConfigurableJointMotion.Locked)
 				HoldRotation (body);
 		}

@@ -142,6 +142,17 @@ namespace UnityEngine
 				Math.Max (m * (size.x * size.x + size.y * size.y), 1e-4f));
 		}
 
+		// the turn that a unit pull of moment t gives: t by the inverse of the inertia, in the body's axes,
+		// less the frozen rotations
+		internal Vector3 InverseInertia (Vector3 t)
+		{
+			if (Physics.InverseMass (this) <= 0f)
+				return Vector3.zero;
+			var local = Quaternion.Inverse (transform.rotation) * t;
+			var inertia = Inertia ();
+			return Freeze (transform.rotation * new Vector3 (local.x / inertia.x, local.y / inertia.y, local.z / inertia.z), RigidbodyConstraints.FreezeRotationX);
+		}
+
 		internal void Integrate (float dt)
 		{
 			if (useGravity)
