@@ -2,13 +2,14 @@
 // values a scene file would give them. The tests build the same objects through these methods.
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using bellafen.CauseAndEffect;
 using bellafen.Input;
 using UnityEngine;
 
 public static class Levels
 {
-	public static readonly string[] Names = { "SplashScreen", "Title", "Intro", "Level1" };
+	public static readonly string[] Names = { "SplashScreen", "Title", "Intro", "Level1", "Credits" };
 
 	public static void Register ()
 	{
@@ -16,12 +17,19 @@ public static class Levels
 		Host.Levels.Add (new KeyValuePair<string, System.Action> (Names[1], Title));
 		Host.Levels.Add (new KeyValuePair<string, System.Action> (Names[2], Intro));
 		Host.Levels.Add (new KeyValuePair<string, System.Action> (Names[3], Play));
+		Host.Levels.Add (new KeyValuePair<string, System.Action> (Names[4], () => Titles ("credits.txt", bellafen.Titles.FantasticTitles.EndAction.LoadTitleLevel)));
 	}
 
 	// The services that live across the levels; a level that holds them again keeps the first ones.
 	public static void Services ()
 	{
-		new GameObject ("SoundSystem").AddComponent<SoundSystem> ();
+		var sounds = new GameObject ("SoundSystem");
+		sounds.AddComponent<SoundSystem> ();
+		// the channels that the game's code names: the music, and the level's sounds (the effects among them)
+		new GameObject ("Music").AddComponent<SoundChannel> ().transform.parent = sounds.transform;
+		var ingame = new GameObject ("Ingame").AddComponent<SoundChannel> ();
+		ingame.transform.parent = sounds.transform;
+		new GameObject ("Effect").AddComponent<SoundChannel> ().transform.parent = ingame.transform;
 		new GameObject ("Translations").AddComponent<Translations> ();
 
 		var input = new GameObject ("Input");
@@ -37,6 +45,7 @@ public static class Levels
 			new GamepadMapping.Mapping { type = GamepadMapping.InputType.Button, number = 2, action = InputManager.DropShove },
 			new GamepadMapping.Mapping { type = GamepadMapping.InputType.Button, number = 7, action = InputManager.MenuToggle },
 		};
+		preset.displayNames = new GamepadMapping.DisplayName[0];
 		manager.defaultPreset = preset;
 
 		// Without their ids the platform services stay idle.
@@ -111,6 +120,7 @@ public static class Levels
 		var main = Menu<FantasticTitleMenu> ("Main",
 			Entry ("Continue", MenuAction.LoadLevelLatest),
 			Entry ("New Game", MenuAction.NewGame),
+			Entry ("Levels", MenuAction.OpenMenuUnlocked, "2_Levels"),
 			Entry ("Options", MenuAction.OpenMenu, "Options"),
 			Entry ("Quit", MenuAction.Quit));
 		main.titleTexture = new Texture2D (256, 128);
@@ -118,15 +128,29 @@ public static class Levels
 		main.titlePadding = 1f;
 		main.titleStayDuration = 0.5f;
 		main.titleLiftDuration = 0.5f;
+		var select = Menu<FantasticMenu> ("Levels",
+			Entry ("Intro", MenuAction.LoadLevelUnlocked, "2"),
+			Entry ("Level 1", MenuAction.LoadLevelUnlocked, "3"),
+			Entry ("Credits", MenuAction.LoadLevelUnlocked, "4"),
+			Entry ("Back", MenuAction.Back));
 		var options = Menu<FantasticMenu> ("Options",
 			Entry ("Language", MenuAction.Language),
 			Entry ("Quality", MenuAction.Quality),
 			Entry ("Fullscreen", MenuAction.Fullscreen),
+			Entry ("Resolution", MenuAction.Resolution),
+			Entry ("Controls", MenuAction.OpenMenu, "Controls"),
+			Entry ("Back", MenuAction.Back));
+		var controls = Menu<FantasticMenu> ("Controls",
+			Entry ("Walk", MenuAction.Input, "Keyboard_Walk"),
+			Entry ("Jump", MenuAction.Input, "Keyboard_Jump"),
+			Entry ("Pick up", MenuAction.Input, "Keyboard_PickupUse"),
+			Entry ("Drop", MenuAction.Input, "Keyboard_DropShove"),
+			Entry ("Reset", MenuAction.ResetInput),
 			Entry ("Back", MenuAction.Back));
 
 		var menus = new GameObject ("Menus").AddComponent<FantasticMenuManager> ();
 		menus.menuSets = new FantasticMenuManager.MenuSet[] {
-			new FantasticMenuManager.MenuSet { setName = "Base", menuPrefabs = new FantasticMenu[] { main, options } },
+			new FantasticMenuManager.MenuSet { setName = "Base", menuPrefabs = new FantasticMenu[] { main, select, options, controls } },
 			new FantasticMenuManager.MenuSet { setName = "Release", menuPrefabs = new FantasticMenu[0] },
 		};
 		menus.defaultSet = "Release";
@@ -144,12 +168,24 @@ public static class Levels
 
 	static void Intro ()
 	{
-		CameraRig ();
 		new GameObject ("CutsceneManager").AddComponent<CutsceneManager> ();
+		Titles ("titles.txt", bellafen.Titles.FantasticTitles.EndAction.LoadNextLevel);
+	}
+
+	// A level of titles: the script in the data folder plays, then the level ends as onEnd says.
+	static void Titles (string script, bellafen.Titles.FantasticTitles.EndAction onEnd)
+	{
+		CameraRig ();
 		var titles = new GameObject ("Titles").AddComponent<bellafen.Titles.FantasticTitles> ();
-		titles.script = new TextAsset (File.ReadAllText (Path.Combine (Host.DataFolder, "titles.txt")));
+		titles.script = new TextAsset (File.ReadAllText (Path.Combine (Host.DataFolder, script)));
 		titles.playOnStart = true;
-		titles.onEnd = bellafen.Titles.FantasticTitles.EndAction.LoadNextLevel;
+		titles.onEnd = onEnd;
+	}
+
+	// An identity as a scene file sets it, in its serialized field: the index takes the object in once, when it is enabled.
+	static void Id (GameObject go, string identity)
+	{
+		typeof(Identity).GetField ("identity", BindingFlags.Instance | BindingFlags.NonPublic).SetValue (go.AddComponent<Identity> (), identity);
 	}
 
 	static GameObject Box (string name, Vector3 position, Vector3 size, bool body = false, bool trigger = false)
@@ -171,7 +207,7 @@ public static class Levels
 		go.transform.eulerAngles = new Vector3 (0, yaw, 0);
 		go.rigidbody.drag = 5;
 		go.rigidbody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ;
-		go.AddComponent<Identity> ().Id = identity;
+		Id (go, identity);
 		go.AddComponent<WightCore> ();
 		go.AddComponent<CollisionGroundingSensor> ();
 		var hurt = go.AddComponent<HurtBehaviour> ();
@@ -189,14 +225,23 @@ public static class Levels
 		hitpoints.hitpoints = 9;
 		player.AddComponent<WalkAction> ();
 		player.AddComponent<JumpAction> ();
+		// "find" hands the nearest small thing on to "pickup"; once it is held, "shove" drops it instead of punching
+		var find = player.AddComponent<FindAction> ();
+		find.type = "find";
+		find.searchRelations = new[] { "Small" };
 		player.AddComponent<PickupAction> ().channels = WightChannelType.Action;
 		player.AddComponent<DropAction> ().channels = WightChannelType.Action;
+		var shove = player.AddComponent<BranchDecision> ();
+		shove.type = "shove";
+		shove.defaultAction = "punch";
+		shove.branchAction = "drop";
+		shove.resetAfterBranch = true;
 		var control = player.AddComponent<ControlBehavior> ();
 		control.moveAction = "walk";
 		control.inputs = new[] {
 			new ControlBehavior.ActionInputMapping { inputName = InputName.Jump, action = "jump" },
-			new ControlBehavior.ActionInputMapping { inputName = InputName.PickupUse, action = "pickup" },
-			new ControlBehavior.ActionInputMapping { inputName = InputName.DropShove, action = "punch" },
+			new ControlBehavior.ActionInputMapping { inputName = InputName.PickupUse, action = "find pickup shove:branch" },
+			new ControlBehavior.ActionInputMapping { inputName = InputName.DropShove, action = "shove" },
 		};
 		var slot = new GameObject ("CenterPickupSlot");
 		slot.transform.parent = player.transform;
@@ -224,17 +269,31 @@ public static class Levels
 		new GameObject ("Reference").AddComponent<Reference> ();
 		new GameObject ("_WightGlobal").AddComponent<WightGlobal> ();
 		var ground = Box ("Ground", new Vector3 (20, -0.5f, 0), new Vector3 (100, 1, 10));
-		ground.AddComponent<Identity> ().Id = "Ground";
+		Id (ground, "Ground");
 		new GameObject ("Entrance").AddComponent<LevelEntrance> ().transform.position = new Vector3 (0, 1, 0);
-		Player (new Vector3 (0, 1, 0));
+		// the level's exit, left past the jump pad: the player in it wins the game, which loads the ending
+		var win = Player (new Vector3 (0, 1, 0)).AddComponent<GlobalEventAction> ();
+		win.type = "win";
+		win.globalEvent = GlobalEventTypes.GameWon;
+		var exit = Box ("Exit", new Vector3 (-26, 1, 0), new Vector3 (2, 4, 2), trigger: true);
+		exit.AddComponent<GameWonLevelLoad> ();
+		var reached = exit.AddComponent<ColliderCause> ();
+		reached.triggerOnEnter = reached.playerActuator = true;
+		var say = exit.AddComponent<MessageEffect> ();
+		say.messageName = "ExecuteAction";
+		say.messageArgument = "win";
+		reached.effects = new[] { exit.AddComponent<Effects> () };
+		reached.effects[0].groups[0].effects = new Effect[] { say };
 		Creature (new Vector3 (12, 1, 0));
 
 		// 003: a crate that breaks when hurt, a trigger that frees a rock, a jump pad and a gnat
 		var parts = Host.Prefab (Box ("CrateParts", Vector3.zero, Vector3.one * 0.5f, true));
 		parts.AddComponent<CrateDestroyed> ();
 		var apple = Host.Prefab (Box ("Apple", Vector3.zero, Vector3.one * 0.3f, true));
+		Id (apple, "Fruit");
+		apple.AddComponent<StrangeObject> ();
 		var crate = Box ("Crate", new Vector3 (5, 0.5f, 0), Vector3.one, true);
-		crate.AddComponent<Identity> ().Id = "Crate";
+		Id (crate, "Crate");
 		var breaking = crate.AddComponent<Crate> ();
 		breaking.crateDestroyed = parts;
 		breaking.content = apple;
@@ -248,8 +307,8 @@ public static class Levels
 		Box ("JumpPad", new Vector3 (-12, 0.25f, 0), new Vector3 (2, 0.5f, 2), trigger: true).AddComponent<TrampolineJumpForce> ();
 		var gnat = Box ("Gnat", new Vector3 (8, 6, 0), Vector3.one * 0.5f, true);
 		gnat.rigidbody.useGravity = false;
-		gnat.rigidbody.mass = 10;
-		gnat.AddComponent<AudioSource> ();
+		// the body's mass is the default, 1, so the dive's thrusts (impalepower * deltaTime) move it; the arming sound is a blank placeholder clip
+		gnat.AddComponent<AudioSource> ().clip = AudioClip.Create ("gnat arming", 8820, 1, 44100, false);
 		var fur = new GameObject ("fur");
 		fur.transform.parent = gnat.transform;
 		fur.AddComponent<AudioSource> ();

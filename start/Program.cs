@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 static class Program
@@ -13,7 +14,8 @@ static class Program
 	static int Main (string[] args)
 	{
 		int frames;
-		if (args.Length == 0 || !int.TryParse (args[0], out frames)) {
+		// a missing frame count or an unknown key name gives the usage
+		if (args.Length == 0 || !int.TryParse (args[0], out frames) || args.Skip (1).Any (a => !Enum.TryParse<KeyCode> (a.Split ('@')[0], true, out _))) {
 			Console.Error.WriteLine ("usage: dotnet run --project start -- FRAMES [KEY@FRAME | KEY@FROM-TO ...]");
 			return 2;
 		}

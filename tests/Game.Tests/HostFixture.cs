@@ -16,6 +16,8 @@ public abstract class HostFixture : IDisposable
 		Host.Reset ();
 		Host.DataFolder = dataFolder;
 		ResetInput ();
+		// the sound channels found in the game's one run, which live across its levels
+		typeof(SoundChannel).GetField ("channels", BindingFlags.Static | BindingFlags.NonPublic).SetValue (null, null);
 	}
 
 	/// The input actions are set up once a run, on the board that lives across the levels.
