@@ -55,7 +55,7 @@ public class LevelsTests : HostFixture
 	}
 
 	[Fact]
-	public void PlayingToTheExitShowsTheCreditsAndATitleWithTheLevelsWhoseLoadFadesTheLevelsSounds ()
+	public void ALoadFadesTheLevelsSoundsAndTheExitLeadsThroughTheCreditsToATitleWithTheLevels ()
 	{
 		Title ();
 		Key (KeyCode.Return, 6);
