@@ -27,15 +27,12 @@ public class QuitTests : HostFixture
 	}
 
 	[Fact]
-	public void AReboundKeyIsSavedByTheQuitAndKeptByTheNextRunPastTheTitle ()
+	public void AKeyReboundInTheOptionsIsSavedByTheQuitAndKeptByTheNextRunPastTheTitle ()
 	{
 		RunToTitle ();
-		Switch.Board.RemapOutput (Switch.Board.GetOutput ("KeyboardJump"));
-		Host.Step ();
-		Input.Press (KeyCode.Space);
-		Host.Step ();
-		Input.Release (KeyCode.Space);
-		Host.Step ();
+		// Options, Controls, Jump: rebound to the next key pressed
+		foreach (var key in new[] { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Return, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.Space })
+			Key (key);
 		Host.Quit ();
 		Assert.Contains ("space", PlayerPrefs.GetString ("Main:2:Output:KeyboardJump"));
 
