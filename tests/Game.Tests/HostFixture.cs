@@ -42,6 +42,20 @@ public abstract class HostFixture : IDisposable
 			Directory.Delete (dataFolder, true);
 	}
 
+	/// Presses a key for one frame, then runs frames more.
+	protected static void Key (KeyCode key, int frames = 60)
+	{
+		Input.Press (key);
+		Host.Step ();
+		Input.Release (key);
+		Host.Run (frames);
+	}
+
+	protected static bool Drew (string text)
+	{
+		return GUI.LastFrameText.Contains (text);
+	}
+
 	protected static GameObject Box (string name, Vector3 position, bool body = false, bool trigger = false)
 	{
 		var go = new GameObject (name);

@@ -29,19 +29,6 @@ public class LevelsTests : HostFixture
 		return GameObject.Find ("Player");
 	}
 
-	static void Key (KeyCode key, int frames = 60)
-	{
-		Input.Press (key);
-		Host.Step ();
-		Input.Release (key);
-		Host.Run (frames);
-	}
-
-	static bool Drew (string text)
-	{
-		return GUI.LastFrameText.Contains (text);
-	}
-
 	/// Steps until the level is loaded; returns the texts drawn meanwhile.
 	static string Until (string level)
 	{

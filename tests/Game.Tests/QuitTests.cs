@@ -18,14 +18,6 @@ public class QuitTests : HostFixture
 		Assert.Equal ("Title", Application.loadedLevelName);
 	}
 
-	static void Key (KeyCode key, int frames = 60)
-	{
-		Input.Press (key);
-		Host.Step ();
-		Input.Release (key);
-		Host.Run (frames);
-	}
-
 	[Fact]
 	public void AKeyReboundInTheOptionsIsSavedByTheQuitAndKeptByTheNextRunPastTheTitle ()
 	{

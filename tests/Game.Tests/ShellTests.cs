@@ -37,19 +37,6 @@ public class ShellTests : HostFixture, IDisposable
 		Host.Run (200);
 	}
 
-	static void Key (KeyCode key, int frames = 60)
-	{
-		Input.Press (key);
-		Host.Step ();
-		Input.Release (key);
-		Host.Run (frames);
-	}
-
-	static bool Drew (string text)
-	{
-		return GUI.LastFrameText.Contains (text);
-	}
-
 	[Fact]
 	public void KeysOpenTheOptionsChangeTheLanguageGoBackAndQuit ()
 	{
