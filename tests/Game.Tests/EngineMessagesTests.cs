@@ -96,11 +96,7 @@ public class EngineMessagesTests : HostFixture
 	{
 		GameObject player = null;
 		Host.Build (() => {
-			InputBoard ();
-			new GameObject ("_WightGlobal").AddComponent<WightGlobal> ();
-			var ground = Box ("Ground", new Vector3 (0, -0.5f, 0));
-			ground.GetComponent<BoxCollider> ().size = new Vector3 (200, 1, 10);
-			ground.AddComponent<Identity> ().Id = "Ground";
+			PlayGround ();
 			player = Levels.Player (new Vector3 (5.6f, 1, 0));
 			var creature = Levels.Creature (new Vector3 (6.6f, 1, 0));
 			var spawn = creature.AddComponent<ArgumentAction> ();

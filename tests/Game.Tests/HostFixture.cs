@@ -42,6 +42,16 @@ public abstract class HostFixture : IDisposable
 			Directory.Delete (dataFolder, true);
 	}
 
+	/// The input board, the creatures' global part and a long ground, as a play level holds them.
+	protected static void PlayGround ()
+	{
+		InputBoard ();
+		new GameObject ("_WightGlobal").AddComponent<WightGlobal> ();
+		var ground = Box ("Ground", new Vector3 (0, -0.5f, 0));
+		ground.GetComponent<BoxCollider> ().size = new Vector3 (200, 1, 10);
+		ground.AddComponent<Identity> ().Id = "Ground";
+	}
+
 	/// Presses a key for one frame, then runs frames more.
 	protected static void Key (KeyCode key, int frames = 60)
 	{

@@ -175,11 +175,7 @@ public class LevelScriptsTests : HostFixture
 	{
 		GameObject player = null, branch = null;
 		Host.Build (() => {
-			InputBoard ();
-			new GameObject ("_WightGlobal").AddComponent<WightGlobal> ();
-			var ground = Box ("Ground", new Vector3 (0, -0.5f, 0));
-			ground.GetComponent<BoxCollider> ().size = new Vector3 (200, 1, 10);
-			ground.AddComponent<Identity> ().Id = "Ground";
+			PlayGround ();
 			player = Levels.Player (Vector3.up);
 			branch = Box ("Branch", new Vector3 (8, 4, 0), body: true);
 			branch.rigidbody.isKinematic = true;
