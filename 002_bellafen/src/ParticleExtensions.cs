@@ -216,7 +216,7 @@ public struct ParticleAdapter : IEnumerable, IEnumerable<ParticleAdapter> {
 
     public Color color {
         get {
-            return (legacy != null ? legacy[current].color : shuriken[current].color);
+            return (legacy != null ? legacy[current].color : (Color)shuriken[current].color);
         }
         set {
             if (legacy != null) {
