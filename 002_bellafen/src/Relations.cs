@@ -213,8 +213,11 @@ public class Relations {
     public static IEnumerable<string>  IdentitiesOf(GameObject target) {
         HashSet<string> identities;
 
-        // The cache key is the object as passed in, while RawIdentitiesOf reads from the
-        // rigidbody's object, so a child collider and its root get separate cache entries.
+        // The cache key is the rigidbody's object, as in RawIdentitiesOf and Invalidate, so a
+        // child collider and its root share one cache entry.
+        if (target != null && target.collider != null && target.collider.attachedRigidbody != null)
+            target = target.collider.attachedRigidbody.gameObject;
+
         if (CachedIdentities.TryGetValue(target, out identities))
             return identities;
 
