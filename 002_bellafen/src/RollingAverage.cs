@@ -13,11 +13,16 @@ public class RollingAverage : IAggregateValue {
 		}
 		set {
 			windowSize = value;
-			// Shrinking the window drops the oldest samples but leaves average unchanged.
+			// Shrinking the window drops the oldest samples and recomputes the average.
 			while (samples.Count > windowSize) {
 				samples.Dequeue();
 			}
 			samples.TrimExcess();
+			float sum = 0;
+			foreach (var sample in samples) {
+				sum += sample;
+			}
+			average = samples.Count > 0 ? sum / samples.Count : 0;
 		}
 	}
 
