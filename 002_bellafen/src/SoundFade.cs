@@ -28,6 +28,7 @@ public class SoundFade : MonoBehaviour, ISoundFade
         // Bumping the id makes any coroutine from an earlier schedule stop after its next wait
         // instead of starting a stale fade.
         coroutineId++;
+        Animate.Stop(this, "fadeVolume");
 
         if (fadeIn + fadeOut > 0) {
 
@@ -47,6 +48,7 @@ public class SoundFade : MonoBehaviour, ISoundFade
     
     public void StopFade()
     {
+        coroutineId++;
         Animate.Stop(this, "fadeVolume");
     }
     
