@@ -91,6 +91,7 @@ public class SoundLog : MonoBehaviour {
 		mode = Mode.Recording;
 		startTime = Time.time;
 		totalFrames = 0;
+		lastListenerValues = null;
 
 		currentFrame = new Frame();
 		currentFrame.time = 0;
@@ -171,6 +172,8 @@ public class SoundLog : MonoBehaviour {
 	
 		mode = Mode.Playing;
 		startTime = Time.time;
+		currentFrame = null;
+		playbackFrame = 0;
 		
 		if(sources == null) 
 			sources = new Dictionary<int, ISoundSource>(200);
@@ -245,7 +248,10 @@ public class SoundLog : MonoBehaviour {
 		var sourceId = nextSourceId++;
 		// The lambda captures this sourceId, so the matching stop event refers to the right
 		// source.
-		source.FinishedPlaying += (sender, e) => OnFinishedPlaying(sourceId, e);
+		source.FinishedPlaying += (sender, e) => {
+			if(mode == Mode.Recording && sources.ContainsKey(sourceId) && sources[sourceId] == source)
+				OnFinishedPlaying(sourceId, e);
+		};
 
 		currentFrame.AddPlayEvent(sourceId, sound, item, volume, pitch);
 		sources[sourceId] = source;
