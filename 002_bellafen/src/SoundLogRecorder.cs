@@ -82,9 +82,9 @@ public class SoundLogRecorder : SoundLog {
 
 	void OnAudioFilterRead(float[] data, int channels) {
 		if(IsRecording) {
-			// Runs on the audio thread; the buffer is only stored here and written later on the
+			// Runs on the audio thread; a copy of the buffer is only stored here and written later on the
 			// main thread.
-			sampleQueue[sampleQueueWriteIndex] = data;
+			sampleQueue[sampleQueueWriteIndex] = (float[])data.Clone();
 			sampleQueueWriteIndex = (sampleQueueWriteIndex + 1) % sampleQueue.Length;
 		}
 	}
