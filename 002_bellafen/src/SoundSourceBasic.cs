@@ -378,7 +378,7 @@ public class SoundSourceBasic : SoundSourceBase {
 		if (startTrim > 0f) {
 			// The seek happens after Play and is given in samples: the trim in seconds times the
 			// clip frequency. For example, 0.5 s at 44100 Hz gives sample 22050.
-			source.timeSamples = (int)(item.clip.frequency * startTrim);
+			source.timeSamples = (int)(item.clip.frequency * item.startTrim);
 		}
 
 		// This tests the unscaled item.fadeIn, but the duration used is the value already scaled
