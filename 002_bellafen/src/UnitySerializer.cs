@@ -137,8 +137,7 @@ public class UnitySerializer
 
     /// <summary>
     /// Each target gets its own root for relative reference paths: context.targets is reset per
-    /// target, but rootPaths is built once from the first target that needs it and then reused for
-    /// later targets.
+    /// target, and rootPaths is cleared with it so it is rebuilt from that target when needed.
     /// </summary>
     public Dictionary<string, UnityEngine.Object> Serialize(object[] targets, XmlWriter writer)
     {
@@ -150,6 +149,7 @@ public class UnitySerializer
         };
 
         foreach(object target in targets) {
+            context.rootPaths = null;
             if(target is GameObject) {
                 context.targets = new GameObject[]{ target as GameObject };
                 SerializeGameObject(target as GameObject, context);
@@ -395,7 +395,12 @@ public class UnitySerializer
         else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
         {
             Type listElementType = type.GetGenericArguments()[0];
-            // Unlike arrays there is no null check here, so a null List throws on enumeration.
+            // Like arrays, a null List is written as "Null" text.
+            if (val == null)
+            {
+                context.writer.WriteString("Null");
+                return;
+            }
             foreach (object element in (IEnumerable)val)
             {
                 context.writer.WriteStartElement("element");
@@ -787,7 +792,7 @@ public class UnitySerializer
     protected object DeserializeValue(ValueDesInfo info, DeserializationContext context)
     {
         // Checked before the reference test, so a null reference never enters the pending list.
-        if (info.node.InnerText == "Null")
+        if (info.node.InnerText == "Null" && info.node.SelectSingleNode("*") == null)
         {
             return null;
         }
