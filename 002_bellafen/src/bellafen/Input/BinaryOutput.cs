@@ -118,9 +118,9 @@ public class BinaryOutput : SwitchOutput, IOutput<bool> {
         var result = false;
         // In default mode a used output reads false; Raw or IgnoreUsage still read the held state.
         if (mode != OutputOptions.Default || !IsUsed) {
-            // Raw compares the signed value with 0, so a tiny positive value counts as pressed and
-            // a negative one does not.
-            var value = mode == OutputOptions.Raw ? RawValue : Value;
+            // Raw compares the magnitude of the value with 0, so any tiny deflection in either
+            // direction counts as pressed.
+            var value = mode == OutputOptions.Raw ? Mathf.Abs(RawValue) : Value;
             result = value > 0;
         }
         
