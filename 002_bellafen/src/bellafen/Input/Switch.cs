@@ -508,7 +508,7 @@ public class Switch : MonoBehaviour, IEnumerable, IEnumerable<IOutput>, IOutputD
     /// <seealso cref="RemapOutput(IOutput, Remapping.Validator)"/>
     public void RemapOutput(IOutput output) {
         // -1 makes the coroutine walk all input indices starting at 0.
-        StartCoroutine(RemappingCoroutine(output, -1, Remapping.AllowAll()));
+        RemapOutput(output, -1, Remapping.AllowAll());
     }
     
     /// <summary>
@@ -517,7 +517,7 @@ public class Switch : MonoBehaviour, IEnumerable, IEnumerable<IOutput>, IOutputD
     /// </summary>
     /// <seealso cref="RemapOutput(IOutput, int, Remapping.Validator)"/>
     public void RemapOutput(IOutput output, Remapping.Validator validateInput) {
-        StartCoroutine(RemappingCoroutine(output, -1, validateInput));
+        RemapOutput(output, -1, validateInput);
     }
     
     /// <summary>
