@@ -125,11 +125,11 @@ public class FenfireWitchKing : Critter
 		if (type == (HurtType.DAMAGE | HurtType.USE | HurtType.PUNCH) || type == (HurtType.GROUND | HurtType.CHARACTER))
 			return HurtResponse.NONE;
 
+		// On the first hit, orients the stored direction so that fleeSpeed drives it back along
+		// its course. A negative fleeSpeed already reverses it.
+		if (!isFleeing && fleeSpeed > 0) moveVector *= -1;
 		isFleeing = true;
 		rigidbody.AddForce(Vector3.up * punchCorrection, ForceMode.Impulse);
-		// Flips the stored direction. Combined with the negative fleeSpeed, this sets the flee
-		// heading.
-		moveVector *= -1;
 		
 		return HurtResponse.BLOCK;
 	}
