@@ -33,6 +33,7 @@ public class Banshee : Critter {
 	private int hitpoints;
 	
 	private SoundCollection sounds;
+	private float baseReloadTime;
 	
 	public Banshee ()
 	{
@@ -58,6 +59,7 @@ public class Banshee : Critter {
 		initialScale = this.transform.localScale;
 		// Hits landing in the first invincibleTime seconds after spawning are ignored.
 		invincibleTimer = Time.time + invincibleTime;
+		baseReloadTime = reloadTime;
 			
 		Restart();
 	}
@@ -170,9 +172,8 @@ public class Banshee : Critter {
 		//charging stops
 		sounds.Stop("load");
 		this.transform.localScale = initialScale;
-		// Each reset adds up to a second to the reload time, so the gap between shots keeps
-		// growing.
-		reloadTime += Random.value;
+		// Each reset draws the reload time anew, up to a second above the base one.
+		reloadTime = baseReloadTime + Random.value;
 	}
 	
 	public override void Thrust ()

@@ -28,6 +28,7 @@ public class BansheeOld : MonoBehaviour, IHurt
 	public int initialSpeedW;
 	private float shootimer;
 	public float reloadTime;
+	private float baseReloadTime;
 	private float mySizex;
 	private float mySizey;
 	private float mySizez;
@@ -58,6 +59,7 @@ public class BansheeOld : MonoBehaviour, IHurt
 		mySizez = body.transform.localScale.z;
 		fur.audio.pitch += UnityEngine.Random.value * 0.1f;
 		loadSound.audio.pitch += UnityEngine.Random.value * 0.1f;
+		baseReloadTime = reloadTime;
 		Restart();
 		yield return new WaitForSeconds((float)2);
 		((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).minEnergy = (float) 0;
@@ -272,9 +274,8 @@ public class BansheeOld : MonoBehaviour, IHurt
 		z.z = @if = y;
 		Vector3 @in;
 		body.transform.localScale = @in = z;
-		// reloadTime only ever grows, by up to one second per call, so shots come further apart
-		// over time.
-		reloadTime += UnityEngine.Random.value;
+		// reloadTime is drawn anew, up to one second above the base one.
+		reloadTime = baseReloadTime + UnityEngine.Random.value;
 	}
 	
 	public virtual void Thrust()

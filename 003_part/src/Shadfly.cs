@@ -39,6 +39,7 @@ public class Shadfly : Critter
     private Transform lastShadflyTarget;
     private Vector3 shadflyTargetStart;
     private SoundCollection sounds;
+    private float baseReloadTime;
 
     public Shadfly()
     {
@@ -74,6 +75,7 @@ public class Shadfly : Critter
         }
         initialScale = transform.localScale;
         invincibleTimer = Time.time + invincibleTime;
+        baseReloadTime = reloadTime;
         if (lookAtObject == null)
         {
             lookAtObject = gameObject;
@@ -240,7 +242,7 @@ public class Shadfly : Critter
     {
         sounds.Stop("load");
         transform.localScale = initialScale;
-		reloadTime += UnityEngine.Random.value;
+		reloadTime = baseReloadTime + UnityEngine.Random.value;
     }
 
     public override void Thrust()

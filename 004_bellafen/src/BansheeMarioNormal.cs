@@ -20,6 +20,11 @@ public class BansheeMarioNormal : BansheeMarioState
 	private float shootimer;
 	private float waitForInspectTime;
 	private bool readyForInspect;
+	private float baseReloadTime;
+	
+	private void Awake() {
+		baseReloadTime = reloadTime;
+	}
 	
 	public override void EnterState (BansheeMarioState lastState)
 	{
@@ -136,8 +141,8 @@ public class BansheeMarioNormal : BansheeMarioState
 		
 		
 		shootimer = 0;
-		// Each shot makes the next reload up to one second longer, with no upper limit.
-		reloadTime += Random.value;
+		// Each shot draws the next reload anew, up to one second above the base one.
+		reloadTime = baseReloadTime + Random.value;
 		
 		yield return new WaitForSeconds(0.5f);
 		
