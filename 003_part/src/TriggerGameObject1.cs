@@ -27,6 +27,7 @@ public class TriggerGameObject1 : MonoBehaviour {
 	public GameObject activate3;
 	public GameObject switchSpringOnOff3;
 	private Transform target3Transform;
+	private bool fired = false;
 	// Use this for initialization
 	public virtual void Start() {
 		// Each stage spawns where its destroy target was, or at this trigger when none is set.
@@ -45,7 +46,8 @@ public class TriggerGameObject1 : MonoBehaviour {
 	/// A match on either myWight or the realtion relation fires the trigger.
 	/// </summary>
 	public virtual IEnumerator OnTriggerEnter(Collider other) {
-		if (other.gameObject == myWight || Relations.Is(other.gameObject, new string[]{realtion})) {
+		if (!fired && (other.gameObject == myWight || Relations.Is(other.gameObject, new string[]{realtion}))) {
+			fired = true;
 			if (instantiate1 != null) Instantiate(instantiate1, target1Transform.position, target1Transform.rotation);
 			if (destroy1 != null) Destroy(destroy1);
 			if (activate1 != null) {

@@ -19,6 +19,7 @@ public class TriggerGameObject2 : MonoBehaviour {
 	public GameObject[] jointSpringOnOffs;
 	public GameObject[] jointLimitOnOffs;
 	public GameObject[] sendMessages;
+	private bool fired = false;
 
 	// Use this for initialization
 	public virtual void Start() {
@@ -27,7 +28,8 @@ public class TriggerGameObject2 : MonoBehaviour {
 	
 	public virtual IEnumerator OnTriggerEnter(Collider other) {
 		// Only colliders with a rigidbody count, as speed is read from it.
-		if ((other.gameObject == specificActuator) || Relations.Is(other.gameObject, new string[]{realtionActuator}) || (playerActuator == true) && Relations.Is(other.gameObject, new string[]{"player"})) if (other.rigidbody != null) if (!((other.rigidbody.velocity.magnitude<minImpactSpeed))) {
+		if ((other.gameObject == specificActuator) || Relations.Is(other.gameObject, new string[]{realtionActuator}) || (playerActuator == true) && Relations.Is(other.gameObject, new string[]{"player"})) if (other.rigidbody != null) if (!fired && !((other.rigidbody.velocity.magnitude<minImpactSpeed))) {
+					fired = true;
 					// The speed check happens at entry; the delay comes after.
 					yield return new WaitForSeconds(delay);
 					foreach(GameObject destroy in destroys) Destroy(destroy);
