@@ -30,7 +30,7 @@ public class UpDownMove : MonoBehaviour
 	        Vector3 position = transform.position;
 	        // This adds to y every frame rather than setting it, so the object drifts by the sum
 	        // of two sine terms that keep changing.
-	        position.y = transform.position.y + ( Mathf.Sin(Time.realtimeSinceStartup/0.5f) / PI * 0.25f + Mathf.Sin(Time.realtimeSinceStartup/0.7f) / PI *0.1f );
+	        position.y = transform.position.y + ( Mathf.Sin(Time.realtimeSinceStartup/0.5f) / PI * 0.25f + Mathf.Sin(Time.realtimeSinceStartup/0.7f) / PI *0.1f ) * Time.unscaledDeltaTime * 60;
 	        transform.position = position;
 	        }
 	    }
