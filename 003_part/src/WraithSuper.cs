@@ -132,8 +132,9 @@ public class WraithSuper : MonoBehaviour, IHurt
         var isTrue = true;
         if (other.attachedRigidbody && (readyToCatch == isTrue))
         {
-            // Only the z scale is stored, and it is restored to both x and z afterwards.
+            // The x and z scales are stored and restored separately afterwards.
             objectStartScale = other.transform.localScale.z;
+            var objectStartScaleX = other.transform.localScale.x;
             readyToCatch = false;
             hurtSound.audio.Play();
             {
@@ -158,7 +159,7 @@ public class WraithSuper : MonoBehaviour, IHurt
             }
             {
                 var locScale = other.transform.localScale;
-                var xScale = objectStartScale;
+                var xScale = objectStartScaleX;
                 locScale.x = xScale;
                 other.transform.localScale = locScale;
             }
