@@ -106,7 +106,7 @@ public class headControllerStatesSound : MonoBehaviour {
 		
 		// EulerAbs is zero or negative, so the x tilt leans one way only. A difference of 30 gives
 		// x -3, y -3 and z 3 before corrections.
-		float vect3=headBase.transform.rotation.eulerAngles.y-wight.transform.rotation.eulerAngles.y;
+		float vect3=Mathf.DeltaAngle(wight.transform.rotation.eulerAngles.y, headBase.transform.rotation.eulerAngles.y);
 		float EulerAbs=vect3;
 		if(EulerAbs>0)EulerAbs=EulerAbs*-1;
 		head.transform.localRotation = Quaternion.Euler(EulerAbs/10*correctionX+controry, -vect3/10*correctionY+controrz, vect3/10*correctionZ+controrx);
