@@ -6,16 +6,16 @@ public class id : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 		{
-	    Quaternion rotation = transform.rotation;
-	    // These write raw quaternion parts, not angles; Unity normalizes the result when it is
-	    // set, so the values are not degrees.
+	    Vector3 rotation = transform.eulerAngles;
+	    // These write Euler angles in degrees, which Unity converts to a rotation when it is
+	    // set.
 	    rotation.x = 0;
-	    transform.rotation = rotation;
-	    rotation = transform.rotation;
+	    transform.eulerAngles = rotation;
+	    rotation = transform.eulerAngles;
 	    rotation.y = -90;
-	    transform.rotation = rotation;
-	    rotation = transform.rotation;
+	    transform.eulerAngles = rotation;
+	    rotation = transform.eulerAngles;
 	    rotation.z = 0;
-	    transform.rotation = rotation;
+	    transform.eulerAngles = rotation;
 		}	
 	}
