@@ -6,15 +6,15 @@ public class noRotationSamen : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 		{
-	    Quaternion rotation = transform.rotation;
-	    // These are quaternion parts, not Euler degrees; y is set twice and z is not changed.
+	    Vector3 rotation = transform.eulerAngles;
+	    // These are Euler degrees; x is set to 270, then y and z are cleared.
 	    rotation.x = 270;
-	    transform.rotation = rotation;
-	    rotation = transform.rotation;
+	    transform.eulerAngles = rotation;
+	    rotation = transform.eulerAngles;
 	    rotation.y = 0;
-	    transform.rotation = rotation;
-	    rotation = transform.rotation;
-	    rotation.y = 0;
-	    transform.rotation = rotation;
+	    transform.eulerAngles = rotation;
+	    rotation = transform.eulerAngles;
+	    rotation.z = 0;
+	    transform.eulerAngles = rotation;
 		}	
 	}
