@@ -180,6 +180,7 @@ public class AddForceAction: WightAction {
         base.Execute(context);
 
         var econtext = context as EmptyTargetWightActionContext;
+        forceTarget = null;
         if(applyTo == ApplyForceTo.Argument) {
             // apply to argument
             if(econtext.ContextTarget == null) {
@@ -200,8 +201,7 @@ public class AddForceAction: WightAction {
         } else {
             forceTarget = Core.rigidbody;
         }
-        // If no body was found, the body from an earlier execution stays set; that case does not
-        // abort.
+        // If no body was found, the action aborts.
         if(forceTarget == null) {
             Abort(context);
             return;
