@@ -42,9 +42,12 @@ public class BeaconMovementBehaviour : WightBehavior
         {
             Core.ExecuteAction(avoidAction, GetPushBeaconAvoidForce());
         }
+        else if (targetHelper.WalkTo == null)
+        {
+            Core.ExecuteAction(idleAction);
+        }
         else
         {
-            // Reads WalkTo without a null check.
             Core.ExecuteAction(followAction, targetHelper.WalkTo.transform.position - Core.transform.position);
         }
     }
@@ -70,7 +73,7 @@ public class BeaconMovementBehaviour : WightBehavior
         foreach (NewBeacon beacon in beacons)
         {
             if (beacon == null) continue;
-            Vector3 distToTarget = targetHelper.WalkTo.transform.position - Core.transform.position;
+            Vector3 distToTarget = targetHelper.WalkTo != null ? targetHelper.WalkTo.transform.position - Core.transform.position : Vector3.zero;
             if (beacon.InBeacon(Core.gameObject.transform.position))
             {
                 attraction += beacon.priority;
