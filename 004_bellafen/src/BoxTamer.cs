@@ -52,7 +52,7 @@ public class BoxTamer : MonoBehaviour {
 		// Zero inside the cushion, then grows linearly. A 20 degree error with cushion 5 and ramp
 		// 10 gives 1.5 times the force.
 		float multiplier = (Mathf.Max(0f, Mathf.Abs(delta) - cushion) / ramp);
-		target.AddTorque(Vector3.forward * -Mathf.Sign(delta) * force * multiplier);
+		target.AddTorque(Vector3.forward * Mathf.Sign(delta) * force * multiplier);
 	}
 	
 	protected float WrapAngle(float angle) {
