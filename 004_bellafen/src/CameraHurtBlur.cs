@@ -22,6 +22,7 @@ public class CameraHurtBlur : MonoBehaviour {
 	protected void OnDisable() {
 		if(blur != null) {
 			GlobalEvents.Bus.Consume<HitpointsEventArgs>("HITPOINTS_DECREASED", OnHitpointsDecreased, false);
+			blur.enabled = false;
 		}
 	}
 	
