@@ -23,8 +23,8 @@ public class CameraPan : MonoBehaviour {
 
 	protected void LateUpdate() {
 		transform.position += speed * Time.deltaTime * slowdown;
-		// slowdown falls linearly; e.g. 1 with factor 0.5 reaches 0 after 2 s and keeps falling
+		// slowdown falls linearly; e.g. 1 with factor 0.5 reaches 0 after 2 s and stays at 0
 		// after that.
-		slowdown -= slowdownFactor * Time.deltaTime;
+		slowdown = Mathf.Max(0f, slowdown - slowdownFactor * Time.deltaTime);
 	}
 }
