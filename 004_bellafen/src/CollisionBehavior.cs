@@ -27,9 +27,8 @@ public class CollisionBehavior : WightBehavior
     protected override void UpdateConsumers(bool register)
     {
         base.UpdateConsumers(register);
-        // Only the stay event is consumed, so the rules run on every physics step while contact
-        // lasts, not once on first contact.
-        events.Consume<CollisionEventArgs>("COLLISION_STAY", CollisionEnter, register);
+        // Only the enter event is consumed, so the rules run once on first contact.
+        events.Consume<CollisionEventArgs>("COLLISION_ENTER", CollisionEnter, register);
     }
 
     // Process collision if this component is enabled.
