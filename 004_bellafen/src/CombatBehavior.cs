@@ -252,7 +252,7 @@ public class CombatBehavior : WightBehavior {
 
                 var data = targetData[targetTransform];
 
-                if (!data.visible) {
+                if (!IsVisible(data)) {
                     continue;
                 }
 
