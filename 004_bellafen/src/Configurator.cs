@@ -270,9 +270,14 @@ public class Configurator : MonoBehaviour
     {
         if(persist && Application.isPlaying)
         {
-            // This stores the list reference itself, so later changes to enabledSets also show in
-            // the static list.
-            enabledPersistentSets = enabledSets;
+            // This copies the enabled state of this configurator's sets into the static list.
+            if(sets != null && enabledPersistentSets != null)
+            {
+                foreach(var configSet in sets)
+                {
+                    SyncEnabled(enabledSets, enabledPersistentSets, configSet.name);
+                }
+            }
         }
     }
 }
