@@ -68,6 +68,9 @@ public class ControlBehavior : WightBehavior
         // While the board is paused, raw keyboard mappings are not read, but board inputs above
         // still are.
         if (Board.IsPaused) {
+            foreach (var key in keys) {
+                key.pressed = false;
+            }
             return;
         }
 
