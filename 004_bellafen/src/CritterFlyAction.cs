@@ -193,8 +193,8 @@ public class CritterFlyAction: WightAction {
                 // object's Y scale.
                 float strength = Mathf.InverseLerp(maxAltitude * Core.transform.lossyScale.y, minAltitude * Core.transform.lossyScale.y, bottomHit.distance);
                 strength *= strength;
-                // Reads targets.LookAt without a null check.
-                if(Mathf.Sign(targets.LookAt.transform.position.x - Core.transform.position.x) == Mathf.Sign(bottomHit.normal.x)) {
+                // Reads targets.LookAt only when one is assigned.
+                if(targets.LookAt != null && Mathf.Sign(targets.LookAt.transform.position.x - Core.transform.position.x) == Mathf.Sign(bottomHit.normal.x)) {
                     Core.rigidbody.AddForce(bottomHit.normal * strength * altitudeForce, ForceMode.Force);
                 } else {
                     Core.rigidbody.AddForce(Vector3.Slerp(Vector3.up, bottomHit.normal, 0.5f) * strength * altitudeForce, ForceMode.Force);
