@@ -100,7 +100,7 @@ public class DestroyableObject : MonoBehaviour, IHurt {
 			tf.gameObject.layer = targetLayer;
 		}
 		
-		foreach(Transform child in tf) {
+		foreach(Transform child in tf.Cast<Transform>().ToArray()) {
 			UseRecursive(child);
 		}
 	}
