@@ -75,7 +75,7 @@ public class DoorTrigger : MonoBehaviour, IHurt
     protected void OnTriggerEnter(Collider other)
     {
         // Filter by object being entered into collider.
-        if (!other.gameObject.Is(triggerRelation)) {
+        if (!triggerOnEnter || !other.gameObject.Is(triggerRelation)) {
             return;
         }
 
