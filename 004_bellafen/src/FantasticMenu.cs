@@ -685,8 +685,8 @@ public class FantasticMenu : FantasticGUI
 			GUILayout.EndHorizontal();
 		}
 			
-		// bottomPadding is in lines, not pixels: 80 times lineHeight times guiScale.
-		GUILayout.Space(bottomPadding * lineHeight * guiScale);
+		// bottomPadding is in pixels, scaled by guiScale.
+		GUILayout.Space(bottomPadding * guiScale);
 	}
 	
 	#endregion
