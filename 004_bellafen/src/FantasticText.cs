@@ -125,6 +125,9 @@ public class FantasticText : FantasticGUI {
 	protected void FadeOut(System.Action onComplete = null)
 	{
 		FadeOut(fadeOut, () => {
+			if(triggerOnlyOnce) {
+				texts.Remove(this);
+			}
 			if(onComplete != null) {
 				onComplete();
 			}
