@@ -158,6 +158,7 @@ public class FenfireProjectile : Projectile, IHurt
 		// Zips at most once per zipByReloadTime; AttackZipByEnter starts the timer so it cannot
 		// zip right after activation.
 		if (lastZipTime + zipByReloadTime > Time.time) return;
+		if (Reference.Player == null) return;
 		Transform target = Reference.Player.transform;
 
 		float mySign = Mathf.Sign(target.forward.x);
