@@ -94,7 +94,7 @@ public class FollowBehavior : WightBehavior {
         }
         
         // Offsets keep advancing even when the relation check blocks following.
-        if (!string.IsNullOrEmpty(followRelation) && !relation.Allows(target.WalkTo.Is(followRelation))) {
+        if (target.WalkTo != null && !string.IsNullOrEmpty(followRelation) && !relation.Allows(target.WalkTo.Is(followRelation))) {
             return;
         }
         
