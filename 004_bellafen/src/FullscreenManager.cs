@@ -147,6 +147,7 @@ public class FullscreenManager : MonoBehaviour {
 		// A mode toggle is stored first, then the stored size for the new mode is applied.
 		if (wasFullscreen != Screen.fullScreen) {
 			FullscreenPref = Screen.fullScreen;
+			wasFullscreen = Screen.fullScreen;
 			ApplyPrefs();
 		}
 	}
