@@ -145,8 +145,8 @@ public class GuiTextureEvent : WightComponent {
 				if (Time.time-timer<guiController.decayTime) {
 					lerp = (Time.time-timer)/guiController.decayTime;
 					
-					to = defaultColor;
-					from = defaultColor;
+					to = guiController.clearColor;
+					from = guiController.clearColor;
 				} else {
 					timer = Time.time;
 					guiState = GuiState.sustain;
