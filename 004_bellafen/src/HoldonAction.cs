@@ -79,8 +79,9 @@ public class HoldonAction : WightAction
 		RaycastHit info;
 		// Moves the body up to whatever lies along the ray first, so the joint is anchored close
 		// to the surface.
-		if (Core.rigidbody.SweepTest(context.ray.direction, out info, context.ray.length)) {
-			Core.transform.position += (context.ray.direction * info.distance);
+		Vector3 direction = spatial.HorizontalDirection(context.ray.direction);
+		if (Core.rigidbody.SweepTest(direction, out info, spatial.ApplyScale(context.ray.length))) {
+			Core.transform.position += (direction * info.distance);
 		}
 		
 		HingeJoint joint = joints.AddJoint<HingeJoint>(JOINT_NAME);
