@@ -26,7 +26,7 @@ public class Lightning : MonoBehaviour {
 	}
 	
 	IEnumerator LightningLoop() {
-		while (loop) {
+		do {
 			yield return new WaitForSeconds(loopDelay);
 			// Waits each frame until a target exists.
 			while (!target) {
@@ -48,7 +48,7 @@ public class Lightning : MonoBehaviour {
 				renderer.material.mainTextureOffset = new Vector2(xVal, 0f);
 				yield return null;
 			}
-		}
+		} while (loop);
 		
 		Destroy(this.gameObject);
 	}
