@@ -39,9 +39,9 @@ public class MaterialLerp : MonoBehaviour {
 			float position;
 			do {
 				position = Mathf.Clamp01((Time.time - startTime) / toSecondDuration);
-				// 1-cos(pi*p) goes from 0 to 2, so the blend reaches the second material at p=0.5
-				// and goes past it after that.
-				renderer.material.Lerp(firstMaterial, secondMaterial, 1 - Mathf.Cos(position * Mathf.PI));
+				// (1-cos(pi*p))/2 goes from 0 to 1, so the blend eases into the second material
+				// at p=1.
+				renderer.material.Lerp(firstMaterial, secondMaterial, (1 - Mathf.Cos(position * Mathf.PI)) * 0.5f);
 				yield return null;
 			} while(position < 1);
 			
@@ -50,7 +50,7 @@ public class MaterialLerp : MonoBehaviour {
 			
 			do {
 				position = Mathf.Clamp01((Time.time - startTime) / toFirstDuration);
-				renderer.material.Lerp(secondMaterial, firstMaterial, 1 - Mathf.Cos(position * Mathf.PI));
+				renderer.material.Lerp(secondMaterial, firstMaterial, (1 - Mathf.Cos(position * Mathf.PI)) * 0.5f);
 				yield return null;
 			} while(position < 1);
 		}
