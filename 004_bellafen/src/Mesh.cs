@@ -71,6 +71,8 @@ public class MeshTemplate : MonoBehaviour, IMesh {
 
 	public bool destroyOnDisable = true;
 
+	private Mesh ownedMesh;
+
 	public Vector3[] vertices {
 		get { return _vertices; }
 		set { _vertices = value; }
@@ -120,10 +122,11 @@ public class MeshTemplate : MonoBehaviour, IMesh {
 	/// </summary>
 	public void LoadMesh() {
 		MeshFilter meshFilter = GetComponent<MeshFilter>();
-		// An existing shared mesh is reused; a new one is made only when the filter has none.
+		// A mesh made by this component is reused; otherwise a new one is made so meshes used elsewhere stay untouched.
 		Mesh mesh = meshFilter.sharedMesh;
-		if (mesh == null) {
+		if (mesh == null || mesh != ownedMesh) {
 			mesh = new Mesh();
+			ownedMesh = mesh;
 			// DontSave keeps the generated mesh out of the saved scene; the serialized arrays are
 			// the persisted copy.
 			mesh.hideFlags = HideFlags.DontSave;
