@@ -207,6 +207,7 @@ public class OldCombatBehavior : WightBehavior {
 			return;
 		
 		// Update own data
+		Vector2 previousOwnVelocity = lastOwnVelocity;
 		lastOwnVelocity = Core.rigidbody.velocity;
 		
 		// Own velocity is stored before this exit, so it stays one step old even while nothing is
@@ -216,14 +217,16 @@ public class OldCombatBehavior : WightBehavior {
 		
 		// Update target data
 		Transform[] targets = targetData.Keys.ToArray();
+		Dictionary<Transform, Vector2> previousVelocity = new Dictionary<Transform, Vector2>();
 		foreach (Transform target in targets) {
-			// Ignored targets keep their stale velocity and visibility, which keeps them out of
-			// the punch search below.
+			// Ignored targets keep their stale velocity and visibility; the ignore flag keeps them
+			// out of the punch search below.
 			if (target == null || targetData[target].rigidbody == null || targetData[target].ignore)
 				continue;
 			
 			TargetData data = targetData[target];
 			
+			previousVelocity[target] = data.lastVelocity;
 			data.lastVelocity = data.rigidbody.velocity;
 			
 			bool wasVisible = data.visible;
@@ -269,7 +272,7 @@ public class OldCombatBehavior : WightBehavior {
 			if (action.Channels.IsSet(WightChannelType.Movement))
 				ownVelocity2 = ownVelocity / 2.0f;
 			else
-				ownVelocity2 = ExtrapolateVelocity(lastOwnVelocity, ownVelocity, interval, ownMaxVelocity);
+				ownVelocity2 = ExtrapolateVelocity(previousOwnVelocity, ownVelocity, interval, ownMaxVelocity);
 			
 			// Extrapolate the velocity of each target and find out whether it'll hit us
 			foreach (Transform target in targets) {
@@ -278,7 +281,7 @@ public class OldCombatBehavior : WightBehavior {
 				
 				TargetData data = targetData[target];
 				
-				if (!data.visible)
+				if (!IsVisible(data))
 					continue;
 				
 				Vector2 targetVelocity = data.rigidbody.velocity;
@@ -287,7 +290,7 @@ public class OldCombatBehavior : WightBehavior {
 					continue;
 				
 				// Calculate acceleration of target and approximate its course
-				Vector2 targetVelocity2 = ExtrapolateVelocity(data.lastVelocity, targetVelocity, interval, data.maxVelocity);
+				Vector2 targetVelocity2 = ExtrapolateVelocity(previousVelocity[target], targetVelocity, interval, data.maxVelocity);
 				
 				// Calculate where the other object will be in the duration of our punch
 				Vector2 ownFuture = (targetVelocity - ownVelocity + (targetVelocity2 - ownVelocity2)) / 2.0f;
