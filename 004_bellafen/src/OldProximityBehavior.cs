@@ -181,11 +181,9 @@ public class OldProximityBehavior : WightBehavior {
 	}
 
 	protected void LostObject(GameObject obj, ProximityConfig config) {
-		// Trigger all onExit
-		foreach (ProximityConfig singleConfig in tracked[obj]) {
-			if (!string.IsNullOrEmpty(singleConfig.onExit))
-				Core.ExecuteAction(singleConfig.onExit, obj);
-		}
+		// Trigger onExit of the lost config
+		if (!string.IsNullOrEmpty(config.onExit))
+			Core.ExecuteAction(config.onExit, obj);
 		
 		tracked[obj].Remove(config);
 		
