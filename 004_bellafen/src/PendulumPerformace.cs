@@ -158,7 +158,7 @@ void Start () {
     yield return new WaitForSeconds(0.6f);
     
     if (weightObject) {
-      if (firstRopeElement.GetComponent<HingeJoint>()) {
+      if (firstRopeElement && firstRopeElement.GetComponent<HingeJoint>()) {
         Destroy(firstRopeElement.GetComponent<HingeJoint>());
       }
 
