@@ -213,7 +213,7 @@ public class PickupHelper : WightHelper {
 
         bool valid = pickupSlot.pickup != null;
         valid &= pickupSlot.instance != null;
-        valid &= slotParent == null || pickupSlot.instance.transform.parent == slotParent;
+        valid = valid && (slotParent == null || pickupSlot.instance.transform.parent == slotParent);
 
         return valid;
     }
