@@ -19,10 +19,10 @@ public class PickupSlotComponent : WightComponent
     protected override void UpdateConsumers(bool register)
     {
         base.UpdateConsumers(register);
-        // Registration always passes true and ignores register, so these consumers are also added
+        // Registration passes register, so these consumers are removed
         // when register is false.
-        events.Consume<PickupEventArgs>("PICKED_UP", OnPickup, true);
-        events.Consume<PickupEventArgs>("DROPPED", OnDrop, true);
+        events.Consume<PickupEventArgs>("PICKED_UP", OnPickup, register);
+        events.Consume<PickupEventArgs>("DROPPED", OnDrop, register);
     }
 
     protected void OnPickup(object sender, PickupEventArgs args)
