@@ -89,6 +89,18 @@ public class PlayerTargetBehavior : WightBehavior
             isRegistered = false;
             isDead = false;
         }
+        if (Reference.Player != oldPlayer && Reference.Player != null && !Reference.Player.Is("PlayerDead"))
+        {
+            // A new player starts with the configured use flags again.
+            if (deadRemoveWalkTo)
+            {
+                playerTarget.useForWalkTo = true;
+            }
+            if (deadRemoveLookAt)
+            {
+                playerTarget.useForLookAt = true;
+            }
+        }
         oldPlayer = Reference.Player;
     }
 
@@ -144,7 +156,7 @@ public class PlayerTargetBehavior : WightBehavior
         isDead = true;
         if (deadRemoveWalkTo)
         {
-            // This changes the shared config, so the flags stay off for later players too.
+            // This changes the shared config until the player changes.
             playerTarget.useForWalkTo = false;
         }
         if (deadRemoveLookAt)
