@@ -251,10 +251,12 @@ public class ProximityHelper : WightHelper
 			// repeats until a non-empty result clears the flag.
 			for (var i = 0; i < this.proximityRequests.Count; i++) {
 				var req = this.proximityRequests[i];
-				this.ProcessEmpty(ref req);
 				// The request is a struct, so the changed emptyResult flag must be written back
-				// into the list.
-				this.proximityRequests[i] = req;
+				// into the list, before the callback runs as the callback may change the list.
+				var flagged = req;
+				flagged.emptyResult = true;
+				this.proximityRequests[i] = flagged;
+				this.ProcessEmpty(ref req);
 			}
 			return;
 		}
@@ -275,8 +277,10 @@ public class ProximityHelper : WightHelper
 					break;
 			}
 			if (count == 0) {
+				var flagged = req;
+				flagged.emptyResult = true;
+				this.proximityRequests[i] = flagged;
 				this.ProcessEmpty(ref req);
-				this.proximityRequests[i] = req;
 				continue;
 			}
 
@@ -310,8 +314,10 @@ public class ProximityHelper : WightHelper
 			
 			// Check if there are any left
 			if (result.Length == 0) {
+				var flagged = req;
+				flagged.emptyResult = true;
+				this.proximityRequests[i] = flagged;
 				this.ProcessEmpty(ref req);
-				this.proximityRequests[i] = req;
 				continue;
 			}
 			
