@@ -81,7 +81,7 @@ public class RandomDecision : WightDecision
 			// The last weighted action is preferred in that case.
 			if (!found)
 			{
-				if (weightedActions != null)
+				if (weightedActions != null && weightedActions.Length > 0)
 				{
 					action = weightedActions[weightedActions.Length - 1].action;
 				}
