@@ -33,7 +33,7 @@ public class RayAvoidBehavior : WightBehavior {
 		Vector3 normal = args.Info.normal;
 		float dot = Vector3.Dot(vel, normal);
 		// Moving away from or parallel to the surface needs no avoidance.
-		if(dot > 0)
+		if(dot >= 0)
 			return;
 		
 		// Time until contact, measured to groundDistance short of the hit; e.g. distance 1.3,
