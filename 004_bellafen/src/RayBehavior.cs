@@ -39,7 +39,7 @@ public class RayBehavior : WightBehavior {
 		if(args.Name == rayName && !string.IsNullOrEmpty(hitAction)) {
 			GameObject go = args.Info.collider.PhysicsRoot();
 			// Hits rejected by the collision or relation filters fall through to the miss action.
-			if(onlyWithCollision && (go.layer & layers.DefaultCollisionMask) == 0) {
+			if(onlyWithCollision && ((1 << go.layer) & layers.DefaultCollisionMask) == 0) {
 				OnRayMiss(sender, args);
 				return;
 			}
