@@ -143,7 +143,7 @@ public class RaySpear : MonoBehaviour {
                         var t = (ray.origin.y - point.y) / ray.direction.y;
                         var x = point.x + ray.direction.x * t - ray.origin.x;
                         
-                        if (this.border == Math.Sign(x) && !this.rayHits.Contains(c.collider.PhysicsRoot()))
+                        if (!float.IsNaN(x) && this.border == Math.Sign(x) && !this.rayHits.Contains(c.collider.PhysicsRoot()))
                         {
                             this.spared.Add(root);
                             continue;
