@@ -20,12 +20,17 @@ public class RopeSplineRenderer : MonoBehaviour
 
 	void LateUpdate () 
 	{ 
-		// With no control transforms the rope is cleared; later steps index controlTransforms[0]
+		// With fewer than two control transforms the rope is cleared; later steps index controlTransforms[0]
 		// and [1], so at least two entries are needed past this point.
-		if (controlTransforms.Length == 0)
+		if (controlTransforms.Length < 2)
 		{
+			if (!pe)
+			{
+				pe = GetComponent<ParticleSystem>();
+				pe.Pause();
+			}
 			particles = null;
-			pe.SetParticles(particles, 0);
+			pe.SetParticles(new ParticleSystem.Particle[0], 0);
 			return;
 		}
 		
