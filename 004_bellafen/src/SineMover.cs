@@ -55,7 +55,10 @@ public class SineMover : MonoBehaviour
         Vector3 offset = Vector3.zero;
         foreach (SineWave wave in waves) {
             // One full cycle lasts 4*amplitude/speed seconds, so the mean speed matches speed;
-            // amplitude 1 and speed 2 give a 2-second period. Zero amplitude divides by zero.
+            // amplitude 1 and speed 2 give a 2-second period. Zero amplitude adds nothing and is skipped.
+            if (wave.amplitude == 0f) {
+                continue;
+            }
             wave.time += 2*Mathf.PI / (4*wave.amplitude / wave.speed) * Time.deltaTime;
             offset += wave.axis * Mathf.Sin(wave.time) * wave.amplitude;
         }
