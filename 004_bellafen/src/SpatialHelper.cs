@@ -52,13 +52,13 @@ public class SpatialHelper : WightHelper
 		public float sightAngle = 45;
 
 		/// <summary>
-		/// True only when the four multipliers add up to at least 4, e.g. all at 1, and then the
-		/// angle test is skipped. Values above 1 in one sector can make up for lower values in
-		/// another.
+		/// True only when all four multipliers are 1, and then the
+		/// angle test is skipped. A value other than 1 in any sector keeps the angle test in
+		/// place.
 		/// </summary>
 		public bool FullSight()
 		{
-			return this.front + this.behind + this.above + this.below >= 4;
+			return this.front == 1 && this.behind == 1 && this.above == 1 && this.below == 1;
 		}
 	}
 
