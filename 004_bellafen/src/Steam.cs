@@ -32,6 +32,7 @@ public class Steam : MonoBehaviour, IAchieve, IStore, ISpeak
 	protected bool storeStats;
 	
 	private Dictionary<string, string> storage;
+	private bool storageLoadFailed;
 	
 	protected void Start()
 	{
@@ -117,7 +118,7 @@ public class Steam : MonoBehaviour, IAchieve, IStore, ISpeak
 				LoadStorage();
 				
 				// bind
-				Storage.RegisterService(this);
+				if (!storageLoadFailed) Storage.RegisterService(this);
 			}
 		}
 		
@@ -214,8 +215,11 @@ public class Steam : MonoBehaviour, IAchieve, IStore, ISpeak
 					storage = bf.Deserialize(ms) as Dictionary<string, string>;
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				// keep the cloud file as it is rather than replacing it with an empty dictionary
+				storageLoadFailed = true;
+				Debug.LogException(e);
 			}
 		}
 		
@@ -228,6 +232,8 @@ public class Steam : MonoBehaviour, IAchieve, IStore, ISpeak
 	
 	private void SaveStorage()
 	{
+		if (storageLoadFailed) return;
+		
 		try
 		{
 			using (MemoryStream ms = new MemoryStream())
