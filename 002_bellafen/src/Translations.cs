@@ -298,8 +298,11 @@ public class Translations : MonoBehaviour {
 	/// </summary>
 	/// <param name="service">Service.</param>
 	public static void RemoveService (ISpeak service) {
-		// activeSpeaker is not recomputed, so a removed service can stay active.
+		// activeSpeaker is recomputed, so a removed service does not stay active.
 		speakers.Remove(service);
+		activeSpeaker = speakers
+			.OrderByDescending(s => s.ServicePriority)
+			.FirstOrDefault();
 	}
 
 

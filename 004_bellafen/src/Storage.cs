@@ -102,7 +102,8 @@ public class Storage
 	
 	public static void RemoveService(IStore service)
 	{
-		// activeStore is not recomputed here, so a removed store can still serve reads.
+		// activeStore is recomputed so reads move to the highest remaining service.
 		stores.Remove(service);
+		activeStore = stores.OrderByDescending(s => s.ServicePriority).FirstOrDefault();
 	}
 }
