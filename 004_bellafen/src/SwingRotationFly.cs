@@ -15,7 +15,7 @@ public class SwingRotationFly : VisibleMonoBehaviour {
 	protected void Update () {
 			// The swing is switched off while the fly is upright or spinning fast. The delta
 			// approach then unwinds the current offset.
-			if(fly.transform.eulerAngles.x <90 && fly.transform.eulerAngles.x > -90 || fly.rigidbody.angularVelocity.magnitude > 5){
+			if(Vector3.Angle(fly.transform.up, Vector3.up) < 90 || fly.rigidbody.angularVelocity.magnitude > 5){
 				currentAmplitude = 0;
 			}
 			else{
