@@ -76,7 +76,7 @@ public class TargetHelper : WightHelper
         float time = data.Value;
         // Children past their removeAfter time are dropped as the merge runs; the array copy lets
         // the dictionary change inside the loop.
-        if (time + config.removeAfter < Time.time) {
+        if (config.removeAfter > 0f && time + config.removeAfter < Time.time) {
           children.Remove(config);
           continue;
         }
