@@ -145,6 +145,7 @@ public class Trampoline : MonoBehaviour, IHurt {
 		// Keys are copied because LooseSquisher changes the dictionary during the loop.
 		foreach(Rigidbody rb in squishers.Keys.ToArray()) {
 			if(!ValidSquisher(rb)) {
+				ReleasePlayer(rb);
 				LooseSquisher(rb);
 				continue;
 			}
@@ -194,6 +195,7 @@ public class Trampoline : MonoBehaviour, IHurt {
 		foreach(Rigidbody rb in squishers.Keys.ToArray()) {
 
 			if(!ValidSquisher(rb)) {
+				ReleasePlayer(rb);
 				LooseSquisher(rb);
 				continue;
 			}
@@ -300,6 +302,12 @@ public class Trampoline : MonoBehaviour, IHurt {
 		return squisher != null 
 			&& !squisher.isKinematic && squisher.gameObject.activeInHierarchy
 			&& squishers[squisher].collider != null;
+	}
+
+	private void ReleasePlayer(Rigidbody squisher) {
+		SquisherInfo info = squishers[squisher];
+		if(info.grounding != null) info.grounding.OverrideGrounding(gameObject, null);
+		if(info.jumpAction != null) info.jumpAction.enabled = true;
 	}
 
 	protected void LooseSquisher(Rigidbody squisher) {
