@@ -96,6 +96,7 @@ public class TrampolineOld : MonoBehaviour
 
 	protected void Update ()
 	{
+		RemoveGone();
 		if (squishers.Count > 0) {
 
 			if (Animate.Has(squashHelper)) {
@@ -145,6 +146,7 @@ public class TrampolineOld : MonoBehaviour
 
 	protected void FixedUpdate ()
 	{
+		RemoveGone();
 		// Copied to an array first because Fling writes into the dictionary while it is iterated.
 		KeyValuePair<Rigidbody, SquisherInfo>[] items = squishers
 			.Where(pair => {
@@ -156,6 +158,13 @@ public class TrampolineOld : MonoBehaviour
 
 		foreach (KeyValuePair<Rigidbody, SquisherInfo> pair in items) {
 			Fling(pair.Key);
+		}
+	}
+
+	private void RemoveGone ()
+	{
+		foreach (Rigidbody key in squishers.Keys.Where(k => k == null || !k.gameObject.activeInHierarchy).ToArray()) {
+			squishers.Remove(key);
 		}
 	}
 
