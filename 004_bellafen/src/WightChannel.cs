@@ -140,7 +140,13 @@ public class WightChannel : IWightChannelInternal {
 	public bool FinishAction(IWightAction finishAction) {
 		// Only the action now loaded can clear the channel; any other request returns false.
 		if (action == finishAction) {
+			WightActionContext finishContext = context;
 			action.Finish(context);
+
+			// The finished event may already have cleared the channel.
+			if (context != finishContext) {
+				return true;
+			}
 			
 			lastAction = action;
 			lastContext = context;
