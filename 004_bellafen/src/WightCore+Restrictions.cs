@@ -94,7 +94,7 @@ public class TriggerRestriction : WightModuleRestriction {
 		if (triggerCollider != null) {
 			return triggers.IsInTrigger(triggerCollider);
 		} else {
-			return triggers.IsInTrigger(triggerName);
+			return !string.IsNullOrEmpty(triggerName) && triggers.IsInTrigger(triggerName);
 		}
 	}
 
@@ -104,7 +104,7 @@ public class TriggerRestriction : WightModuleRestriction {
 			return true;
 		}
 		// Name match
-		if (triggerName != null && collider.name.IndexOf(triggerName, System.StringComparison.OrdinalIgnoreCase) >= 0) {
+		if (!string.IsNullOrEmpty(triggerName) && collider.name.IndexOf(triggerName, System.StringComparison.OrdinalIgnoreCase) >= 0) {
 			return true;
 		}
 
