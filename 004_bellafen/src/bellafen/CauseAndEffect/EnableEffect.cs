@@ -49,7 +49,7 @@ namespace bellafen.CauseAndEffect {
 					else if (component is Rigidbody) {
 						var rb = component as Rigidbody;
 						// Enable clears isKinematic and Disable sets it.
-						rb.isKinematic = !State(rb.isKinematic);
+						rb.isKinematic = !State(!rb.isKinematic);
 					}
 					else {
 						Debug.LogError("EnableEffect: Cannot enable/disable type: " + enableType);
