@@ -142,7 +142,21 @@ namespace Bellafen.ColliderVisualizer
 		protected override void UpdateChild ()
 		{
 			this.child.localPosition = this.targetCollider.center;
-			this.child.localScale = Vector3.one * this.targetCollider.radius;
+			// A capsule mesh of diameter 1 and height 2 along Y is assumed.
+			var diameter = this.targetCollider.radius * 2f;
+			var length = Mathf.Max (this.targetCollider.height, diameter) * 0.5f;
+			this.child.localScale = new Vector3 (diameter, length, diameter);
+			switch (this.targetCollider.direction) {
+			case 0:
+				this.child.localRotation = Quaternion.Euler (0f, 0f, 90f);
+				break;
+			case 2:
+				this.child.localRotation = Quaternion.Euler (90f, 0f, 0f);
+				break;
+			default:
+				this.child.localRotation = Quaternion.identity;
+				break;
+			}
 		}
 	}
 
