@@ -86,8 +86,8 @@ namespace bellafen.Titles
                 if (!displays.ContainsKey(displayIdentifier))
                 {
                     Debug.LogError("No display with identifier " + displayIdentifier + " registered.");
-                    // Left with display null and currentChapter advanced, so playback stalls
-                    // without firing OnTitlesEnded.
+                    // The chapter is skipped, and playback moves on to the next one.
+                    PlayNextChapter();
                     return;
                 }
                 display = displays[displayIdentifier];
@@ -181,7 +181,7 @@ namespace bellafen.Titles
         private static readonly string[] CHAPTER_SEPARATORS = new string[] { "----" };
         private static readonly string[] NEWLINES = new string[] { "\r\n", "\n" };
         private static readonly Regex COMMENT_REGEX = new Regex(@"^\s*(#|\/\/)");
-        private static readonly Regex CHAPTER_ATTR_REGEX = new Regex(@"^\s*(\w+)\s*=\s*(.*)\s*$");
+        private static readonly Regex CHAPTER_ATTR_REGEX = new Regex(@"^\s*(\w+)\s*=\s*(.*?)\s*$");
         /// <summary>
         /// Either &lt;name&gt; or &lt;key:value, key:value…&gt;. In the second form the first pair
         /// gives the fragment type and its main attribute, e.g. &lt;image:logo, scale:2&gt; gives
