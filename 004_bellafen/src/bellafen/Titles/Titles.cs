@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -98,9 +99,9 @@ namespace bellafen.Titles {
 					}
 					if (field.FieldType == typeof(float)) {
 						float f;
-						// The parse uses the current culture, so the decimal separator depends on
-						// the system locale.
-						if (!float.TryParse(str, out f)) {
+						// The parse uses the invariant culture, so a period is the decimal separator
+						// whatever the system locale.
+						if (!float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f)) {
 							logError("Failed to parse string value '{0}' to float for field '{1}'", str, field.Name);
 						} else {
 							field.SetValue(instance, f);
@@ -318,6 +319,7 @@ namespace bellafen.Titles {
 		/// Checks for skip key inputs.
 		/// </summary>
 		protected IEnumerator SkipCoroutine() {
+			var thisChapter = chapter;
 			// Keys are split on spaces; each name is tried as a Unity KeyCode first, then as an
 			// InputName, and names matching neither are logged and dropped.
 			var keyNames = attributes.skipKeys.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -344,7 +346,7 @@ namespace bellafen.Titles {
 				yield return Wait.ForUnscaledSeconds(state.Host, attributes.skipOnlyAfter);
 			}
 
-			while (!skipped) {
+			while (!skipped && !ended && chapter == thisChapter) {
 				foreach (var k in keys) {
 					if (UnityEngine.Input.GetKeyDown(k)) {
 						skipped = true;
@@ -418,9 +420,13 @@ namespace bellafen.Titles {
 		/// Fade display to a target alpha.
 		/// </summary>
 		protected IEnumerator FadeTo(float targetAlpha, float duration) {
-			// A zero or negative duration returns without touching alpha, so the group keeps its
-			// current alpha instead of jumping to the target.
-			if (mainGroup.alpha == targetAlpha || duration <= 0f) yield break;
+			// A zero or negative duration sets the target alpha at once, without a fade.
+			if (mainGroup.alpha == targetAlpha) yield break;
+			if (duration <= 0f) {
+				++fadeId;
+				mainGroup.alpha = targetAlpha;
+				yield break;
+			}
 
 			// Each fade takes a new id; an older fade still looping sees the id change, stops, and
 			// leaves alpha to the newest fade.
@@ -484,7 +490,9 @@ namespace bellafen.Titles {
 				IFragmentDisplay disp;
 				if (state.FragmentDisplays.TryGetValue(frags[i].type, out disp)) {
 					var rect = disp.Create(frags[i], state);
-					if (lineRect != null) {
+					if (rect == null) {
+						// Nothing created, skip
+					} else if (lineRect != null) {
 						rect.SetParent(lineRect, false);
 					} else {
 						// If the first fragment fails to create, a later fragment's rect becomes
