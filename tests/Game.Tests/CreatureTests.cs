@@ -281,4 +281,80 @@ public class CreatureTests : HostFixture
 		Assert.Equal (new[] { "hit", "critical" }, logged);
 		Assert.True (creature == null);
 	}
+
+	public class CountingAction : WightAction
+	{
+		public int runs;
+
+		public override void Execute (WightActionContext context)
+		{
+			base.Execute (context);
+			runs++;
+			Complete (context);
+		}
+	}
+
+	[Fact]
+	public void AKeyReleasedWhileTheBoardIsPausedNoLongerFiresItsAction ()
+	{
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			player.AddComponent<CountingAction> ().type = "count";
+			player.GetComponent<ControlBehavior> ().keys = new[] {
+				new ControlBehavior.KeyInputMapping { key = "k", action = "count", sustainTime = float.PositiveInfinity }
+			};
+		});
+		var counter = player.GetComponent<CountingAction> ();
+		Input.Press (KeyCode.K);
+		Host.Run (5);
+		Assert.True (counter.runs > 0);
+		bellafen.Input.Switch.Board.IsPaused = true;
+		Input.Release (KeyCode.K);
+		Host.Run (2);
+		var runs = counter.runs;
+		Host.Run (30);
+		Assert.Equal (runs, counter.runs);
+	}
+
+	[Fact]
+	public void AHurtBlurCutShortByDisablingEndsAndTheNextHurtBlursAgain ()
+	{
+		Camera camera = null;
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			camera = Levels.CameraRig ();
+			new GameObject ("Reference").AddComponent<Reference> ();
+			camera.gameObject.AddComponent<CameraMotionBlur> ().enabled = false;
+			camera.gameObject.AddComponent<CameraHurtBlur> ();
+		});
+		var blur = camera.GetComponent<CameraMotionBlur> ();
+		var core = player.GetComponent<WightCore> ();
+		GlobalEvents.Bus.Fire ("HITPOINTS_DECREASED", core, new HitpointsEventArgs (9, 8));
+		Host.Run (5);
+		Assert.True (blur.enabled);
+		camera.gameObject.SetActive (false);
+		Host.Run (2);
+		camera.gameObject.SetActive (true);
+		Host.Run (2);
+		Assert.False (blur.enabled);
+		GlobalEvents.Bus.Fire ("HITPOINTS_DECREASED", core, new HitpointsEventArgs (8, 7));
+		Host.Run (5);
+		Assert.True (blur.enabled);
+	}
+
+	[Fact]
+	public void CreaturesWithoutAWalkTargetIdleWithoutErrors ()
+	{
+		var errors = Errors ();
+		Scene (Vector3.up, new Vector3 (40, 1, 0), setup: () => {
+			creature.AddComponent<FollowBehavior> ().followRelation = "Player";
+			var beacon = new GameObject ("Beacon").AddComponent<NewBeacon> ();
+			beacon.transform.position = new Vector3 (80, 1, 0);
+			var walker = Levels.Creature (new Vector3 (-40, 1, 0)).AddComponent<BeaconMovementBehaviour> ();
+			walker.beacons = new[] { beacon };
+			walker.idleAction = "idle";
+			walker.followAction = "follow";
+			walker.avoidAction = "avoid";
+		});
+		Host.Run (120);
+		Assert.Empty (errors);
+	}
 }

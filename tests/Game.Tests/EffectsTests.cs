@@ -284,4 +284,52 @@ public class EffectsTests : HostFixture
 		Assert.Equal (new Vector3 (1, -2, 0), bounds.min);
 		Assert.Equal (new Vector3 (5, 2, 0), bounds.max);
 	}
+
+	[Fact]
+	public void AFenfireThatZipsByWaitsQuietlyWhileThereIsNoPlayer ()
+	{
+		var errors = Errors ();
+		Host.Build (() => {
+			var fenfire = new GameObject ("Fenfire");
+			fenfire.AddComponent<SphereCollider> ();
+			fenfire.AddComponent<Rigidbody> ().useGravity = false;
+			var projectile = fenfire.AddComponent<FenfireProjectile> ();
+			projectile.enableZipBy = true;
+			projectile.zipByReloadTime = 0.1f;
+		});
+		Host.Run (30);
+		Assert.Empty (errors);
+	}
+
+	[Fact]
+	public void ARopeWithNoOrOneControlIsClearedWithoutErrors ()
+	{
+		var errors = Errors ();
+		Host.Build (() => {
+			var none = new GameObject ("rope none");
+			none.AddComponent<ParticleSystem> ();
+			none.AddComponent<RopeSplineRenderer> ().controlTransforms = new Transform[0];
+			var one = new GameObject ("rope one");
+			one.AddComponent<ParticleSystem> ();
+			one.AddComponent<RopeSplineRenderer> ().controlTransforms = new[] { new GameObject ("end").transform };
+		});
+		Host.Run (5);
+		Assert.Empty (errors);
+	}
+
+	[Fact]
+	public void ASineMoverWithAStillWaveMovesByItsOtherWave ()
+	{
+		GameObject go = null;
+		Host.Build (() => {
+			go = new GameObject ("mover");
+			go.AddComponent<SineMover> ().waves = new[] {
+				new SineMover.SineWave { axis = Vector3.up, amplitude = 0f, speed = 1f },
+				new SineMover.SineWave { axis = Vector3.right, amplitude = 1f, speed = 2f },
+			};
+		});
+		Host.Run (10);
+		Assert.True (go.transform.position.x > 0f);
+		Assert.Equal (0f, go.transform.position.y);
+	}
 }

@@ -61,6 +61,17 @@ public abstract class HostFixture : IDisposable
 		Host.Run (frames);
 	}
 
+	/// The errors and exceptions that the game logs from now on.
+	protected static System.Collections.Generic.List<string> Errors ()
+	{
+		var errors = new System.Collections.Generic.List<string> ();
+		Application.logMessageReceived += (message, trace, type) => {
+			if (type == LogType.Error || type == LogType.Exception)
+				errors.Add (message);
+		};
+		return errors;
+	}
+
 	protected static bool Drew (string text)
 	{
 		return GUI.LastFrameText.Contains (text);

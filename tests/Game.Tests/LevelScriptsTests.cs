@@ -13,16 +13,6 @@ public class LevelScriptsTests : HostFixture
 		public HurtResponse ReceiveHurt (MonoBehaviour sender, HurtType type) { hurts.Add (type); return HurtResponse.Received; }
 	}
 
-	static List<string> Errors ()
-	{
-		var errors = new List<string> ();
-		Application.logMessageReceived += (message, trace, type) => {
-			if (type == LogType.Error || type == LogType.Exception)
-				errors.Add (message);
-		};
-		return errors;
-	}
-
 	/// The start's play level, with the input board that the title leaves; returns the player.
 	static GameObject Level1 ()
 	{
@@ -313,5 +303,26 @@ public class LevelScriptsTests : HostFixture
 		Assert.True (GameObject.Find ("Spear(Clone)").transform.position.y > 5f);
 		Assert.True (pseudo == null);
 		Assert.True (shooter == null);
+	}
+
+	[Fact]
+	public void AOneShotStageTriggerFiresOnceWhenThePlayerStepsInTwiceDuringItsDelay ()
+	{
+		GameObject player = null;
+		Host.Build (() => {
+			var stages = Box ("Stages", Vector3.zero, trigger: true).AddComponent<TriggerGameObject1> ();
+			stages.instantiate1 = Host.Prefab (new GameObject ("Spark"));
+			stages.delay = 2;
+			player = Box ("Player", new Vector3 (0, 10, 0), body: true);
+			player.rigidbody.isKinematic = true;
+		});
+		Host.Run (2);
+		player.transform.position = Vector3.zero;
+		Host.Run (10);
+		player.transform.position = new Vector3 (0, 10, 0);
+		Host.Run (10);
+		player.transform.position = Vector3.zero;
+		Host.Run (10);
+		Assert.Equal (1, Object.FindObjectsOfType<Transform> ().Count (t => t.name == "Spark(Clone)"));
 	}
 }

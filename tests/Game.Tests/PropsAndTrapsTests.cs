@@ -211,4 +211,62 @@ public class PropsAndTrapsTests : HostFixture
 		Host.Run (10);
 		Assert.True ((stick.transform.position - log.transform.position - offset).magnitude < 0.1f);
 	}
+
+	[Fact]
+	public void ABorderSpearFlyingLevelPastABoxBehindItFliesOnWithoutErrors ()
+	{
+		var errors = Errors ();
+		RaySpear spear = null;
+		Host.Build (() => {
+			Box ("Box", new Vector3 (-2.5f, 0, 0));
+			spear = new GameObject ("Spear").AddComponent<RaySpear> ();
+			spear.activationDistance = 0f;
+		});
+		spear.Shoot (new Vector3 (5, 0, 0), new System.Collections.Generic.HashSet<GameObject> (), 1);
+		Host.Run (10);
+		Assert.Empty (errors);
+		Assert.True (spear.transform.position.x > 0.5f);
+	}
+
+	[Fact]
+	public void APlayerMadeKinematicOnTheTrampolineGetsItsGroundingBack ()
+	{
+		PlayLevel ();
+		var player = GameObject.Find ("Player");
+		player.transform.position = new Vector3 (20, 4, 0);
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		var squishers = (System.Collections.IDictionary)typeof(Trampoline).GetField ("squishers", flags).GetValue (Object.FindObjectOfType<Trampoline> ());
+		var grounding = player.GetComponent<WightCore> ().GetHelper<GroundingHelper> ();
+		for (var i = 0; i < 300 && !squishers.Contains (player.rigidbody); i++)
+			Host.Step ();
+		Assert.True (squishers.Contains (player.rigidbody));
+		player.rigidbody.isKinematic = true;
+		Host.Run (2);
+		Assert.False (squishers.Contains (player.rigidbody));
+		// the trampoline's "grounded, can't jump" override is lifted, not left on for good
+		Assert.Null (typeof(GroundingHelper).GetField ("overrideGrounding", flags).GetValue (grounding));
+	}
+
+	[Fact]
+	public void TheOldTrampolineForgetsABodyDestroyedOnIt ()
+	{
+		GameObject body = null;
+		Host.Build (() => {
+			var trampoline = new GameObject ("Trampoline");
+			var squash = new GameObject ("SquashHelper");
+			squash.transform.parent = trampoline.transform;
+			new GameObject ("Visual").transform.parent = squash.transform;
+			var bouncer = new GameObject ("Bouncer");
+			bouncer.transform.parent = trampoline.transform;
+			bouncer.AddComponent<SphereCollider> ().isTrigger = true;
+			bouncer.AddComponent<TrampolineOld> ();
+			body = Box ("Body", new Vector3 (0, 0.5f, 0), body: true);
+			body.rigidbody.useGravity = false;
+		});
+		Host.Run (2);
+		var errors = Errors ();
+		Object.Destroy (body);
+		Host.Run (5);
+		Assert.Empty (errors);
+	}
 }

@@ -183,4 +183,20 @@ public class ShellTests : HostFixture, IDisposable
 		Host.Run (40);
 		Assert.False (blur.enabled);
 	}
+
+	[Fact]
+	public void ASkipKeyDoesNotEndALaterChapterThatCannotBeSkipped ()
+	{
+		Directory.CreateDirectory (dataFolder);
+		File.WriteAllText (Path.Combine (dataFolder, "titles.txt"), "display = fade\nskip = true, skipOnlyAfter = 1\n----\nfade = 0.1, hold = 0.2\nFirst\n----\nskip = false, fade = 0.1, hold = 3\nSecond\n");
+		Levels.Register ();
+		Host.LoadFirst (2);
+		for (var i = 0; i < 300 && !Drew ("Second"); i++)
+			Host.Step ();
+		// past the first chapter's skipOnlyAfter, Escape must not end the second, unskippable one
+		Host.Run (60);
+		Key (KeyCode.Escape, 30);
+		Assert.Equal ("Intro", Application.loadedLevelName);
+		Assert.True (Drew ("Second"));
+	}
 }

@@ -105,4 +105,22 @@ public class TranslationsAndStorageTests : HostFixture
 		Assert.Equal (new[] { player.transform }, StrangeIndex.SharedInstance.Find (0, 20, "Player", "Stone").Select (i => i.Target).Distinct ());
 		Assert.Equal (new[] { bear.transform }, StrangeIndex.SharedInstance.Find (90, 120, "Player", "Stone").Select (i => i.Target).Distinct ());
 	}
+
+	public class Holder : MonoBehaviour
+	{
+		public System.Collections.Generic.List<int> counts;
+		public string[] names = { null };
+	}
+
+	[Fact]
+	public void AnUnsetListAndAnArrayOfOneNullAreSerializedAndReadBack ()
+	{
+		var go = new GameObject ("Saved");
+		// the stand-in's AddComponent fills list fields, as Unity's serializer does
+		go.AddComponent<Holder> ().counts = null;
+		var copy = (GameObject)UnitySerializer.SharedInstance.Deserialize (UnitySerializer.SharedInstance.Serialize (go))[0];
+		var read = copy.GetComponent<Holder> ();
+		Assert.Null (read.counts);
+		Assert.Equal (new string[] { null }, read.names);
+	}
 }
