@@ -1,6 +1,5 @@
 using IEnumerator = System.Collections.IEnumerator;
 using UnityEngine;
-using HashTable = System.Collections.Hashtable;
 
 public class EatAction : WightAction
 {

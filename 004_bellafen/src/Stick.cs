@@ -1,7 +1,6 @@
 using UnityEngine;
 using Bellafen.Tweener;
 using Bellafen.Tweener.Core;
-using TimeCount = System.Int32;
 
 public class Stick : MonoBehaviour
 {

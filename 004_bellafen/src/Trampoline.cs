@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TimeCount = System.Int32;
 using Bellafen.Tweener.Core;
 using Bellafen.Tweener;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PEventArgs = System.EventArgs;
+using EventArgs = System.EventArgs;
 
 // === Restrictions ===
 [System.Serializable]
@@ -26,7 +26,7 @@ public class TimeRestriction : WightModuleRestriction {
 		// enable.
 		OnModuleEnabled(Module, null);
 	}
-	public void OnModuleEnabled(object sender, PEventArgs args) {
+	public void OnModuleEnabled(object sender, EventArgs args) {
 		// Start a timer
 		Core.StartCoroutine(RestrictionCoroutine());
 	}
