@@ -92,13 +92,13 @@ public class Hurt : MonoBehaviour
     
     // Should the target stop and play a hurt animation? Return strength
     public static int Damage(HurtType type) {
-        if (((int)type & (1 << 23)) > 0) {
+        if ((type & HurtType.HurtCategory3) != 0) {
             return 3;
         }
-        if (((int)type & (1 << 22)) > 0) {
+        if ((type & HurtType.HurtCategory2) != 0) {
             return 2;
         }
-        if (((int)type & (1 << 21)) > 0) {
+        if ((type & HurtType.HurtCategory1) != 0) {
             return 1;
         }
         

@@ -237,11 +237,11 @@ public class BansheeOld : MonoBehaviour, IHurt
         if (hitpoints < 1)
         {
             StartCoroutine_Auto(Die());
-            h = (HurtResponse)33792;
+            h = HurtResponse.Dead | HurtResponse.Hurt;
         }
         else
         {
-            h = (HurtResponse)1024;
+            h = HurtResponse.Hurt;
         }
 		return h;
     }

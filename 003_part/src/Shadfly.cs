@@ -209,16 +209,16 @@ public class Shadfly : Critter
         // For invincibleTime seconds after spawning, every hurt is ignored.
         if (!(invincibleTimer <= Time.time))
         {
-            h = (HurtResponse)0;
+            h = HurtResponse.None;
         }
         else if (Hurt.Category(type) == Hurt.Somethingisgood)
         {
-            h = (HurtResponse)0;
+            h = HurtResponse.None;
         }
         else if (Hurt.Category(type) == Hurt.Somethingisclose)
         {
             this.StartCoroutine_Auto(Flee());
-            h = (HurtResponse)1024;
+            h = HurtResponse.Hurt;
         }
         else
         {
@@ -228,11 +228,11 @@ public class Shadfly : Critter
             if (hitpoints == 0)
             {
                 this.StartCoroutine_Auto(Die());
-                h = (HurtResponse)33792;
+                h = HurtResponse.Dead | HurtResponse.Hurt;
             }
             else
             {
-                h = (HurtResponse)1024;
+                h = HurtResponse.Hurt;
             }
         }
         return h;

@@ -178,15 +178,15 @@ public class ShootNewAction : WightAction
 		if (float.IsNaN(info.angle))
 		{
 			info.resultClamped = true;
-			info.angle = shootAngle.max * ((float)Math.PI / 180f);
+			info.angle = shootAngle.max * Mathf.Deg2Rad;
 			return;
 		}
-		// 57.29578 converts radians to degrees because shootAngle is kept in degrees.
-		float num = info.angle * 57.29578f;
+		// Rad2Deg converts radians to degrees because shootAngle is kept in degrees.
+		float num = info.angle * Mathf.Rad2Deg;
 		if (!shootAngle.IsInRange(num))
 		{
 			info.resultClamped = true;
-			info.angle = shootAngle.Clamp(num) * ((float)Math.PI / 180f);
+			info.angle = shootAngle.Clamp(num) * Mathf.Deg2Rad;
 		}
 	}
 
@@ -194,7 +194,7 @@ public class ShootNewAction : WightAction
 	{
 		// The angle rises across shootAngle as distance grows, reaching max at 30 units; for
 		// example, 15 units gives the midpoint.
-		info.angle = shootAngle.ValueAt(Mathf.Clamp01(Mathf.Abs(targetDirection.x) / 30f)) * ((float)Math.PI / 180f);
+		info.angle = shootAngle.ValueAt(Mathf.Clamp01(Mathf.Abs(targetDirection.x) / 30f)) * Mathf.Deg2Rad;
 		info.velocity = Trajectory.CalculateShotVelocity(targetDirection, info.angle, gravity);
 		if (float.IsNaN(info.velocity))
 		{
@@ -246,7 +246,7 @@ public class ShootNewAction : WightAction
 		// The shot is recomputed from the bone position at release, since the target has moved
 		// since CanExecute ran.
 		ShotInfo info = CalculateShot(context, sourcePosition);
-		info.angle += randomAngle.Randomize() * ((float)Math.PI / 180f);
+		info.angle += randomAngle.Randomize() * Mathf.Deg2Rad;
 		Rigidbody shot = UnityEngine.Object.Instantiate(projectile, sourcePosition, Core.transform.rotation) as Rigidbody;
 		Vector3 velocity = Vector2Extensions.ToCartesian(new Vector2(info.velocity, info.angle));
 		velocity = spatial.HorizontalDirection(velocity, actionDir.x);

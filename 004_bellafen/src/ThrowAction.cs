@@ -106,7 +106,7 @@ public class ThrowAction : WightAction
 		if (randomAngle > 0f)
 		{
 			Vector2 vector = Vector2Extensions.ToPolar(direction);
-			vector.y += randomAngle * ((float)Math.PI / 180f) * UnityEngine.Random.Range(-1f, 1f);
+			vector.y += randomAngle * Mathf.Deg2Rad * UnityEngine.Random.Range(-1f, 1f);
 			direction = Vector2Extensions.ToCartesian(vector);
 		}
 		float num = strength + randomStrength * UnityEngine.Random.Range(-1f, 1f);

@@ -45,7 +45,7 @@ public class TimedSingleBehavior : WightBehavior {
 				// rotation lies.
 				float orientation = System.Math.Sign(Core.transform.rotation.eulerAngles.y - 180) * 90;
 				// Radians to degrees; the angle uses the x and y difference to the target.
-				float diffAngle = 57.29578f * Mathf.Atan2(Core.transform.position.x - target.WalkTo.transform.position.x, Core.transform.position.y - target.WalkTo.transform.position.y);
+				float diffAngle = Mathf.Rad2Deg * Mathf.Atan2(Core.transform.position.x - target.WalkTo.transform.position.x, Core.transform.position.y - target.WalkTo.transform.position.y);
 				float anglesDelta = orientation - diffAngle;
 				if(anglesDelta > -60 && anglesDelta < 60) {
 					Core.ExecuteAction(action, this);
