@@ -69,7 +69,6 @@ public class BansheeOld : MonoBehaviour, IHurt
 
 	 public virtual void Update()
 	{
-		bool afc = true;
 		float h = body.transform.localScale.y + Mathf.Sin(Time.time * 6) / 150;
 		Vector3 p = body.transform.localScale;
 		float r;
@@ -87,7 +86,7 @@ public class BansheeOld : MonoBehaviour, IHurt
 			taken = true;
 			TakeMe();
 		}
-		if (transform.parent == null && taken == afc)
+		if (transform.parent == null && taken)
 		{
 			taken = false;
 			ReleaseMe();

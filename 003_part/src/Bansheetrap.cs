@@ -39,11 +39,10 @@ public class Bansheetrap : MonoBehaviour
 	/// </summary>
 	public virtual System.Collections.IEnumerator OnTriggerEnter(Collider other)
 	{
-		bool h = true;
 		if (other.transform == thePlayer)
 		{
 			// ready blocks repeat spawns while the cooldown is running.
-			if (ready == h)
+			if (ready)
 			{
 				ready = false;
 				if ((bool)Dirt)
@@ -57,7 +56,7 @@ public class Bansheetrap : MonoBehaviour
 				}
 				// With onlyOneShoot the trap destroys itself, so the re-arm after the wait never
 				// runs.
-				if (onlyOneShoot == h)
+				if (onlyOneShoot)
 				{
 					UnityEngine.Object.Destroy(gameObject);
 				}

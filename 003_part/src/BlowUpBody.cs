@@ -15,7 +15,6 @@ public class BlowUpBody : MonoBehaviour
 	
 	public virtual void Update()
 	{
-		bool ado = true;
 		// Pulses the suit's x scale between about 0.09 and 0.12, stepping 0.001 per frame, so the
 		// speed depends on frame rate.
 		if ((bool)anzug)
@@ -38,7 +37,7 @@ public class BlowUpBody : MonoBehaviour
 			Vector3 @if;
 			float @is;
 			Vector3 me;
-			if (shrinking == ado)
+			if (shrinking)
 			{
 				h = anzug.transform.localScale.x - 0.001f;
 				p = anzug.transform.localScale;

@@ -53,9 +53,8 @@ public class CreatureHead : MonoBehaviour
     }
     public void Fire()
     {
-        bool ja = true;
         AugenAuf();
-        if (kannSpucken == ja)
+        if (kannSpucken)
         {
             Rigidbody rocket;
             rocket = Instantiate(projectile, transform.position + new Vector3(0, -1, 0), transform.rotation) as Rigidbody;

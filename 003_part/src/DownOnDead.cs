@@ -30,9 +30,8 @@ public class DownOnDead : MonoBehaviour
 	
 	public virtual void Update()
 	{
-		bool itsTrue = true;
 		// ready stops the object from being moved down again on later frames.
-		if (wight.Hitpoints <= 0 && ready == itsTrue)
+		if (wight.Hitpoints <= 0 && ready)
 		{
 			ready = false;
 			

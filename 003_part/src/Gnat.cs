@@ -107,9 +107,8 @@ public class Gnat : MonoBehaviour, IHurt // This AI creates a severe kind of fly
 	/// This function is responsible for handling the critter, if it runs into another object, especially the ground.
 	public void OnCollisionEnter(Collision collision)
 	{
-		bool yes = true;
 		// Other Gnats are excluded so two mines colliding never hurt or stick to each other.
-		if(canImpale==yes && collision.gameObject.GetComponent(typeof(Gnat))==null) // Assuming the critter is able to impale and just runs into another object than a critter, this gets checked.
+		if(canImpale && collision.gameObject.GetComponent(typeof(Gnat))==null) // Assuming the critter is able to impale and just runs into another object than a critter, this gets checked.
 		{
 			// If it hits the player while loosing altitude (i.e. falling because of collision with the ground)...
 			if(rigidbody.velocity.magnitude > 40)

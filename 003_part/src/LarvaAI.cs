@@ -146,8 +146,7 @@ public class LarvaAI : MonoBehaviour
         // Unlike the other activations, this one does not check or set awakening, so several hurts
         // during the delay each run this body. The awake re-check below still allows only one
         // Crawl.
-        bool flag = true;
-        if (this.awake == flag)
+        if (this.awake)
             yield break;
         if ((bool)this.head.GetComponent("HingeJoint"))
             UnityEngine.Object.Destroy(this.head.GetComponent("HingeJoint"));

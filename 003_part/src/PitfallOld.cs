@@ -18,11 +18,10 @@ public class PitfallOld : MonoBehaviour
 	public virtual void Start()
 	{
 	    //Make all triggers PitfallOldTriggerHandling
-	    bool hasTriger = true;
 	    // Adds a PitfallOldCollider to every child whose collider is a trigger, so hits on those
 	    // children reach OnTriggerEnter here.
 	    foreach (Transform child in transform)
-	        if(child.collider && child.collider.isTrigger==hasTriger)
+	        if(child.collider && child.collider.isTrigger)
 	        {
 	        	child.gameObject.AddComponent<PitfallOldCollider>();
 	        }

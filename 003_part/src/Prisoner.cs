@@ -19,9 +19,8 @@ public class Prisoner : MonoBehaviour, IHurt
 	
 	public virtual IEnumerator Start()
 	{
-	    bool hasTiger = true;	
 		// A prisoner that starts awake only wakes at once if hasAPrisoner is set.
-		if(!sleeping && hasAPrisoner==hasTiger) WakeUpNow();
+		if(!sleeping && hasAPrisoner) WakeUpNow();
 		// For 2 seconds collisions are ignored, so spawn contacts do not wake it.
 		yield return new WaitForSeconds(2);
 		waitForStart=false;
@@ -40,8 +39,7 @@ public class Prisoner : MonoBehaviour, IHurt
 	
 	public virtual void OnCollisionEnter(Collision collision)
 	{
-		bool hasTiger = true;
-		if(waitForStart==hasTiger || (!hasAPrisoner)) return;
+		if(waitForStart || (!hasAPrisoner)) return;
 	        
 	    // Touching a rigidbody faster than 1 wakes it; touching static geometry needs more than
 	    // 20.

@@ -33,7 +33,6 @@ public class SpearShooter : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator Activate()
 	{
-		bool hasTiger = true;
 		ready = false;
 		yield return new WaitForSeconds(0.1f);
 		audio.Play();
@@ -53,7 +52,7 @@ public class SpearShooter : MonoBehaviour
 		
 		// A one-shot launcher removes its visible spear and itself, so the reload wait that
 		// follows never finishes.
-		if(onlyOneShoot==hasTiger)
+		if(onlyOneShoot)
 		{
 			Destroy(PseudoSpear);
 			Destroy(this);	

@@ -30,13 +30,12 @@ public class Spring : MonoBehaviour, IHurt
     }
     public System.Collections.IEnumerator Activate()
     {
-        bool ja = true;
-        if (ready == ja && activated == false)
+        if (ready && activated == false)
         {
             ready = false;
             activated = true;
             hingeJoint.useSpring = federBeiAn;
-            if (hingeJoint.useSpring == ja)
+            if (hingeJoint.useSpring)
             {
                 int federposition = federpositionAn;
                 var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federposition; hingeJoint.spring = hingeSpring;
@@ -51,13 +50,12 @@ public class Spring : MonoBehaviour, IHurt
     }
     public System.Collections.IEnumerator Deactivate()
     {
-        bool ja = true;
-        if (ready == ja && activated == true)
+        if (ready && activated == true)
         {
             ready = false;
             activated = false;
             hingeJoint.useSpring = federBeiAus;
-            if (hingeJoint.useSpring == ja)
+            if (hingeJoint.useSpring)
             {
                 int federposition = federpositionAus;
                 var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federposition; hingeJoint.spring = hingeSpring;
@@ -72,8 +70,7 @@ public class Spring : MonoBehaviour, IHurt
     }
     public HurtResponse ReceiveHurt(MonoBehaviour sender, HurtType hurtType)
     {
-        bool ja = true;
-        if (deactivateByAnyHurt == ja && (hurtType != ignoreHurtType) || (hurtType == deactivateByHurtType))
+        if (deactivateByAnyHurt && (hurtType != ignoreHurtType) || (hurtType == deactivateByHurtType))
         {
             StartCoroutine(Deactivate());
             return HurtResponse.React;

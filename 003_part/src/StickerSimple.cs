@@ -10,8 +10,7 @@ public class StickerSimple : MonoBehaviour
     public Transform stickDestroyed;
     public void OnCollisionEnter(Collision collision)
     {
-        bool ja = true;
-        if (sticky == ja) if (collision.gameObject.rigidbody == null) if (collision.relativeVelocity.magnitude > Wucht) rigidbody.isKinematic = true;
+        if (sticky) if (collision.gameObject.rigidbody == null) if (collision.relativeVelocity.magnitude > Wucht) rigidbody.isKinematic = true;
     }
     public void OnDrop()
     {

@@ -27,7 +27,6 @@ public class StingOld : MonoBehaviour, IHurt
 	
 	public virtual IEnumerator OnTriggerEnter(Collider other)
 	{
-		bool hasTiger = true;
 		if(!rigidbody) yield break;
 		if(other.gameObject.Is("Sting")) yield break;
 		
@@ -50,7 +49,7 @@ public class StingOld : MonoBehaviour, IHurt
 		
 		// Sticks only once, only in non-trigger ground, and only after the 0.1 second arming
 		// delay.
-		if(readyToStick==hasTiger && other.gameObject.Is("Ground") && !other.collider.isTrigger)
+		if(readyToStick && other.gameObject.Is("Ground") && !other.collider.isTrigger)
 		{
 		    rigidbody.isKinematic = true;
 		    ISoundSource source = Sound.Play(this, "Sticked", 1, 1);
