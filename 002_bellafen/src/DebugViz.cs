@@ -205,8 +205,7 @@ public class DebugViz : MonoBehaviour {
 		// direction; a zero vector normalizes to zero.
 		direction = direction.normalized;
 		// The visualize flag is ignored here; this only forwards to Physics.Raycast.
-		bool result = Physics.Raycast(origin, direction, distance, layers);
-		return result;
+		return Physics.Raycast(origin, direction, distance, layers);
 	}
 	
 	/// <summary>
@@ -220,8 +219,7 @@ public class DebugViz : MonoBehaviour {
 	public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layers=Physics.DefaultRaycastLayers, bool visualize = true) {
 		// Normalized so distance is in world units, as in the overload above.
 		direction = direction.normalized;
-		bool result = Physics.Raycast(origin, direction, out hitInfo, distance, layers);
-		return result;
+		return Physics.Raycast(origin, direction, out hitInfo, distance, layers);
 	}
 	
 	/// <summary>
@@ -233,8 +231,7 @@ public class DebugViz : MonoBehaviour {
 	/// <param name="visualize">Enable visualization.</param>
 	public static bool Raycast (Ray ray, float distance = Mathf.Infinity, int layers=Physics.DefaultRaycastLayers, bool visualize = true) {
 		// Ray already stores a normalized direction, so no normalization is needed.
-		bool result = Physics.Raycast(ray, distance, layers);
-		return result;
+		return Physics.Raycast(ray, distance, layers);
 	}
 	
 	/// <summary>
@@ -246,8 +243,7 @@ public class DebugViz : MonoBehaviour {
 	/// <param name="distance">Distance.</param>
 	/// <param name="visualize">Enable visualization.</param>
 	public static bool Raycast (Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layers=Physics.DefaultRaycastLayers, bool visualize = true) {
-		bool result = Physics.Raycast(ray, out hitInfo, distance, layers);
-		return result;
+		return Physics.Raycast(ray, out hitInfo, distance, layers);
 	}
 	
 	/// <summary>
@@ -258,8 +254,7 @@ public class DebugViz : MonoBehaviour {
 	/// <param name="distance">Distance.</param>
 	/// <param name="visualize">Enable visualization.</param>
 	public static RaycastHit[] RaycastAll (Ray ray, float distance = Mathf.Infinity, int layers=Physics.DefaultRaycastLayers, bool visualize = true) {
-		RaycastHit[] result = Physics.RaycastAll(ray, distance, layers);
-		return result;
+		return Physics.RaycastAll(ray, distance, layers);
 	}
 	
 	/// <summary>
@@ -273,8 +268,7 @@ public class DebugViz : MonoBehaviour {
 	public static RaycastHit[] RaycastAll (Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layers=Physics.DefaultRaycastLayers, bool visualize = true) {
 		// Unlike the single-hit origin/direction overload, direction is passed through without
 		// normalizing.
-		RaycastHit[] result = Physics.RaycastAll(origin, direction, distance, layers);
-		return result;
+		return Physics.RaycastAll(origin, direction, distance, layers);
 	}
 	
 

@@ -84,8 +84,7 @@ public class Reference : MonoBehaviour
     /// During a level load or quit, searching could pick up objects that are being torn down.
     /// </summary>
     protected bool IsDestroyingScene() {
-        bool destroyingScene = started && (Application.isLoadingLevel || quitting);
-        return destroyingScene;
+        return started && (Application.isLoadingLevel || quitting);
     }
     
     protected void OnApplicationQuit() {

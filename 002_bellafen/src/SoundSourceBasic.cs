@@ -182,8 +182,7 @@ public class SoundSourceBasic : SoundSourceBase {
 	/// Returns wether the source can play sounds
 	/// </summary>
 	protected bool IsValid() {
-		var result = gameObject.activeInHierarchy && enabled && source.enabled;
-		return result;
+		return gameObject.activeInHierarchy && enabled && source.enabled;
 	}
 
 	/// <summary>

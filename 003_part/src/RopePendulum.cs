@@ -16,11 +16,10 @@ public class RopePendulum : MonoBehaviour {
 			((HingeJoint)GetComponent(typeof(HingeJoint))).useSpring = true;
 			// The large spring makes a connected rope hold its rest angle firmly within its
 			// limits.
-			int heyEntschuldigung = 500000;
 			// JointSpring is a struct, so it has to be copied, changed and assigned back to take
 			// effect.
 			JointSpring eineFeder = ((HingeJoint)GetComponent(typeof(HingeJoint))).spring;
-			eineFeder.spring = heyEntschuldigung;
+			eineFeder.spring = 500000;
 			((HingeJoint)GetComponent(typeof(HingeJoint))).spring = eineFeder;
 			((HingeJoint)GetComponent(typeof(HingeJoint))).useLimits = true;
 		}

@@ -37,12 +37,9 @@ public class Spring : MonoBehaviour, IHurt
             hingeJoint.useSpring = federBeiAn;
             if (hingeJoint.useSpring)
             {
-                int federposition = federpositionAn;
-                var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federposition; hingeJoint.spring = hingeSpring;
-                int federkraft = federkraftAn;
-                var hingeSpring01 = hingeJoint.spring; hingeSpring01.spring = federkraft; hingeJoint.spring = hingeSpring01;
-                int federdamper = federdamperAn;
-                var hingeSpring02 = hingeJoint.spring; hingeSpring02.damper = federdamper; hingeJoint.spring = hingeSpring02;
+                var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federpositionAn; hingeJoint.spring = hingeSpring;
+                var hingeSpring01 = hingeJoint.spring; hingeSpring01.spring = federkraftAn; hingeJoint.spring = hingeSpring01;
+                var hingeSpring02 = hingeJoint.spring; hingeSpring02.damper = federdamperAn; hingeJoint.spring = hingeSpring02;
             }
             yield return new WaitForSeconds(timeToreadyToBeDestroyed);
             ready = true;
@@ -57,12 +54,9 @@ public class Spring : MonoBehaviour, IHurt
             hingeJoint.useSpring = federBeiAus;
             if (hingeJoint.useSpring)
             {
-                int federposition = federpositionAus;
-                var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federposition; hingeJoint.spring = hingeSpring;
-                int federkraft = federkraftAus;
-                var hingeSpring01 = hingeJoint.spring; hingeSpring01.spring = federkraft; hingeJoint.spring = hingeSpring01;
-                int federdamper = federdamperAus;
-                var hingeSpring02 = hingeJoint.spring; hingeSpring02.damper = federdamper; hingeJoint.spring = hingeSpring02;
+                var hingeSpring = hingeJoint.spring; hingeSpring.targetPosition = federpositionAus; hingeJoint.spring = hingeSpring;
+                var hingeSpring01 = hingeJoint.spring; hingeSpring01.spring = federkraftAus; hingeJoint.spring = hingeSpring01;
+                var hingeSpring02 = hingeJoint.spring; hingeSpring02.damper = federdamperAus; hingeJoint.spring = hingeSpring02;
             }
             yield return new WaitForSeconds(timeToreadyToBeDestroyed);
             ready = true;

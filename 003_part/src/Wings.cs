@@ -14,8 +14,7 @@ public class Wings : MonoBehaviour
     }
     public void LateUpdate()
     {
-        float PI = Mathf.PI;
-        float yaw = Mathf.Sin(Time.realtimeSinceStartup / 0.01f) / PI * 150;
+        float yaw = Mathf.Sin(Time.realtimeSinceStartup / 0.01f) / Mathf.PI * 150;
         float roll = 0;
         head.transform.localRotation = Quaternion.Euler(-25, roll, yaw);
     }

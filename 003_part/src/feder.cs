@@ -24,19 +24,16 @@ public class feder:MonoBehaviour {
 		// Position, force and damper are written only when the spring is enabled. With the spring
 		// off, the joint keeps its previous values.
 		if(GetComponent<HingeJoint>().useSpring==true){
-			int position=federpositionAn;
 			JointSpring federn;
 			// Each field is copied out, set and written back, since JointSpring is a struct.
 			federn=GetComponent<HingeJoint>().spring;
-			federn.targetPosition=position;
+			federn.targetPosition=federpositionAn;
 			GetComponent<HingeJoint>().spring=federn;
-			int kraft=federkraftAn;
 			federn=GetComponent<HingeJoint>().spring;
-			federn.spring=kraft;
+			federn.spring=federkraftAn;
 			GetComponent<HingeJoint>().spring=federn;
-			int damper=federdamperAn;
 			federn=GetComponent<HingeJoint>().spring;
-			federn.damper=damper;
+			federn.damper=federdamperAn;
 			GetComponent<HingeJoint>().spring=federn;
 		}
 	}
@@ -47,18 +44,15 @@ public class feder:MonoBehaviour {
 		
 		GetComponent<HingeJoint>().useSpring=federBeiAus;
 		if(GetComponent<HingeJoint>().useSpring==true){
-			int position=federpositionAus;
 			JointSpring federn;
 			federn=GetComponent<HingeJoint>().spring;
-			federn.targetPosition=position;
+			federn.targetPosition=federpositionAus;
 			GetComponent<HingeJoint>().spring=federn;
-			int kraft=federkraftAus;
 			federn=GetComponent<HingeJoint>().spring;
-			federn.spring=kraft;
+			federn.spring=federkraftAus;
 			GetComponent<HingeJoint>().spring=federn;
-			int damper=federdamperAus;
 			federn=GetComponent<HingeJoint>().spring;
-			federn.damper=damper;
+			federn.damper=federdamperAus;
 			GetComponent<HingeJoint>().spring=federn;
 			}
 	}

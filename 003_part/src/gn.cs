@@ -14,8 +14,7 @@ public class gn : MonoBehaviour
     }
     public void LateUpdate()
     {
-        float PI = Mathf.PI;
-        float yaw = Mathf.Cos(Time.realtimeSinceStartup / 1) / PI * 100;
+        float yaw = Mathf.Cos(Time.realtimeSinceStartup / 1) / Mathf.PI * 100;
         head.transform.localRotation = Quaternion.Euler(180, -90, yaw + 80);
     }
 }

@@ -23,7 +23,6 @@ public class headControllerStates : MonoBehaviour {
 	private float controrwy;
 	private float controrwz;
 	private float controrwx;
-	private float pi=Mathf.PI;
 
 	
 	public void  Start (){
@@ -71,7 +70,7 @@ public class headControllerStates : MonoBehaviour {
 				controry=controry*0.9f;
 				// The amplitude controrwz grows by 1 per frame up to about 91. Dividing by pi
 				// gives a peak near 29 degrees.
-				controrz=Mathf.Sin(Time.realtimeSinceStartup/0.08f)/pi*controrwz;
+				controrz=Mathf.Sin(Time.realtimeSinceStartup/0.08f)/Mathf.PI*controrwz;
 				if(controrwz<=90)controrwz=controrwz+1;
 				controrx=controrx*0.9f;
 				controrwy=controrwy*0.9f;
@@ -81,7 +80,7 @@ public class headControllerStates : MonoBehaviour {
 			case Headaction.ShakingWater:
 				controry=controry*0.9f;
 				controrz=controrz*0.9f;
-				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.03f)/pi*controrwx;
+				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.03f)/Mathf.PI*controrwx;
 				if(controrwx<=90)controrwx=controrwx+1;
 				controrwy=controrwy*0.9f;
 				controrwz=controrwz*0.9f;
@@ -90,7 +89,7 @@ public class headControllerStates : MonoBehaviour {
 			case Headaction.Leaning:
 				controry=controry*0.9f;
 				controrz=controrz*0.9f;
-				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/pi*controrwx;
+				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/Mathf.PI*controrwx;
 				if(controrwx<=100)controrwx=controrwx+1;
 				controrwy=controrwy*0.9f;
 				controrwz=controrwz*0.9f;
@@ -98,7 +97,7 @@ public class headControllerStates : MonoBehaviour {
 				break;
 				
 			case Headaction.Burp:
-				controry=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/pi*controrwy+controrwy/3;
+				controry=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/Mathf.PI*controrwy+controrwy/3;
 				if(controrwy<=60)controrwy=controrwy+1;
 				controrz=controrz*0.9f;
 				controrx=controrx*0.9f;

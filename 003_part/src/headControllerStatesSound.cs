@@ -24,7 +24,6 @@ public class headControllerStatesSound : MonoBehaviour {
 	private float controrwy;
 	private float controrwz;
 	private float controrwx;
-	private float pi=Mathf.PI;
 
 	
 	public void  Start (){
@@ -72,7 +71,7 @@ public class headControllerStatesSound : MonoBehaviour {
 				if(audio.clip!=mySound1 ){audio.clip=mySound1; audio.Play();}
 				controry=controry*0.9f;
 				// The amplitude grows by 1 per frame to about 91, for a peak near 29 degrees.
-				controrz=Mathf.Sin(Time.realtimeSinceStartup/0.08f)/pi*controrwz;
+				controrz=Mathf.Sin(Time.realtimeSinceStartup/0.08f)/Mathf.PI*controrwz;
 				if(controrwz<=90)controrwz=controrwz+1;
 				controrx=controrx*0.9f;
 				break;
@@ -81,7 +80,7 @@ public class headControllerStatesSound : MonoBehaviour {
 				if(audio.clip!=mySound1 ){audio.clip=mySound1; audio.Play();}
 				controry=controry*0.9f;
 				controrz=controrz*0.9f;
-				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.03f)/pi*controrwx;
+				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.03f)/Mathf.PI*controrwx;
 				if(controrwx<=90)controrwx=controrwx+1;
 				break;
 				
@@ -89,13 +88,13 @@ public class headControllerStatesSound : MonoBehaviour {
 				if(audio.clip!=mySound1 ){audio.clip=mySound1; audio.Play();}
 				controry=controry*0.9f;
 				controrz=controrz*0.9f;
-				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/pi*controrwx;
+				controrx=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/Mathf.PI*controrwx;
 				if(controrwx<=100)controrwx=controrwx+1;		
 				break;
 				
 			case Headaction2.Burp:
 				if(audio.clip!=mySound1 ){audio.clip=mySound1; audio.Play();}
-				controry=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/pi*controrwy+controrwy/3;
+				controry=Mathf.Sin(Time.realtimeSinceStartup/0.3f)/Mathf.PI*controrwy+controrwy/3;
 				if(controrwy<=60)controrwy=controrwy+1;
 				controrz=controrz*0.9f;
 				controrx=controrx*0.9f;

@@ -24,14 +24,12 @@ public class motor:MonoBehaviour {
 		// Velocity and force are written only when the motor is enabled. The JointMotor struct is
 		// copied, edited and assigned back.
 		if(GetComponent<HingeJoint>().useMotor==true){
-			int geschwindigkeit=motorgeschwindigkeitAn;
 			JointMotor motoren;
 			motoren=GetComponent<HingeJoint>().motor;
-			motoren.targetVelocity=geschwindigkeit;
+			motoren.targetVelocity=motorgeschwindigkeitAn;
 			GetComponent<HingeJoint>().motor=motoren;
-			int kraft=motorkraftAn;
 			motoren=GetComponent<HingeJoint>().motor;
-			motoren.force=kraft;
+			motoren.force=motorkraftAn;
 			GetComponent<HingeJoint>().motor=motoren;	
 		}
 	}
@@ -40,14 +38,12 @@ public class motor:MonoBehaviour {
 		
 		GetComponent<HingeJoint>().useMotor=motorBeiAus;
 		if(GetComponent<HingeJoint>().useMotor==true){
-			int geschwindigkeit=motorgeschwindigkeitAus;
 			JointMotor motoren;
 			motoren=GetComponent<HingeJoint>().motor;
-			motoren.targetVelocity=geschwindigkeit;
+			motoren.targetVelocity=motorgeschwindigkeitAus;
 			GetComponent<HingeJoint>().motor=motoren;
-			int kraft=motorkraftAus;
 			motoren=GetComponent<HingeJoint>().motor;
-			motoren.force=kraft;
+			motoren.force=motorkraftAus;
 			GetComponent<HingeJoint>().motor=motoren;	
 			}
 	}

@@ -48,9 +48,8 @@ public class Pine : MonoBehaviour, IHurt {
             	attachJoint.axis = Vector3.forward;
 				// The spring is on only for its damper of 5, which steadies the swing.
 				attachJoint.useSpring = true;
-				int springForce = 5;
 				JointSpring spring = attachJoint.spring;
-				spring.damper = springForce;
+				spring.damper = 5;
 				attachJoint.spring  = spring;
 			}
 			attachJoint.connectedBody = collision.rigidbody;
