@@ -35,7 +35,6 @@ public class Shadfly : Critter
     private float impulsetimer;
     private int hitpoints;
     private bool retreated;
-    private Vector3 initalScale;
     private Transform lastShadflyTarget;
     private Vector3 shadflyTargetStart;
     private SoundCollection sounds;
@@ -64,7 +63,6 @@ public class Shadfly : Critter
 
     public override void Start()
     {
-        initalScale = transform.localScale;
         if ((bool)shadflyTarget1)
         {
             localMoveTarget = shadflyTarget1;
@@ -126,7 +124,7 @@ public class Shadfly : Critter
         {
             return;
         }
-        float @as = initalScale.y + Mathf.Sin(Time.time * 6) / 20;
+        float @as = initialScale.y + Mathf.Sin(Time.time * 6) / 20;
         Vector3 by = transform.localScale;
         by.y = @as;
         Vector3 @if;
@@ -155,7 +153,7 @@ public class Shadfly : Critter
             Vector3 pw;
             transform.eulerAngles = pw = hw;
             lookAtObject.transform.LookAt(Target);
-            if (!IsGameOver && !retreated && !((bool)rigidbody.isKinematic))
+            if (!IsGameOver && !retreated && !rigidbody.isKinematic)
             {
                 if (!(shootimer > reloadTime))
                 {

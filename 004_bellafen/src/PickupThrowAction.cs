@@ -214,7 +214,7 @@ public class PickupThrowAction : WightAction
 		if (randomAngle > 0) {
 			Vector2 polar = ((Vector2)direction).ToPolar();
 			polar.y += randomAngle * Mathf.Deg2Rad * Random.Range(-1f, 1f);
-			direction = ((Vector2)polar.ToCartesian());
+			direction = polar.ToCartesian();
 		}
 		
 		float shotStrength = strength + randomStrength * Random.Range(-1f, 1f);

@@ -136,7 +136,7 @@ public class ShootAction : WightAction
 			if (randomAngle > 0) {
 				Vector2 polar = ((Vector2)shotDirection).ToPolar();
 				polar.y += randomAngle * Mathf.Deg2Rad * Random.Range(-1f, 1f);
-				shotDirection = ((Vector2)polar.ToCartesian());
+				shotDirection = polar.ToCartesian();
 			}
 			float shotStrength = strength + randomStrength * Random.Range(-1f, 1f);
 			
