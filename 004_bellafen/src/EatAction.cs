@@ -50,8 +50,8 @@ public class EatAction : WightAction
         {
             return false;
         }
-        TargetWightActionContext barComponentContext = (TargetWightActionContext)context;
-        return CheckTarget(barComponentContext.Target, null);
+        TargetWightActionContext targetContext = (TargetWightActionContext)context;
+        return CheckTarget(targetContext.Target, null);
     }
 
     /// <summary>
