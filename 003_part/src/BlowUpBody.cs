@@ -27,37 +27,23 @@ public class BlowUpBody : MonoBehaviour
 			{
 				shrinking = false;
 			}
-			float h;
-			Vector3 p;
-			float r;
-			Vector3 x;
-			float y;
-			Vector3 z;
-			float hw;
-			Vector3 @if;
-			float @is;
-			Vector3 me;
+			Vector3 scale;
 			if (shrinking)
 			{
-				h = anzug.transform.localScale.x - 0.001f;
-				p = anzug.transform.localScale;
-				p.x = hw = h;
-				anzug.transform.localScale = @if = p;
+				scale = anzug.transform.localScale;
+				scale.x = scale.x - 0.001f;
+				anzug.transform.localScale = scale;
 			}
 			else
 			{
-				r = anzug.transform.localScale.x + 0.001f;
-				x = anzug.transform.localScale;
-				x.x = @is = r;
-				anzug.transform.localScale = me = x;
+				scale = anzug.transform.localScale;
+				scale.x = scale.x + 0.001f;
+				anzug.transform.localScale = scale;
 			}
 			// The z scale follows this object's own x scale on every frame.
-			y = transform.localScale.x;
-			z = anzug.transform.localScale;
-			float @or;
-			z.z = @or = y;
-			Vector3 pi;
-			anzug.transform.localScale = pi = z;
+			scale = anzug.transform.localScale;
+			scale.z = transform.localScale.x;
+			anzug.transform.localScale = scale;
 		}
 	}
 
@@ -68,12 +54,9 @@ public class BlowUpBody : MonoBehaviour
 		{
 			// A collision drops the width to 0.08, below the lower bound, so growth restarts from
 			// there.
-			float h = 0.08f;
-			Vector3 p = anzug.transform.localScale;
-			float r;
-			p.x = r = h;
-			Vector3 x;
-			anzug.transform.localScale = x = p;
+			Vector3 scale = anzug.transform.localScale;
+			scale.x = 0.08f;
+			anzug.transform.localScale = scale;
 		}
 	}
 }

@@ -111,33 +111,28 @@ public class Shadfly : Critter
                 lastShadflyTarget = MoveTarget;
                 shadflyTargetStart = MoveTarget.position;
             }
-            float r = shadflyTargetStart.x + Mathf.Sin(Time.time * Mathf.PI / (2 * leftRightDistance / leftRightVelocity)) * leftRightDistance;
-            Vector3 x = MoveTarget.position;
-            x.x = r;
-            MoveTarget.position = x;
-            float y = shadflyTargetStart.y + Mathf.Sin(Time.time * Mathf.PI / (2 * upDownDistance / upDownVelocity)) * upDownDistance;
-            Vector3 z = MoveTarget.position;
-            z.y = y;
-            MoveTarget.position = z;
+            Vector3 anchor = MoveTarget.position;
+            anchor.x = shadflyTargetStart.x + Mathf.Sin(Time.time * Mathf.PI / (2 * leftRightDistance / leftRightVelocity)) * leftRightDistance;
+            MoveTarget.position = anchor;
+            anchor = MoveTarget.position;
+            anchor.y = shadflyTargetStart.y + Mathf.Sin(Time.time * Mathf.PI / (2 * upDownDistance / upDownVelocity)) * upDownDistance;
+            MoveTarget.position = anchor;
         }
         if (!HasTarget || IsGameWon)
         {
             return;
         }
-        float @as = initialScale.y + Mathf.Sin(Time.time * 6) / 20;
-        Vector3 by = transform.localScale;
-        by.y = @as;
-        Vector3 @if;
-        transform.localScale = @if = by;
+        Vector3 scale = transform.localScale;
+        scale.y = initialScale.y + Mathf.Sin(Time.time * 6) / 20;
+        transform.localScale = scale;
         if (!taken)
         {
-            Vector3 h = Target.position - transform.position;
-            float p = h.sqrMagnitude;
+            float sqrDistance = (Target.position - transform.position).sqrMagnitude;
             if (!(impulsetimer > impulsetime))
             {
                 // Distances are compared as squares to avoid a square root; 36 below means within
                 // 6 units.
-                if (!(p > followradius * followradius))
+                if (!(sqrDistance > followradius * followradius))
                 {
                     impulsetimer += Time.deltaTime;
                     if (!(impulsetimer < impulsetime))
@@ -146,21 +141,18 @@ public class Shadfly : Critter
                     }
                 }
             }
-            float @do = Mathf.Sin(Time.time * 2) * 10 + Mathf.Sin(Time.time * 0.6f) * 5;
-            Vector3 hw = transform.eulerAngles;
-            float pi = @do;
-            hw.z = pi;
-            Vector3 pw;
-            transform.eulerAngles = pw = hw;
+            Vector3 angles = transform.eulerAngles;
+            angles.z = Mathf.Sin(Time.time * 2) * 10 + Mathf.Sin(Time.time * 0.6f) * 5;
+            transform.eulerAngles = angles;
             lookAtObject.transform.LookAt(Target);
             if (!IsGameOver && !retreated && !rigidbody.isKinematic)
             {
                 if (!(shootimer > reloadTime))
                 {
-                    if (!(p > shootradius * shootradius))
+                    if (!(sqrDistance > shootradius * shootradius))
                     {
                         // Within 6 units the reload clock runs six times faster.
-                        if (!(p > 36))
+                        if (!(sqrDistance > 36))
                         {
                             shootimer += Time.deltaTime * 6;
                         }
@@ -245,14 +237,14 @@ public class Shadfly : Critter
 
     public override void Thrust()
     {
-        Vector3 h = MoveTarget.position;
+        Vector3 aim = MoveTarget.position;
         if (retreated)
         {
             // While retreated, thrusts aim at the target shifted by retreatOffset.
-            h += (Vector3)retreatOffset;
+            aim += (Vector3)retreatOffset;
         }
-        Vector3 p = (h - transform.position).normalized;
-        rigidbody.AddForce(p * impulsepower, ForceMode.Impulse);
+        Vector3 direction = (aim - transform.position).normalized;
+        rigidbody.AddForce(direction * impulsepower, ForceMode.Impulse);
         impulsetimer = 0;
     }
 
