@@ -105,9 +105,9 @@ public class headControllerStatesSound : MonoBehaviour {
 		
 		// EulerAbs is zero or negative, so the x tilt leans one way only. A difference of 30 gives
 		// x -3, y -3 and z 3 before corrections.
-		float vect3=Mathf.DeltaAngle(wight.transform.rotation.eulerAngles.y, headBase.transform.rotation.eulerAngles.y);
-		float EulerAbs=vect3;
+		float yawDifference=Mathf.DeltaAngle(wight.transform.rotation.eulerAngles.y, headBase.transform.rotation.eulerAngles.y);
+		float EulerAbs=yawDifference;
 		if(EulerAbs>0)EulerAbs=EulerAbs*-1;
-		head.transform.localRotation = Quaternion.Euler(EulerAbs/10*correctionX+controry, -vect3/10*correctionY+controrz, vect3/10*correctionZ+controrx);
+		head.transform.localRotation = Quaternion.Euler(EulerAbs/10*correctionX+controry, -yawDifference/10*correctionY+controrz, yawDifference/10*correctionZ+controrx);
 	}
 }
