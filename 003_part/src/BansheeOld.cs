@@ -61,26 +61,17 @@ public class BansheeOld : MonoBehaviour, IHurt
 		loadSound.audio.pitch += UnityEngine.Random.value * 0.1f;
 		baseReloadTime = reloadTime;
 		Restart();
-		yield return new WaitForSeconds((float)2);
-		((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).minEnergy = (float) 0;
-        ((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).maxEnergy = (float) 0;
+		yield return new WaitForSeconds(2);
+		((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).minEnergy = 0;
+        ((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).maxEnergy = 0;
         ((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).emit = false;
 	}
 
 	 public virtual void Update()
 	{
-		float h = body.transform.localScale.y + Mathf.Sin(Time.time * 6) / 150;
-		Vector3 p = body.transform.localScale;
-		float r;
-		Vector3 x;
-		float y;
-		Vector3 z;
-		float @as;
-		Vector3 by;
-		float hw;
-		p.y = hw = h;
-		Vector3 @if;
-		body.transform.localScale = @if = p;
+		Vector3 scale = body.transform.localScale;
+		scale.y = scale.y + Mathf.Sin(Time.time * 6) / 150;
+		body.transform.localScale = scale;
 		if (transform.parent != null && !taken)
 		{
 			taken = true;
@@ -93,7 +84,6 @@ public class BansheeOld : MonoBehaviour, IHurt
 		}
 		if (!taken)
 		{
-			float @do;
 			// The hover point sits distanceToTarget units on the far side from where the creature
 			// comes from, so it stays beside the player rather than on top of them.
 			if (!(target.position.x >= transform.position.x))
@@ -104,7 +94,6 @@ public class BansheeOld : MonoBehaviour, IHurt
 			{
 				mydistanceToTarget = -distanceToTarget;
 			}
-			float hh;
 			// Impulses are paced by impulsetimer: it only counts while the player is within
 			// followradius, and Thrust resets it, so a thrust fires roughly every impulsetime
 			// seconds.
@@ -112,8 +101,7 @@ public class BansheeOld : MonoBehaviour, IHurt
 			{
 				if (!((target.position - transform.position).magnitude > followradius))
 				{
-					@do = impulsetimer + 1 * Time.deltaTime;
-					impulsetimer = @do;
+					impulsetimer = impulsetimer + 1 * Time.deltaTime;
 					if (!(impulsetimer < impulsetime))
 					{
 						Thrust();
@@ -128,14 +116,14 @@ public class BansheeOld : MonoBehaviour, IHurt
 				{
 					if (!(target.position.x - transform.position.x >= 0))
 					{
-						rigidbody.AddForce(Vector3.right * (float)1500 * Time.deltaTime);
+						rigidbody.AddForce(Vector3.right * 1500 * Time.deltaTime);
 					}
 				}
 				if (!(target.position.x - transform.position.x >= 10))
 				{
 					if (!(target.position.x - transform.position.x <= 0))
 					{
-						rigidbody.AddForce(Vector3.left * (float)1500 * Time.deltaTime);
+						rigidbody.AddForce(Vector3.left * 1500 * Time.deltaTime);
 					}
 				}
 			}
@@ -147,16 +135,16 @@ public class BansheeOld : MonoBehaviour, IHurt
 				{
 					if (!(target.position.x - transform.position.x >= 0))
 					{
-						rigidbody.AddForce(Vector3.right * (float)(-2000) * Time.deltaTime);
-						rigidbody.AddForce(Vector3.up * (float)(-500) * Time.deltaTime);
+						rigidbody.AddForce(Vector3.right * -2000 * Time.deltaTime);
+						rigidbody.AddForce(Vector3.up * -500 * Time.deltaTime);
 					}
 				}
 				if (!(target.position.x - transform.position.x >= 10))
 				{
 					if (!(target.position.x - transform.position.x <= 0))
 					{
-						rigidbody.AddForce(Vector3.left * (float)(-2000) * Time.deltaTime);
-						rigidbody.AddForce(Vector3.up * (float)(-500) * Time.deltaTime);
+						rigidbody.AddForce(Vector3.left * -2000 * Time.deltaTime);
+						rigidbody.AddForce(Vector3.up * -500 * Time.deltaTime);
 					}
 				}
 			}
@@ -167,9 +155,7 @@ public class BansheeOld : MonoBehaviour, IHurt
 			{
 				if (!((target.position - transform.position).magnitude > shootradius))
 				{
-					@do = shootimer + 1 * Time.deltaTime;
-					hh = @do;
-					shootimer = @do;
+					shootimer = shootimer + 1 * Time.deltaTime;
 					if (!(shootimer < reloadTime - 1))
 					{
 						if (!loadSound.audio.isPlaying)
@@ -178,24 +164,15 @@ public class BansheeOld : MonoBehaviour, IHurt
 						}
 						// Growth per frame is wachstumsrate * 20 * deltaTime, so with 0.02 the
 						// body grows by 0.4 units per second of charging.
-						r = body.transform.localScale.x + wachstumsrate * Time.deltaTime * (float)20;
-						x = body.transform.localScale;
-						float adq;
-						x.x = adq = r;
-						Vector3 adr;
-						body.transform.localScale = adr = x;
-						y = body.transform.localScale.y + wachstumsrate * Time.deltaTime * (float)20;
-						z = body.transform.localScale;
-						float adt;
-						z.y = adt = y;
-						Vector3 adu;
-						body.transform.localScale = adu = z;
-						@as = body.transform.localScale.z + wachstumsrate * Time.deltaTime * (float)20;
-						by = body.transform.localScale;
-						float adw;
-						by.z = adw = @as;
-						Vector3 adx;
-						body.transform.localScale = adx = by;
+						scale = body.transform.localScale;
+						scale.x = scale.x + wachstumsrate * Time.deltaTime * 20;
+						body.transform.localScale = scale;
+						scale = body.transform.localScale;
+						scale.y = scale.y + wachstumsrate * Time.deltaTime * 20;
+						body.transform.localScale = scale;
+						scale = body.transform.localScale;
+						scale.z = scale.z + wachstumsrate * Time.deltaTime * 20;
+						body.transform.localScale = scale;
 					}
 					if (!(shootimer < reloadTime))
 					{
@@ -213,8 +190,8 @@ public class BansheeOld : MonoBehaviour, IHurt
 		// clock is set back one second and the swelling is reset.
 		if (!(collision.transform.position.y >= transform.position.y))
 		{
-			rigidbody.AddForce(Vector3.up * (float)300);
-			rigidbody.AddRelativeForce(Vector3.forward * (float)(-300));
+			rigidbody.AddForce(Vector3.up * 300);
+			rigidbody.AddRelativeForce(Vector3.forward * -300);
 			if (!(shootimer <= reloadTime - 1))
 			{
 				shootimer -= 1;
@@ -251,28 +228,15 @@ public class BansheeOld : MonoBehaviour, IHurt
 	public virtual void Restart()
 	{
 		loadSound.audio.Stop();
-        float h = mySizex;
-		Vector3 p = body.transform.localScale;
-		float r;
-		Vector3 x;
-		float y;
-		Vector3 z;
-		float @as;
-		p.x = @as = h;
-		Vector3 by;
-		body.transform.localScale = by = p;
-		r = mySizey;
-		x = body.transform.localScale;
-		float @do;
-		x.y = @do = r;
-		Vector3 hw;
-		body.transform.localScale = hw = x;
-		y = mySizez;
-		z = body.transform.localScale;
-		float @if;
-		z.z = @if = y;
-		Vector3 @in;
-		body.transform.localScale = @in = z;
+		Vector3 scale = body.transform.localScale;
+		scale.x = mySizex;
+		body.transform.localScale = scale;
+		scale = body.transform.localScale;
+		scale.y = mySizey;
+		body.transform.localScale = scale;
+		scale = body.transform.localScale;
+		scale.z = mySizez;
+		body.transform.localScale = scale;
 		// reloadTime is drawn anew, up to one second above the base one.
 		reloadTime = baseReloadTime + UnityEngine.Random.value;
 	}
@@ -280,21 +244,21 @@ public class BansheeOld : MonoBehaviour, IHurt
 	public virtual void Thrust()
 	{
 		// The aim point wobbles vertically by up to 10 units around altitude above the player.
-		realtarget = target.position + new Vector3(mydistanceToTarget, Mathf.Sin(Time.time * 50) * 10 + altitude, (float)0);
-		rigidbody.AddForce((realtarget - transform.position).normalized * (float)impulsepower * Time.deltaTime);
-		impulsetimer = (float)0;
+		realtarget = target.position + new Vector3(mydistanceToTarget, Mathf.Sin(Time.time * 50) * 10 + altitude, 0);
+		rigidbody.AddForce((realtarget - transform.position).normalized * impulsepower * Time.deltaTime);
+		impulsetimer = 0;
 	 }
     
 	public virtual void Fire()
 	{
 		// The projectile spawns one unit above the creature and ignores its collider so it does
 		// not hit the shooter at once.
-		Rigidbody newProjectile = (Rigidbody)UnityEngine.Object.Instantiate(projectile, transform.position + new Vector3((float)0, (float)1, (float)0), transform.rotation);
-        newProjectile.velocity = transform.TransformDirection(new Vector3((float)0, (float)initialSpeedW, (float)initialSpeedH));
+		Rigidbody newProjectile = (Rigidbody)UnityEngine.Object.Instantiate(projectile, transform.position + new Vector3(0, 1, 0), transform.rotation);
+        newProjectile.velocity = transform.TransformDirection(new Vector3(0, initialSpeedW, initialSpeedH));
         Physics.IgnoreCollision(newProjectile.collider, ich.collider);
-        rigidbody.AddRelativeForce(Vector3.forward * (float)(-750));
+        rigidbody.AddRelativeForce(Vector3.forward * -750);
         audio.Play();
-		shootimer = (float)0;
+		shootimer = 0;
 		Restart();
 	}
 	
@@ -307,29 +271,16 @@ public class BansheeOld : MonoBehaviour, IHurt
 	/// </summary>
 	public virtual void TakeMe()
 	{
-        float h = mySizex;
-		Vector3 p = transform.localScale;
-		float r;
-		Vector3 x;
-		float y;
-		Vector3 z;
-		float @as;
-		p.x = @as = h;
-		Vector3 by;
-		transform.localScale = by = p;
-		r = mySizey;
-		x = transform.localScale;
-		float @do;
-		x.y = @do = r;
-		Vector3 hw;
-		transform.localScale = hw = x;
-		y = mySizez;
-		z = transform.localScale;
-		float @if;
-		z.z = @if = y;
-		Vector3 @in;
-		transform.localScale = @in = z;
-		shootimer = (float)0;
+		Vector3 scale = transform.localScale;
+		scale.x = mySizex;
+		transform.localScale = scale;
+		scale = transform.localScale;
+		scale.y = mySizey;
+		transform.localScale = scale;
+		scale = transform.localScale;
+		scale.z = mySizez;
+		transform.localScale = scale;
+		shootimer = 0;
 		((ParticleEmitter)vapour.gameObject.GetComponent(typeof(ParticleEmitter))).emit = false;
 	}
 	
@@ -337,7 +288,7 @@ public class BansheeOld : MonoBehaviour, IHurt
 	{
         // The short delay lets a death started twice in one frame still finish with a single
         // explosion and destroy.
-        yield return new WaitForSeconds((float)0.05);
+        yield return new WaitForSeconds(0.05f);
         UnityEngine.Object.Instantiate(explosion2, transform.position, transform.rotation);
         UnityEngine.Object.Destroy(gameObject);
 	 }
