@@ -250,13 +250,7 @@ public class ProximityHelper : WightHelper
 			// With nothing found every request gets one empty callback; ProcessEmpty suppresses
 			// repeats until a non-empty result clears the flag.
 			for (var i = 0; i < this.proximityRequests.Count; i++) {
-				var req = this.proximityRequests[i];
-				// The request is a struct, so the changed emptyResult flag must be written back
-				// into the list, before the callback runs as the callback may change the list.
-				var flagged = req;
-				flagged.emptyResult = true;
-				this.proximityRequests[i] = flagged;
-				this.ProcessEmpty(ref req);
+				this.ProcessEmpty(i);
 			}
 			return;
 		}
@@ -277,10 +271,7 @@ public class ProximityHelper : WightHelper
 					break;
 			}
 			if (count == 0) {
-				var flagged = req;
-				flagged.emptyResult = true;
-				this.proximityRequests[i] = flagged;
-				this.ProcessEmpty(ref req);
+				this.ProcessEmpty(i);
 				continue;
 			}
 
@@ -314,10 +305,7 @@ public class ProximityHelper : WightHelper
 			
 			// Check if there are any left
 			if (result.Length == 0) {
-				var flagged = req;
-				flagged.emptyResult = true;
-				this.proximityRequests[i] = flagged;
-				this.ProcessEmpty(ref req);
+				this.ProcessEmpty(i);
 				continue;
 			}
 			
@@ -391,12 +379,16 @@ public class ProximityHelper : WightHelper
 	/// </summary>
 	protected static NearObject[] EmptyResult = new NearObject[0];
 	protected static List<NearObject> trackedResult = new List<NearObject>();
-	protected void ProcessEmpty(ref ProximityRequest req)
+	protected void ProcessEmpty(int index)
 	{
+		var req = this.proximityRequests[index];
 		if (req.emptyResult)
 			return;
 		
+		// The request is a struct, so the changed emptyResult flag is written back into the list,
+		// before the callback runs as the callback may change the list.
 		req.emptyResult = true;
+		this.proximityRequests[index] = req;
 		req.callback(EmptyResult);
 	}
 	
