@@ -44,6 +44,7 @@ public class OldCombatBehavior : WightBehavior {
 	protected struct TargetData {
 		public Rigidbody rigidbody;
 		public Vector2 lastVelocity;
+		public Vector2 previousVelocity; // lastVelocity of the step before
 		public float maxVelocity;
 		
 		public bool ignore;
@@ -217,7 +218,6 @@ public class OldCombatBehavior : WightBehavior {
 		
 		// Update target data
 		Transform[] targets = targetData.Keys.ToArray();
-		Dictionary<Transform, Vector2> previousVelocity = new Dictionary<Transform, Vector2>();
 		foreach (Transform target in targets) {
 			// Ignored targets keep their stale velocity and visibility; the ignore flag keeps them
 			// out of the punch search below.
@@ -226,7 +226,7 @@ public class OldCombatBehavior : WightBehavior {
 			
 			TargetData data = targetData[target];
 			
-			previousVelocity[target] = data.lastVelocity;
+			data.previousVelocity = data.lastVelocity;
 			data.lastVelocity = data.rigidbody.velocity;
 			
 			bool wasVisible = data.visible;
@@ -290,7 +290,7 @@ public class OldCombatBehavior : WightBehavior {
 					continue;
 				
 				// Calculate acceleration of target and approximate its course
-				Vector2 targetVelocity2 = ExtrapolateVelocity(previousVelocity[target], targetVelocity, interval, data.maxVelocity);
+				Vector2 targetVelocity2 = ExtrapolateVelocity(data.previousVelocity, targetVelocity, interval, data.maxVelocity);
 				
 				// Calculate where the other object will be in the duration of our punch
 				Vector2 ownFuture = (targetVelocity - ownVelocity + (targetVelocity2 - ownVelocity2)) / 2.0f;
