@@ -28,7 +28,7 @@ public class ChanceAction : WightHeadlessAction {
 
 		// The chance text after the colon is a probability from 0 to 1. For example, "chance:0.25"
 		// passes about one time in four.
-		if(!Single.TryParse(type[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out chance)) {
+		if(!Single.TryParse(type[1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out chance)) {
 			return null;
 		}
 

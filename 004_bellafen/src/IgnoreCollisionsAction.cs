@@ -48,7 +48,7 @@ public class IgnoreCollisionsAction : WightHeadlessAction {
 			duration = Mathf.Infinity;
 		}
 		else if(action.Length == 2) {
-			if(!Single.TryParse(action[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out duration)) {
+			if(!Single.TryParse(action[1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out duration)) {
 				return null;
 			}
 		}

@@ -34,7 +34,7 @@ public class VelocityDecision : WightHeadlessAction {
 		
 		// parse velocity
 		float vel;
-		if (!float.TryParse(csp, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vel)) {
+		if (!float.TryParse(csp, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out vel)) {
 			return null;
 		}
 		

@@ -43,13 +43,13 @@ public class WaitAction : WightHeadlessAction {
 			
 			// lower bound
 			float low;
-			if (!float.TryParse(rs[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out low)) {
+			if (!float.TryParse(rs[0], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out low)) {
 				return null;
 			}
 			
 			// upper bound
 			float high;
-			if (!float.TryParse(rs[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out high)) {
+			if (!float.TryParse(rs[1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out high)) {
 				return null;
 			}
 			
@@ -57,7 +57,7 @@ public class WaitAction : WightHeadlessAction {
 			duration = Range.Random(low, high);
 		} else {
 			// it's a single value
-			if (!float.TryParse(cs[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out duration)) {
+			if (!float.TryParse(cs[1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out duration)) {
 				return null;
 			}
 		}
