@@ -314,6 +314,8 @@ public static class Levels
 		fur.AddComponent<AudioSource> ();
 		var gnatScript = gnat.AddComponent<Gnat> ();
 		gnatScript.fur = gnatScript.fur2 = fur;
+		// its explosion is a blank placeholder prefab
+		gnatScript.explosion2 = Host.Prefab (new GameObject ("GnatExplosion"));
 
 		// 004: a trampoline, and a plate whose cause sets off a spear trap and a boulder
 		var trampoline = new GameObject ("Trampoline");

@@ -14,8 +14,8 @@ static class Program
 	static int Main (string[] args)
 	{
 		int frames;
-		// a missing frame count or an unknown key name gives the usage
-		if (args.Length == 0 || !int.TryParse (args[0], out frames) || args.Skip (1).Any (a => !Enum.TryParse<KeyCode> (a.Split ('@')[0], true, out _))) {
+		// a missing frame count, an unknown key name or a key without its frame gives the usage
+		if (args.Length == 0 || !int.TryParse (args[0], out frames) || args.Skip (1).Any (a => !Enum.TryParse<KeyCode> (a.Split ('@')[0], true, out _) || !a.Contains ('@'))) {
 			Console.Error.WriteLine ("usage: dotnet run --project start -- FRAMES [KEY@FRAME | KEY@FROM-TO ...]");
 			return 2;
 		}

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// The start's levels as it joins them: the title's menus, the play level's exit to the ending,
-/// the player's pick-up, the services' gamepad names and sound channels, the index and the gnat.
+/// the player's pick-up, the services' gamepad names and sound channels, the index and the gnat and its explosion.
 public class LevelsTests : HostFixture
 {
 	/// The start's title level with the start's data folder.
@@ -158,6 +158,24 @@ public class LevelsTests : HostFixture
 		UnityEngine.Object.Destroy (GameObject.Find ("Creature"));
 		Host.Run (2);
 		Assert.Empty (index.FindAll ("NPC"));
+	}
+
+	[Fact]
+	public void ThePlayLevelsGnatHurtLeavesItsExplosionWhereItWas ()
+	{
+		var player = Level1 ();
+		var errors = Errors ();
+		var gnat = GameObject.Find ("Gnat");
+		Assert.Equal (HurtResponse.Destroyed, Hurt.Apply (player.GetComponent<MonoBehaviour> (), gnat, HurtType.GenericBlunt));
+		var at = gnat.transform.position;
+		for (var i = 0; i < 60 && gnat != null; i++) {
+			at = gnat.transform.position;
+			Host.Step ();
+		}
+		Host.Run (2);
+		Assert.Null (GameObject.Find ("Gnat"));
+		Assert.Equal (at, GameObject.Find ("GnatExplosion(Clone)").transform.position);
+		Assert.Empty (errors);
 	}
 
 	[Fact]
