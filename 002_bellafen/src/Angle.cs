@@ -266,6 +266,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	/// </summary>
 	/// <param name="value">Another angle value, in the same unit as this angle.</param>
 	public Angle Distance(float value) {
+		Normalize();
 		float delta = Math.Abs(_angle - value);
 		// Assumes both values lie within one turn. Example: 350 and 10 give 340, folded to 20.
 		if (delta > Half)
@@ -287,6 +288,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	/// </summary>
 	/// <param name="value">Another angle value, in the same unit as this angle.</param>
 	public float Difference(float value) {
+		Normalize();
 		float delta = value - _angle;
 		if (Math.Abs(delta) > Half)
 			delta = (Full - Math.Abs(delta)) * -Math.Sign(delta);
@@ -331,6 +333,8 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	
 	public override int GetHashCode ()
 	{
+		// Normalized as Equals does, so 360 and 0 hash alike.
+		Normalize();
 		return _angle.GetHashCode();
 	}
 	
@@ -362,6 +366,7 @@ public struct Angle :IComparable, IComparable<float>, IComparable<Angle>, IEquat
 	/// <param name="other">The other angle to check.</param>
 	/// <returns>true if this angle is exactly 180 degrees from the other; otherwise, false.</returns>
 	public bool Opposite(float other) {
+		Normalize();
 		// Both orderings are checked, because with both values within one turn only one side can
 		// reach the other by adding Half. Example: 30 and 210. Floats are compared exactly.
 		return _angle + Half == other || _angle == other + Half;

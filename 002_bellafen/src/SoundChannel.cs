@@ -62,7 +62,8 @@ public class SoundChannel : MonoBehaviour
             }
         }
         
-        if(channels.ContainsKey(name)) {
+        // A cached channel destroyed by a level load is looked up again by name.
+        if(channels.ContainsKey(name) && channels[name] != null) {
             return channels[name];
         }
         

@@ -208,6 +208,10 @@ public class SoundQueue : MonoBehaviour
 	/// <param name="sound">The sound to check</param>
 	public bool IsPlayingOrQueued (MonoBehaviour target, SoundDef sound)
 	{
+		if (target == null) {
+			target = this;
+		}
+
 		return (playing != null && playing.Matches(target, sound))
 			|| (queued != null && queued.Matches(target, sound));
 	}

@@ -173,7 +173,7 @@ public class StrangeObject : Identity {
     /// Locks to 0 or 180 degrees on Y, whichever side the object faces when this runs.
     /// </summary>
     protected void FindLimitedYRotation() {
-        if (limitRotation && rb != null) {
+        if (limitRotation) {
             if (Quaternion.Angle(Quaternion.Euler(0,0,0), transform.rotation) > 90)
                 limitedYRotation = 180;
             else

@@ -144,10 +144,11 @@ public class FantasticMenuManager : MonoBehaviour {
 
 	protected void UnloadSet(MenuSet menuSet)
 	{
+		var baseSet = FindMenuSet("Base");
 		if(menuSet.menuPrefabs != null) {
 			foreach(var menu in menuSet.menuPrefabs) {
-				// Check if the menu exists
-				if(!prefabMapping.ContainsKey(menu)) {
+				// Check if the menu exists, and keep those of the Base set loaded
+				if(!prefabMapping.ContainsKey(menu) || (baseSet.menuPrefabs != null && System.Array.IndexOf(baseSet.menuPrefabs, menu) >= 0)) {
 					continue;
 				}
 

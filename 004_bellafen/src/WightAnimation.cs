@@ -605,9 +605,12 @@ public class AnimationHelper : WightHelper {
         if (length <= 0f) {
             HandlerStop(setup, data, stateChanged, args);
         } else {
-            // A later play or ClearFades on the same state cancels this stop through the id check.
+            // A later play or ClearFades on the same state cancels this stop through the id check;
+            // a play of another state with the same data leaves that state playing.
             Core.StartCoroutine(CallAfterDelay(length, state, () => {
-                HandlerStop(setup, data, stateChanged, args);
+                if (data.selectedState == state) {
+                    HandlerStop(setup, data, stateChanged, args);
+                }
             }));
         }
     }

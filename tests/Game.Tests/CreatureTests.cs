@@ -357,4 +357,27 @@ public class CreatureTests : HostFixture
 		Host.Run (120);
 		Assert.Empty (errors);
 	}
+
+	[Fact]
+	public void AClipPlayedOverAPlayOnceOnItsDataIsNotStoppedByTheFormersEnd ()
+	{
+		GameObject wight = null;
+		Host.Build (() => {
+			wight = Box ("Wight", Vector3.up, body: true);
+			wight.rigidbody.useGravity = false;
+			var model = new GameObject ("Model");
+			model.transform.parent = wight.transform;
+			var animation = model.AddComponent<Animation> ();
+			animation.AddClip (new AnimationClip { length = 0.5f }, "once");
+			animation.AddClip (new AnimationClip { length = 5f }, "loop");
+			wight.AddComponent<WightCore> ();
+		});
+		Host.Run (2);
+		var animator = wight.GetComponent<WightCore> ().GetHelper<AnimationHelper> ();
+		var data = animator.PlayOnce (new AnimationDef { animations = new[] { new AnimationClipDef { animation = "once" } } });
+		animator.Play (new AnimationDef { animations = new[] { new AnimationClipDef { animation = "loop" } } }, true, null, data);
+		Host.Run (60);
+		Assert.Equal ("loop", data.selectedState.name);
+		Assert.True (data.selectedState.enabled);
+	}
 }

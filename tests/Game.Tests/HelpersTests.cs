@@ -56,4 +56,17 @@ public class HelpersTests : HostFixture
 		Host.Run (70);
 		Assert.True (waiter.scaledDone);
 	}
+
+	[Fact]
+	public void AnObjectWithoutABodyKeepsFacingTheSideItsRotationIsLockedTo ()
+	{
+		GameObject post = null;
+		Host.Build (() => {
+			post = new GameObject ("Post");
+			post.transform.eulerAngles = new Vector3 (0, 180, 0);
+			post.AddComponent<StrangeObject> ().limitRotation = true;
+		});
+		Host.Run (3);
+		Assert.Equal (180f, post.transform.eulerAngles.y, 0);
+	}
 }

@@ -58,4 +58,27 @@ public class InputTests : HostFixture
 		Host.Step ();
 		Assert.False (board.GetKey (InputManager.Jump));
 	}
+
+	[Fact]
+	public void AnOutputHoldingOnlyItsDefaultIdsGivesRemapsAndLoadsItsInputs ()
+	{
+		var board = InputBoard ();
+		Host.Step ();
+		var up = board.GetOutput ("KeyboardJump").GetInput (0);
+		var c = board.GetOutput ("KeyboardPickupUse").GetInput (0);
+		// as Unity's loader fills a serialized output: its default ids and nothing else
+		System.Func<BinaryOutput> loaded = () => {
+			var output = new BinaryOutput ();
+			typeof(SwitchOutput).GetField ("defaultInputIds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue (output, new[] { up.Serialize () });
+			return output;
+		};
+		Assert.Equal (up.name, loaded ().GetInput (0).name);
+		var remapped = loaded ();
+		remapped.RemapInput (0, c);
+		Assert.Equal (c.name, remapped.GetInput (0).name);
+		var reloaded = loaded ();
+		reloaded.Load ("");
+		Assert.Equal (up.name, reloaded.GetInput (0).name);
+	}
 }

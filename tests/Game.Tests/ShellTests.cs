@@ -199,4 +199,17 @@ public class ShellTests : HostFixture, IDisposable
 		Assert.Equal ("Intro", Application.loadedLevelName);
 		Assert.True (Drew ("Second"));
 	}
+
+	[Fact]
+	public void ActivatingASetKeepsTheBaseMenusTheFormerSetSharedOpen ()
+	{
+		Title ();
+		var manager = FantasticMenuManager.Instance;
+		var main = manager.menuSets[0].menuPrefabs[0];
+		manager.menuSets = manager.menuSets.Append (new FantasticMenuManager.MenuSet { setName = "Demo", menuPrefabs = new[] { main } }).ToArray ();
+		manager.ActivateSet ("Demo");
+		manager.ActivateSet ("Release");
+		Host.Run (5);
+		Assert.True (Drew ("New Game"));
+	}
 }

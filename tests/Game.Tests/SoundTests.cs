@@ -60,6 +60,24 @@ public class SoundTests : HostFixture
 		queue.QueueSound (sound, b);
 		Host.Step ();
 		Assert.True (Sound.IsPlaying (sound, b));
+		// a sound queued without a target is the queue's own
+		queue.QueueSound (null, b);
+		Assert.True (queue.IsPlayingOrQueued (null, b));
+	}
+
+	[Fact]
+	public void AChannelDestroyedAndMadeAnewIsFoundAsTheNewOne ()
+	{
+		var music = new GameObject ("Music");
+		music.AddComponent<SoundChannel> ();
+		Host.Step ();
+		Assert.NotNull (SoundChannel.FindChannel ("Music"));
+		Object.Destroy (music);
+		Host.Step ();
+		var fresh = new GameObject ("Music").AddComponent<SoundChannel> ();
+		Host.Step ();
+		SoundChannel.FadeChannels ("Music", 0f, 0f);
+		Assert.Equal (0f, fresh.AbsoluteVolume);
 	}
 
 	public class Glow : MonoBehaviour

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,15 @@ public class ValueTypesTests
 		Assert.Equal (270f, (new Angle (90f) + Angle.FromRadians (Mathf.PI)).Degrees, 3);
 		Assert.Equal (330f, (10f - new Angle (40f)).Degrees, 3);
 		Assert.Equal (20f, new Angle (350f).Distance (new Angle (10f)).Degrees, 3);
+	}
+
+	[Fact]
+	public void ASumPastOneTurnIsReadAsItsPlaceWithinTheTurn ()
+	{
+		Assert.True ((new Angle (350f) + 190f).Opposite (new Angle (0f)));
+		Assert.Equal (30f, (new Angle (350f) + 50f).Distance (new Angle (10f)).Degrees, 3);
+		Assert.Equal (70f, (new Angle (350f) + 310f).Difference (new Angle (10f)), 3);
+		Assert.Contains (new Angle (0f), new HashSet<Angle> { new Angle (360f) });
 	}
 
 	[Fact]

@@ -219,7 +219,7 @@ public abstract class SwitchOutput : IOutput {
         }
         // Falls back to defaults when the user has not remapped.
         if (_userInputs == null || defaultInput) {
-            return _defaultInputs[index];
+            return Linq.ElementAt(DefaultInputs, index);
         } else {
             return _userInputs[index];
         }
@@ -238,7 +238,7 @@ public abstract class SwitchOutput : IOutput {
         // and IsUserModified becomes true.
         if (_userInputs == null) {
             _userInputs = new SwitchInput[InputCount];
-            Array.Copy(_defaultInputs, _userInputs, InputCount);
+            Array.Copy(Linq.ToArray(DefaultInputs), _userInputs, InputCount);
         }
         _userInputs[index] = input;
     }
@@ -367,7 +367,7 @@ public abstract class SwitchOutput : IOutput {
             if (!string.IsNullOrEmpty(inputs[i])) {
                 _userInputs[i] = SwitchInput.Deserialize(inputs[i]);
             } else {
-                _userInputs[i] = _defaultInputs[i];
+                _userInputs[i] = Linq.ElementAt(DefaultInputs, i);
             }
         }
         
