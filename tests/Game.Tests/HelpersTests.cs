@@ -69,4 +69,15 @@ public class HelpersTests : HostFixture
 		Host.Run (3);
 		Assert.Equal (180f, post.transform.eulerAngles.y, 0);
 	}
+
+	[Fact]
+	public void AMultiActionWithPhysicsLetsItsKinematicTargetMove ()
+	{
+		var lid = new GameObject ("Lid").AddComponent<Rigidbody> ();
+		lid.isKinematic = true;
+		var lever = new GameObject ("Lever").AddComponent<Identity> ();
+		new TargetsMultiAction { activatePhysics = true, instantiate = new GameObject[0] }.Trigger (lever, lid.gameObject);
+		Host.Run (2);
+		Assert.False (lid.isKinematic);
+	}
 }

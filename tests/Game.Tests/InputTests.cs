@@ -80,5 +80,9 @@ public class InputTests : HostFixture
 		var reloaded = loaded ();
 		reloaded.Load ("");
 		Assert.Equal (up.name, reloaded.GetInput (0).name);
+		// a stored value short of the output's inputs is not loaded
+		var walk = board.GetOutput ("KeyboardWalk");
+		walk.Load (up.Serialize ());
+		Assert.False (walk.IsUserModified);
 	}
 }
